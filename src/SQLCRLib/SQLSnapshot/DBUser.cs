@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using SQLCRLib.DatabaseManagment;
+
+namespace SQLCRLib.SQLSnapshot
+{
+    public partial class Info
+    {
+        public partial class DBUser
+        {
+            /// <summary>
+            /// Owning snapshot, which supplies the connections, the readers and the exclusion list.
+            /// </summary>
+            string databaseName;
+            Info owner6;
+            public bool isInvalid = false;
+            public string invalid = string.Empty;
+            public DBUser(Info index, string dbname)
+            {
+                owner6 = index;
+                databaseName = dbname;
+                isInvalid = false;
+                invalid = string.Empty;
+            }
+
+            public List<Details> GetDetails()
+            {
+
+                // MSSQL2005 goes through LoadUsers2; every other server type goes through
+                // LoadUsers.
+                if (owner6.ServerType == ServerType.MSSQL2005)
+                { return LoadUsers2(); }
+                else
+                { return LoadUsers(); }
+            }
+            /// <summary>
+            /// For each user this runs four more queries on the version connection: database id,
+            /// roles, extended properties and permissions.
+            /// </summary>
+            List<Details> LoadUsers()
+            {
+                List<Details> _DetailsList = new List<Details>();
+                string _sql = string.Empty;
+                Details _details = null;
+                //Object creation.
+                string _path;
+                // User paths sit under a fixed "Users" segment, which keeps them apart from table
+                // object paths.
+                string _pathNoType = owner6.Server + @"." + databaseName + @"\Users\";
+                try
+                {
+                    // close up any data readers
+                    if (owner6.MainReader != null)
+                    { owner6.MainReader.Close(); }
+                    if (owner6.VersionReader != null)
+                    { owner6.VersionReader.Close(); }
+
+                    // set up SQL using db name
+                    _sql = ScriptsDB.GetDBUsers(owner6.ServerType, databaseName);
+
+                    // open up SQLCmd and Connect with CommandText
+                    owner6.cmd = new SqlCommand(_sql, owner6.MainConnection);
+                    owner6.cmd.CommandTimeout = 600; //10 minutes.
+
+                    // execute the query
+                    owner6.MainReader = owner6.cmd.ExecuteReader(System.Data.CommandBehavior.Default);
+                    // Keeps the main query text so each row starts with it as the SQL to log,
+                    // until the per user queries replace it.
+                    string _usersSql = _sql;
+
+                    // begin loop to get all rows
+                    while (owner6.MainReader.Read())
+                    {
+                        _sql = _usersSql;
+
+                            _details = new Details();
+                            _details.db = databaseName;
+                            _details.server = owner6.Server;
+                            _details.name = owner6.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                            // The name is wrapped in resolved prefix and suffix text, so exclusion
+                            // entries must match that wrapped form.
+                            _path = _pathNoType + StringResolver.ResolveString(-815908910) + _details.name + StringResolver.ResolveString(-815908918);
+
+                            // now check if the path/filename/object type is omitted
+                            if (!owner6.omitStore.PathOmit(_path))
+                            {
+                                // no omits move on with adding this node
+                                _details.path = _path;
+                                _details.principal_id = owner6.MainReader[StringResolver.ResolveString(-815911584)].ToString();
+                                // The default schema is always left empty on this path.
+                                _details.default_schema_name = string.Empty;
+                                _details.modify_date = FormatDateValue(owner6.MainReader[StringResolver.ResolveString(-815914142)]);
+                                _details.create_date = FormatDateValue(owner6.MainReader[StringResolver.ResolveString(-815914157)]);
+
+                                // The database name goes in as a quoted literal, so embedded
+                                // quotes are doubled. Example: O'Brien becomes O''Brien.
+                                _sql = StringResolver.ResolveString(-815911594) + EscapeQuotes(databaseName) + "'";
+                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
+                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                // ExecuteScalar returns null when there is no row, and ToString on
+                                // that throws, which ends the user loop through the catch.
+                                _details.database_id = owner6.VersionCommand.ExecuteScalar().ToString();
+                                owner6.VersionCommand = null;
+                                
+                                // databaseName is concatenated into the SQL without escaping here;
+                                // only the user name literal is escaped.
+                                _sql = StringResolver.ResolveString(-815911641) + databaseName +
+                                        StringResolver.ResolveString(-815911673) + databaseName +
+                                        StringResolver.ResolveString(-815911708) + databaseName +
+                                        StringResolver.ResolveString(-815911770) + EscapeQuotes(_details.name) + "'";
+
+                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
+                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                owner6.VersionReader = owner6.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+                                while (owner6.VersionReader.Read())
+                                { _details.roles.Add(owner6.VersionReader[StringResolver.ResolveString(-815913013)].ToString()); }
+                                owner6.VersionCommand = null;
+                                // Closed before the next per user query, because only one reader
+                                // can be open on VersionConnection at a time.
+                                owner6.VersionReader.Close();
+
+                                // The value 4 is passed through unchanged to
+                                // BuildVersionSpecificText together with the principal id.
+                                _sql = BuildVersionSpecificText(databaseName, 4, _details.principal_id, owner6.ServerType);
+                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
+                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                owner6.VersionReader = owner6.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+                                while (owner6.VersionReader.Read())
+                                { _details.ext_properties.Add(JoinTwoColumns(owner6.VersionReader)); }
+                                owner6.VersionCommand = null;
+                                owner6.VersionReader.Close();
+
+                                _sql = GetFallbackValue(databaseName, _details.principal_id);
+                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
+                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                owner6.VersionReader = owner6.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+                                while (owner6.VersionReader.Read())
+                                { _details.securables.Add(GetEmptyText(owner6.VersionReader)); }
+                                owner6.VersionCommand = null;
+                                owner6.VersionReader.Close();
+                                
+                                // reset sql for next cycle
+                                _sql = string.Empty;
+                                // Only users that complete all four queries are added; a failure
+                                // partway through adds the user flagged invalid instead, through
+                                // the catch.
+                                _DetailsList.Add(_details);
+                            }
+                    }
+                }
+                catch (Exception e)
+                {
+                    isInvalid = true;
+                    invalid += (invalid.Length == 0 ? string.Empty : Environment.NewLine) + LogAndFormatError(e, _sql, StringResolver.ResolveString(-815911845), owner6.Server, databaseName);
+
+                    if (_details != null)
+                    {
+                        _details.isInvalid = true;
+                        _details.invalid = FormatErrorStamp(e);
+                        _DetailsList.Add(_details);
+                    }
+                }
+
+                if (owner6.MainReader != null)
+                {
+                    owner6.MainReader.Close();
+                }
+                if (owner6.VersionReader != null)
+                {
+                    owner6.VersionReader.Close();
+                }
+                return _DetailsList;
+            }
+
+            /// <summary>
+            /// Doubles single quotes for use inside a T-SQL string literal; null stays null.
+            /// </summary>
+            static string EscapeQuotes(string value)
+            {
+                return value == null ? null : value.Replace("'", "''");
+            }
+
+        }
+    }
+}
