@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Globalization;
 using System.Resources;
-using EllaVan.SessionInterfaces;
 using SQLCRLib.SQLSnapshot;
 
 internal sealed class DatabaseNodeBuilder : ISnapshotRowQuery

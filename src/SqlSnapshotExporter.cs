@@ -57,7 +57,7 @@ internal sealed class SqlSnapshotExporter
             this.SQLTraceServerType = serverType;
             // Each log type selects exactly one per-row processor. All three read from the same
             // open reader until it is exhausted.
-            if (this.LogType == TraceLogType.Raw)
+            if (this.LogType == TraceLogType.All)
             {
                 this.ProcessFullLogs(ref saveFilesStreem);
             }

@@ -106,8 +106,8 @@ namespace SQLCRLib
                     break;
                 }
 
-                // Strips the leading "-", so names are matched without the dash.
-                string sParamName = sCommand.Substring(1, index - 1);
+                // Keeps the leading "-", as the OPTION_* names do.
+                string sParamName = sCommand.Substring(0, index);
                 string sParamValue = String.Empty;
                 // For "-x=" size is 0 and the value stays empty.
                 int size = sCommand.Length - index - 1;

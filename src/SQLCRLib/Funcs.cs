@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Diagnostics;
-using NetWrixLib.ServerSession;
 using sessioninterfaces;
 using NetWrixLib.TaskScheduler;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using NetWrixLib.Common;
 using Microsoft.Win32;
 
 namespace SQLCRLib

@@ -258,9 +258,9 @@ namespace SQLCRLib
                                 my_server.server = SqlSnapshotFunction.GetServerNameByPathDamp(tmp);
                                 try
                                 {
-                                    if (System.IO.File.Exists(tmp + Globals.EndDumpErrorExt))
+                                    if (System.IO.File.Exists(tmp + Globals.DUMP_FILE_EXT_ERR))
                                     {
-                                        System.IO.StreamReader sr = new System.IO.StreamReader(tmp + Globals.EndDumpErrorExt, Globals.EncodingDumpErrorFile);
+                                        System.IO.StreamReader sr = new System.IO.StreamReader(tmp + Globals.DUMP_FILE_EXT_ERR, Globals.EncodingDumpErrorFile);
                                         string tmp2;
                                         while ((tmp2 = sr.ReadLine()) != null)
                                         {

@@ -1,5 +1,4 @@
 using sessioninterfaces;
-using NetWrixLib.ServerSession;
 using Microsoft.Win32;
 using NetWrixLib.TaskScheduler;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using EllaVanLib;
-using SQLCRLib.Impl;
 
 namespace SQLCRLib
 {

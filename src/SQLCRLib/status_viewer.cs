@@ -1,7 +1,5 @@
 using System.Diagnostics;
 
-using SQLCRLib.VirusProcessor;
-using SQLCRLib.Reporting;
 using sessioninterfaces;
 
 namespace SQLCRLib

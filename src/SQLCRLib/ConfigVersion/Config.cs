@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
-using NetWrixLib;
-using SessionInterfaces.VersionedType;
+using EllaVanLib;
 
 namespace SQLCRLib.ConfigVersion
 {

@@ -1018,7 +1018,7 @@ namespace SQLCRLib.DMLAudit
 
 			foreach (DMLRule dmlRule in taskInfo.DMLConfig.Rules)
 			{
-				if (dmlRule.Type == DMLRuleType.Controlling)
+				if (dmlRule.Type == DMLRuleType.Include)
 				{
 					String itemToCheck = String.Format(ResourceStrings.GetResourceString007(), dmlRule.ServerName, dmlRule.DatabaseName, dmlRule.TableName, dmlRule.ColumnName);
 

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 
 using System.Data;
-using SQLCRLib.DBObjet;
 using SQLCRLib;
-using SQLCRLib.Svc;
 using DBBuilder;
 using System.Diagnostics;
-using SessionInterface;
 
 namespace SQLCRLib.SQLSnapshot
 {

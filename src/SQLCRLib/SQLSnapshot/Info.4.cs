@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Data;
 using System.Data.SqlClient;
 
-using SessionInterfaces;
 using EllaVanLib;
 using EllaVanLib.DataBase.SQLCR;
 using ICSharpCode.SharpZipLib.Zip;

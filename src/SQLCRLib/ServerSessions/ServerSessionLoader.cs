@@ -29,7 +29,7 @@ namespace SQLCRLib.ServerSessions
             // The file is read through the Version0 type so that older formats can be upgraded; an
             // upgraded session is written back at once in the new format.
             var result = ConfigHelper.LoadFromFile<ServerSession>(
-                path, out updated, typeof(Version0.ServerSession));
+                path, ref updated, typeof(Version0.ServerSession));
 
             if (updated && result != null)
             {

@@ -262,12 +262,16 @@ namespace SQLCRLib.ServerSessions.Version0
     public class NewTypesToFirstOmit
     {
         /// <summary>
-        /// Both fields start empty but are overwritten by the constructor, which has no
-        /// parameterless overload.
+        /// Both fields start empty; the parameterless constructor, which XmlSerializer needs,
+        /// keeps them so.
         /// </summary>
         private string m_property = string.Empty;
 
         private string m_type = string.Empty;
+
+        public NewTypesToFirstOmit()
+        {
+        }
 
         public NewTypesToFirstOmit(string type, string property)
         {

@@ -273,6 +273,11 @@ namespace SQLCRLib.ServerSessions.Version1
 
         private readonly string m_Name = string.Empty;
 
+        public DMLAuditColumn(string name)
+        {
+            this.m_Name = name;
+        }
+
         public DMLAuditColumn(string name, string expression)
         {
             this.m_Name = name;
