@@ -2,6 +2,7 @@
 // It keeps a serialisable change object in a gzip-compressed binary change file.
 using System.IO;
 using System.IO.Compression;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace sessioninterfaces.ChangesManager
@@ -35,17 +36,28 @@ namespace sessioninterfaces.ChangesManager
         }
 
         /// <summary>
-        /// A missing or empty file gives default(T); a file of another type throws.
+        /// A missing file, or one that holds no readable change object, gives default(T).
         /// </summary>
         public T ReadChanges<T>(string fileName)
         {
             string path = Path.Combine(directory, fileName);
-            if (!File.Exists(path) || new FileInfo(path).Length == 0)
+            if (!File.Exists(path))
                 return default(T);
-            using (FileStream file = File.OpenRead(path))
-            using (GZipStream zip = new GZipStream(file, CompressionMode.Decompress))
+            try
             {
-                return (T)new BinaryFormatter().Deserialize(zip);
+                using (FileStream file = File.OpenRead(path))
+                using (GZipStream zip = new GZipStream(file, CompressionMode.Decompress))
+                {
+                    return (T)new BinaryFormatter().Deserialize(zip);
+                }
+            }
+            catch (SerializationException)
+            {
+                return default(T);
+            }
+            catch (InvalidDataException)
+            {
+                return default(T);
             }
         }
     }

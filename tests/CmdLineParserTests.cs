@@ -1,4 +1,3 @@
-using SQLCRLib;
 using SQLCRLib.ServerSessions.Version1;
 using Xunit;
 
@@ -11,12 +10,41 @@ namespace SQLCRLib.Tests
         {
             CTaskInfo ti = new CTaskInfo();
 
-            bool ok = CmdLineParser.ParseParams("-SMTP_SRV=mail.local;-SMTP_SRV_Port=2525;-savePath=C%3a%5crepo", ref ti);
+            bool ok = CmdLineParser.ParseParams(" -SMTP_SRV=mail.local;-SMTP_SRV_Port=2525;-SMTP_Pass=;-savePath=C%3a%5crepo ", ref ti);
 
             Assert.True(ok);
             Assert.Equal("mail.local", ti.SmtpServer);
             Assert.Equal(2525, ti.SmtpPort);
+            Assert.Equal(string.Empty, ti.SmtpPass);
             Assert.Equal(@"C:\repo", ti.LocalSavePath);
+        }
+
+        [Fact]
+        public void ParseParams_BadItem_StopsThereAndKeepsEarlierItems()
+        {
+            CTaskInfo noDash = new CTaskInfo();
+            CTaskInfo unknown = new CTaskInfo();
+            CTaskInfo noValue = new CTaskInfo();
+
+            Assert.False(CmdLineParser.ParseParams("-SMTP_SRV=a;SMTP_User=b;-SMTP_Pass=c", ref noDash));
+            Assert.False(CmdLineParser.ParseParams("-SMTP_SRV=a;-nope=1", ref unknown));
+            Assert.False(CmdLineParser.ParseParams("-SMTP_SRV", ref noValue));
+
+            Assert.Equal("a", noDash.SmtpServer);
+            Assert.Equal(string.Empty, noDash.SmtpPass);
+            Assert.Equal("a", unknown.SmtpServer);
+        }
+
+        [Fact]
+        public void ParseParams_FullEditionOptions_AreIgnoredInTheFreeEdition()
+        {
+            CTaskInfo ti = new CTaskInfo();
+
+            Assert.True(CmdLineParser.ParseParams("-storeOn=true;-storeMonths=3;-SaveToDB=false", ref ti));
+
+            Assert.False(ti.bSaveHistory);
+            Assert.Equal(24, ti.iMonthsToSave);
+            Assert.True(ti.bSaveToDB);
         }
     }
 }

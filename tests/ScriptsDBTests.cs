@@ -1,0 +1,28 @@
+using SQLCRLib.DatabaseManagment;
+using Xunit;
+
+namespace SQLCRLib.Tests
+{
+    public class ScriptsDBTests
+    {
+        [Fact]
+        public void Scripts_QuoteNamesAndValues()
+        {
+            string indexes = ScriptsDB.GetSysIndexes(ServerType.MSSQL2005, "a]b", "1 OR 1=1", "O'Brien");
+
+            Assert.StartsWith("USE [a]]b] ", indexes);
+            Assert.Contains("id = '1 OR 1=1' AND colid = 'O''Brien' ", indexes);
+            Assert.Contains("SET @date = N'2026''01' ", ScriptsDB.GetBackupHistory(ServerType.MSSQL2005, "2026'01"));
+            Assert.Equal("USE [db] DROP TABLE [t]]x]", ScriptsDB.DropTable(ServerType.MSSQL2005, "db", "t]x"));
+            Assert.Equal("Data Source=srv;Initial Catalog=[master];Integrated Security=True;Connect Timeout=60", ScriptsDB.GetConnectionString("srv"));
+        }
+
+        [Fact]
+        public void Scripts_ServerTypeWithoutTheFeature_GivesEmptyText()
+        {
+            Assert.Equal(string.Empty, ScriptsDB.DropTable(ServerType.MSSQL2000, "db", "t"));
+            Assert.Equal(string.Empty, ScriptsDB.GetSQLAgentJobSteps(ServerType.MSSQL2000));
+            Assert.Equal(string.Empty, ScriptsDB.GetDBViewIndex(ServerType.Other, "db"));
+        }
+    }
+}
