@@ -1006,8 +1006,8 @@ namespace SQLCRLib.DMLAudit
 		}
 
 		/// <summary>
-		/// A column is audited only when it matches at least one Controlling rule and no Exclude
-		/// rule. Exclude always wins, and with no Controlling rules nothing is audited.
+		/// A column is audited only when it matches at least one Include rule and no Exclude
+		/// rule. Exclude always wins, and with no Include rules nothing is audited.
 		/// </summary>
 		private bool CheckColumnToAuditRules(CTaskInfo taskInfo, SQLCRLib.SQLSnapshot.Info.DBColumns.Details DBColumn, string serverName)
 		{
