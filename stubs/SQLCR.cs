@@ -9,7 +9,6 @@ namespace EllaVanLib.DataBase.SQLCR
     /// <summary>
     /// The kind of a change. Delete is the DML delete that the audit triggers store as a number.
     /// </summary>
-    [Serializable]
     public enum ChangeType
     {
         Other,
@@ -23,7 +22,6 @@ namespace EllaVanLib.DataBase.SQLCR
     /// <summary>
     /// How one property change is shown in a report.
     /// </summary>
-    [Serializable]
     public enum ReportChangeType
     {
         Modified,
