@@ -64,11 +64,9 @@ namespace SQLCRLib
         /// </summary>
         public static DateTime ParseDateTime(string fileName, string extensionWithoutDot)
         {
-            string name = Path.GetFileName(fileName);
-            string ext = "." + extensionWithoutDot;
-            if (!name.EndsWith(ext, StringComparison.OrdinalIgnoreCase))
+            if (!fileName.EndsWith("." + extensionWithoutDot, StringComparison.OrdinalIgnoreCase))
                 throw new FormatException(fileName);
-            return ParseDateTime(name.Substring(0, name.Length - ext.Length));
+            return ParseDateTime(fileName);
         }
 
         /// <summary>
