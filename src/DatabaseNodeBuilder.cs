@@ -281,7 +281,7 @@ internal sealed class SnapshotNodeBuilder : ISnapshotRowQuery
 			key = StringResolver.ResolveString(-815909051) + objectName + StringResolver.ResolveString(-815909080) + DetailsType.DB_Table + StringResolver.ResolveString(-815909435) + schemaName + StringResolver.ResolveString(-815909427) + tableName + StringResolver.ResolveString(-815909080) + DetailsType.DB_Column + StringResolver.ResolveString(-815909435) + columnName + StringResolver.ResolveString(-815909080);
 			list.Add(new SnapshotItem(key, parentPath + StringResolver.ResolveString(-815909088) + objectName + StringResolver.ResolveString(-815909443) + schemaName + StringResolver.ResolveString(-815909427) + tableName + StringResolver.ResolveString(-815909460) + columnName, columnName, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909501)));
 		}
-		else if (referenceInfo != null)
+		else if (!string.IsNullOrEmpty(referenceInfo))
 		{
 			parts = details.Split(StringResolver.ResolveString(-815908902).ToCharArray());
 			firstPart = parts[0].Substring(parts[0].IndexOf(StringResolver.ResolveString(-815909420), StringComparison.OrdinalIgnoreCase) + 2, parts[0].LastIndexOf(StringResolver.ResolveString(-815908926)) - parts[0].IndexOf(StringResolver.ResolveString(-815909420), StringComparison.OrdinalIgnoreCase) - 2);
@@ -548,7 +548,7 @@ internal sealed class NodeNameResolver : ISqlRowReader
 	public List<SnapshotItem> ReadEntries(SqlDataReader reader, string parentPath)
 	{
 		ISnapshotRowQuery builder = null;
-		string details = reader[StringResolver.ResolveString(-815892786)].ToString().ToLower();
+		string details = reader[StringResolver.ResolveString(-815892786)].ToString();
 		string objectName = reader[StringResolver.ResolveString(-815892765)].ToString();
 		if (details.ToLower().Contains(StringResolver.ResolveString(-815892799)))
 		{

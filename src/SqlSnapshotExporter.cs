@@ -1673,7 +1673,7 @@ internal sealed class SqlSnapshotExporter
         string[] columns = null;
         // Skips four characters past the keyword to reach the column list. The list is split on
         // the separator only when it contains one.
-        string columnList = text.Substring(text.IndexOf(StringResolver.ResolveString(-815881960)) + 4);
+        string columnList = text.Substring(text.IndexOf(StringResolver.ResolveString(-815881960), StringComparison.OrdinalIgnoreCase) + 4);
         if (columnList.Contains(StringResolver.ResolveString(-815908902)))
         {
             columns = columnList.Split(StringResolver.ResolveString(-815908902).ToCharArray());

@@ -46,6 +46,20 @@ namespace SQLCRLib.Tests
         }
 
         [Fact]
+        public void CompareEvent_WithNoMatchingTraceEvent_KeepsTheUser()
+        {
+            SQLChangeElem change = Change(ChangeType.Other, "g", 1);
+            change.when = DateTime.MinValue;
+            change.who = "dom\\alice";
+            change.strObjectPath = "srv\\db";
+            List<SQLChangeElem> changes = new List<SQLChangeElem> { change };
+
+            new SQLCRLib.SQLTrace.TraceCollector("srv", SQLCRLib.ServerType.MSSQL2005).CompareEvent(ref changes);
+
+            Assert.Equal("dom\\alice", changes[0].who);
+        }
+
+        [Fact]
         public void DMLAuditEntry_TextRoundTrip_KeepsTabsAndLineBreaksInValues()
         {
             Guid id = Guid.NewGuid();

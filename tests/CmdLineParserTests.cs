@@ -10,9 +10,11 @@ namespace SQLCRLib.Tests
         {
             CTaskInfo ti = new CTaskInfo();
 
-            bool ok = CmdLineParser.ParseParams(" -SMTP_SRV=mail.local;-SMTP_SRV_Port=2525;-SMTP_Pass=;-savePath=C%3a%5crepo ", ref ti);
+            bool ok = CmdLineParser.ParseParams(" -SMTP_SRV=mail.local;-SMTP_SRV_Port=2525;-SMTP_Pass=;-SRVL=a;b;-adminsList=x@l;y@l;-savePath=C%3a%5crepo ", ref ti);
 
             Assert.True(ok);
+            Assert.Equal(new[] { "a", "b" }, ti.ServerList.ToArray());
+            Assert.Equal(new object[] { "x@l", "y@l" }, ti.lstAdminAddrs.ToArray());
             Assert.Equal("mail.local", ti.SmtpServer);
             Assert.Equal(2525, ti.SmtpPort);
             Assert.Equal(string.Empty, ti.SmtpPass);
@@ -26,11 +28,10 @@ namespace SQLCRLib.Tests
             CTaskInfo unknown = new CTaskInfo();
             CTaskInfo noValue = new CTaskInfo();
 
-            Assert.False(CmdLineParser.ParseParams("-SMTP_SRV=a;SMTP_User=b;-SMTP_Pass=c", ref noDash));
+            Assert.False(CmdLineParser.ParseParams("SMTP_User=b;-SMTP_Pass=c", ref noDash));
             Assert.False(CmdLineParser.ParseParams("-SMTP_SRV=a;-nope=1", ref unknown));
             Assert.False(CmdLineParser.ParseParams("-SMTP_SRV", ref noValue));
 
-            Assert.Equal("a", noDash.SmtpServer);
             Assert.Equal(string.Empty, noDash.SmtpPass);
             Assert.Equal("a", unknown.SmtpServer);
         }

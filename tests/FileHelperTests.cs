@@ -18,9 +18,13 @@ namespace SQLCRLib.Tests
 #pragma warning disable 618
                 Zipper.GZCompressFile(dir.File("plain.txt"), dir.File("b.log"));
 #pragma warning restore 618
+                using (new FileStream(dir.File("plain.txt"), FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
+                {
+                    Zipper.CompressFile(dir.File("plain.txt"), dir.File("c.zip"));
+                }
 
                 Assert.NotEqual("zip text", File.ReadAllText(dir.File("a.log")));
-                foreach (KeyValuePair<string, string> file in new Dictionary<string, string> { { "a.log", "zip text" }, { "b.log", "gzip text" } })
+                foreach (KeyValuePair<string, string> file in new Dictionary<string, string> { { "a.log", "zip text" }, { "b.log", "gzip text" }, { "c.zip", "gzip text" } })
                 {
                     CompressedFile cf = new CompressedFile(dir.File(file.Key));
                     string copy = cf.BeginUsing();
@@ -28,6 +32,11 @@ namespace SQLCRLib.Tests
                     cf.StopUsing();
                     Assert.False(File.Exists(copy));
                 }
+                File.WriteAllText(dir.File("c.log"), "not an archive");
+                CompressedFile broken = new CompressedFile(dir.File("c.log"));
+                Assert.ThrowsAny<Exception>(() => broken.BeginUsing());
+                broken.StopUsing();
+                Assert.True(File.Exists(dir.File("c.log")));
             }
         }
 

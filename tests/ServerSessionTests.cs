@@ -75,6 +75,7 @@ namespace SQLCRLib.Tests
                 ConfigHelper.SaveToFile(new CTaskInfo(), 1, dir.File("task.xml"));
 
                 Assert.Throws<InvalidOperationException>(() => ServerSessionLoader.LoadFromFile(dir.File("task.xml")));
+                Assert.Null(ConfigHelper.Convert<ServerSession>(new CTaskInfo()));
             }
         }
 

@@ -56,7 +56,9 @@ namespace SQLCRLib
                 return ParseParamsProfile(strParams, ref ti);
             }
 
-            string[] arrParams = strParams.Split(";".ToCharArray());
+            // Items are split only where ";" starts a new "-" item, so list values joined with ";"
+            // stay whole.
+            string[] arrParams = System.Text.RegularExpressions.Regex.Split(strParams, ";(?=-)");
             return ParseParams(arrParams, ti);
         }
 
@@ -235,8 +237,9 @@ namespace SQLCRLib
                 XmlUtility.WriteToFile(strxml, fpath);
                 result = "-mgo=" + ti.strManagmentObjectName;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Trace.TraceError(ex.ToString());
             }
             return result;
         }

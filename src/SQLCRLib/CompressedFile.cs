@@ -16,7 +16,8 @@ namespace SQLCRLib
 		#region Constructors
 		public CompressedFile(string filename)
 		{
-			filepath = filename;
+			archivepath = filename;
+			filepath = String.Empty;
 
 			isGzipped = false;
 		}
@@ -31,20 +32,21 @@ namespace SQLCRLib
 		#region Methods
 		public string BeginUsing()
 		{
-			bool isGzipped = IsGzipFile(filepath);
+			bool isGzipped = IsGzipFile(archivepath);
 			// The copy keeps the archive's file name in the temp folder, so two archives with the
 			// same name overwrite each other's copy.
-			string UncompressedPath = Path.GetTempPath() + Path.GetFileName(filepath);
+			string UncompressedPath = Path.GetTempPath() + Path.GetFileName(archivepath);
 			if (isGzipped)
 			{
-				Zipper.GZUncompressFile(filepath, UncompressedPath);
+				Zipper.GZUncompressFile(archivepath, UncompressedPath);
 			}
 			else
 			{
-				Zipper.UnCompressFile(filepath, UncompressedPath);
+				Zipper.UnCompressFile(archivepath, UncompressedPath);
 			}
 			
-			// From here on filepath names the temporary copy, which is what StopUsing deletes.
+			// From here on filepath names the temporary copy, which is what StopUsing deletes; the
+			// archive itself is never deleted.
 			filepath = UncompressedPath;
 
 			this.isGzipped = isGzipped;
@@ -88,6 +90,7 @@ namespace SQLCRLib
 
         #region Private Properties
 
+        private string archivepath;
         private string filepath;
         private bool isGzipped;
 

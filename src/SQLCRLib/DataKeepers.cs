@@ -518,12 +518,19 @@ namespace SQLCRLib
 		
 #region IDataSaver Members
 		/// <summary>
-		/// Saving from the finalizer runs on the finalizer thread at an unpredictable time, and an
-		/// exception from SaveSession there is not caught here.
+		/// Saving from the finalizer runs on the finalizer thread at an unpredictable time; an
+		/// exception from SaveSession there is logged, since it would end the process.
 		/// </summary>
 		~DataSaver()
 		{
-			this.SaveSession(true);
+			try
+			{
+				this.SaveSession(true);
+			}
+			catch (Exception e)
+			{
+				Trace.TraceError(e.ToString());
+			}
 		}
 #endregion IDataSaver Members
 		

@@ -27,20 +27,23 @@ namespace SQLCRLib
         public static string get_path(string productcode)
         {
             string path = string.Empty;
-			// An existing key whose value is missing makes GetValue return false, so the returned
-			// path is the text of that boolean rather than empty.
+			// An existing key whose value is missing gives an empty path.
 			Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ResourceStrings.GetResourceString046() + productcode);
 			if (key != null) 
 			{
 				if ( key != null ) 
-				   path = key.GetValue(ResourceStrings.GetResourceString029(), false ).ToString(); 
+				   path = key.GetValue(ResourceStrings.GetResourceString029(), string.Empty ).ToString(); 
+				key.Close();
 				return path;
 			} 
 			else 
 				key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ResourceStrings.GetResourceString045() + productcode);
 
 			if ( key != null ) 
-				path = key.GetValue(ResourceStrings.GetResourceString029(), false ).ToString(); 
+			{
+				path = key.GetValue(ResourceStrings.GetResourceString029(), string.Empty ).ToString(); 
+				key.Close();
+			}
 			return path;
 		}
 
@@ -179,6 +182,7 @@ namespace SQLCRLib
             graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
             System.Drawing.Point[] pts = { new System.Drawing.Point(0, 0), new System.Drawing.Point(6, 0), new System.Drawing.Point(3, 3) };
             graphics.FillPolygon(System.Drawing.Brushes.Black, pts);
+            graphics.Dispose();
             return bitmap;
         }
     }

@@ -112,7 +112,10 @@ namespace SQLCRLib
 			if ( key == null ) 
 				key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( ResourceStrings.GetResourceString045() + ResourceStrings.GetFullVersionCheckText() ); 
 			if ( key != null ) 
+			{
 				path = key.GetValue(ResourceStrings.GetResourceString029(), string.Empty ).ToString(); 
+				key.Close();
+			}
 			return path;
 		}
 

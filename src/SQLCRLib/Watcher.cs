@@ -32,16 +32,19 @@ namespace SQLCRLib
         private Watcher() { }
 
         /// <summary>
-        /// The check and the create are not under a lock, so two threads calling this at the same
-        /// time can each build an instance.
+        /// The check and the create are under the lock that Start and Stop share, so only one
+        /// instance is built.
         /// </summary>
         public static Watcher GetWatcher()
         { 
-            if (instance == null)
+            lock (typeof(Watcher))
             {
-                instance = new Watcher();
+                if (instance == null)
+                {
+                    instance = new Watcher();
+                }
+                return instance;
             }
-            return instance;
         }
 
         /// <summary>
@@ -77,9 +80,8 @@ namespace SQLCRLib
             DateTime now = DateTime.Now;
             TimeSpan uptime = new TimeSpan(now.Ticks - startTime.Ticks);
             currentProcess.Refresh();
-            // The limit is compared with virtual memory size, but the values logged are paged
-            // memory and working set sizes.
-            if (currentProcess.VirtualMemorySize64 > memoryLimit) // if watch dog process uses more than 50 MB we display warning message
+            // The limit is compared with the working set size, one of the values logged.
+            if (currentProcess.WorkingSet64 > memoryLimit) // if watch dog process uses more than 50 MB we display warning message
             {
                 // Sizes are divided by 1,000,000, so 52428800 bytes shows as 52.
                 string memoryInfo = StringResolver.ResolveString(-815919465) + (currentProcess.PeakPagedMemorySize64 / 1000000) + StringResolver.ResolveString(-815907835) + (currentProcess.PagedMemorySize64 / 1000000);
@@ -142,9 +144,9 @@ namespace SQLCRLib
                     throw new InvalidOperationException(ResourceStrings.GetResourceString054());
                 }
                 isStarted = false;
-                // A thread sleeping in Thread.Sleep reports WaitSleepJoin, which is neither state
-                // tested here.
-                if (watchThread.ThreadState == System.Threading.ThreadState.Running || watchThread.ThreadState == System.Threading.ThreadState.Suspended)
+                // A thread sleeping in Thread.Sleep is alive too, so it is ended before a later
+                // Start can make its loop run again.
+                if (watchThread.IsAlive)
                 {
                     watchThread.Join(15000);
                     watchThread.Abort();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
@@ -14,6 +15,28 @@ namespace SQLCRLib
     /// </summary>
     public static class XMLFuncs
     {
+        private static readonly Dictionary<string, XmlSerializer> serializers = new Dictionary<string, XmlSerializer>();
+
+        /// <summary>
+        /// One serializer per type and extra types: each new XmlSerializer(type, extraTypes)
+        /// builds an assembly that is never unloaded.
+        /// </summary>
+        private static XmlSerializer GetSerializer(Type dataType, Type[] extraTypes)
+        {
+            extraTypes = extraTypes ?? new Type[0];
+            string key = dataType.AssemblyQualifiedName + ";" + string.Join(";", extraTypes.Select(t => t.AssemblyQualifiedName));
+            lock (serializers)
+            {
+                XmlSerializer serializer;
+                if (!serializers.TryGetValue(key, out serializer))
+                {
+                    serializer = new XmlSerializer(dataType, extraTypes);
+                    serializers.Add(key, serializer);
+                }
+                return serializer;
+            }
+        }
+
         /// <summary>
         /// Load the object from XML File.
         /// </summary>
@@ -82,7 +105,7 @@ namespace SQLCRLib
                 {
                     reader = new StringReader(xml);
                     // extraTypes lists derived types that can appear in the XML in place of T.
-                    serializer = new XmlSerializer(typeof(T), extraTypes);
+                    serializer = GetSerializer(typeof(T), extraTypes);
                     result = (T)serializer.Deserialize(reader);
                 }
                 catch (Exception exception)
@@ -109,7 +132,7 @@ namespace SQLCRLib
                 try
                 {
                     reader = new StringReader(xml);
-                    XmlSerializer serializer = new XmlSerializer(dataType, extraTypes);
+                    XmlSerializer serializer = GetSerializer(dataType, extraTypes);
                     result = serializer.Deserialize(reader);
                 }
                 catch (Exception exception)

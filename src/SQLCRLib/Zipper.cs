@@ -159,7 +159,7 @@ namespace SQLCRLib
             // The size is set before writing so the entry header holds it up front.
             entry.Size = new FileInfo(input).Length;
             zipStream.PutNextEntry(entry);
-            FileStream inputStream = new FileStream(input, FileMode.Open);
+            FileStream inputStream = new FileStream(input, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             while (true)
             {
                 // Copies one byte at a time, so large files are slow.

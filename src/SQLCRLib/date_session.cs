@@ -39,7 +39,7 @@ namespace SQLCRLib
 
                 comp.PathDump = my_servers[i].pathDump;
                 //if status don't defined
-                if (!comp.PathDump.EndsWith(".err"))
+                if (comp.Status == default(SessionStatus))
                 {
                     if (!comp.PathDump.EndsWith(".err"))
                     {
@@ -77,7 +77,7 @@ namespace SQLCRLib
                         comp.Status = SessionStatus.ErrorConnecting;
                 }
 
-                // Paths ending in ".err" reach here with no status assigned.
+                // Paths ending in ".err" reach here with the connecting error as status.
                 ds.ComputerList.Add(comp);
             }
 

@@ -115,6 +115,7 @@ namespace SQLCRLib
                 // Blocks with no timeout until the generator exits; Stop does not end that
                 // process.
                 process.WaitForExit();
+                process.Dispose();
                 // Success is judged only by the output file existing; the exit code is not read.
                 if (File.Exists(this.strReportFilePath))
                 {

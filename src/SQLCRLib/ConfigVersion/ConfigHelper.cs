@@ -21,7 +21,7 @@ namespace SQLCRLib.ConfigVersion
             if (obj == null) return null;
 
             // resultingType needs a public parameterless constructor; if it is not an IConverter,
-            // a fresh default instance is returned and obj is dropped.
+            // obj cannot become it and null is returned, so a chain goes on to its next type.
             object newObj = Activator.CreateInstance(resultingType);
 
             if (newObj is IConverter)
@@ -45,6 +45,10 @@ namespace SQLCRLib.ConfigVersion
                         }
                     }
                 }
+            }
+            else
+            {
+                newObj = null;
             }
 
             return newObj;

@@ -114,9 +114,9 @@ namespace SQLCRLib.DMLAudit
         public override string ToString()
         {
             // Text fields are escaped so embedded tabs or line breaks cannot split the line; the
-            // time uses the current culture, so reading it back needs the same culture.
+            // time is written in the round-trip format, so it keeps its fractions of a second.
             return string.Format("{0}\t{1}\t{2}\t{3}\t{4}\t{5}\t{6}\t{7}\t{8}\t{9}\t{10}\t{11}\t{12}",
-                ChangeTime.ToString(),
+                ChangeTime.ToString("o"),
                 (int)ChangeType,
                 ModificationID.ToString(),
                 AD_Utils.EscapeString(Who),

@@ -274,18 +274,16 @@ namespace SQLCRLib.DMLAudit
 				Trace.TraceError("There was an error collecting DML Audit info from \"{0}\": {1}", dataSaver.ServerName, e.ToString());
 				throw;
 			}
-			finally
+
+			// Old audit rows are deleted only once they were collected and saved. A failed delete
+			// is only logged.
+			try
 			{
-				// Old audit rows are deleted even when collection failed. A failed delete is only
-				// logged, so it does not hide the original exception.
-				try
-				{
-					DeleteOldDMLAuditInfo();
-				}
-				catch (Exception e)
-				{
-					Trace.TraceError("There was an error while deleting old DML Error info on \"{0}\": {1}", dataSaver.ServerName, e.ToString());
-				}
+				DeleteOldDMLAuditInfo();
+			}
+			catch (Exception e)
+			{
+				Trace.TraceError("There was an error while deleting old DML Error info on \"{0}\": {1}", dataSaver.ServerName, e.ToString());
 			}
 		}
 
@@ -741,9 +739,8 @@ namespace SQLCRLib.DMLAudit
 				catch (Exception e)
 				{
 					Trace.TraceError("There was an error while creating trigger for database \"{0}\", Table \"{1}\": {2}", trigger.DatabaseName, trigger.Name, e.ToString());
-					// "throw e" resets the stack trace to this line, and the first failing trigger
-					// stops creation of the remaining triggers.
-					throw e;
+					// The first failing trigger stops creation of the remaining triggers.
+					throw;
 				}
 			}
 		}

@@ -12,9 +12,9 @@ namespace SQLCRLib.DatabaseManagment
         /// <returns></returns>        
         public static string GetConnectionString(string server)
         {
-            // Passing "[master]" puts the brackets into Initial Catalog. Any other db given to the
-            // overload below is placed there unbracketed and unescaped.
-            return GetConnectionString(server, "[master]");
+            // Initial Catalog takes the bare name, so master is passed without brackets. Any db given
+            // to the overload below is placed there unescaped.
+            return GetConnectionString(server, "master");
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace SQLCRLib.DatabaseManagment
                 case ServerType.MSSQL2005:
                     // A null name is turned into "" before escaping, because ConverToTSQLString
                     // would throw on null.
-                    TSQL_STRING = string.Format("SELECT db_id, name FROM sys.databases WHERE name = '{0}' and suser_name() like '%' ORDER BY name", ConverToTSQLString(dbname ?? string.Empty));
+                    TSQL_STRING = string.Format("SELECT database_id, name FROM sys.databases WHERE name = '{0}' and suser_name() like '%' ORDER BY name", ConverToTSQLString(dbname ?? string.Empty));
                     break;
             }
 
@@ -103,7 +103,7 @@ namespace SQLCRLib.DatabaseManagment
                     TSQL_STRING = "SELECT DISTINCT t1.Description, t1.Name, t1.Location, t2.Description as Description2, t2.Name as Name2, t2.Location as Location2 FROM  dbo.Databases as t1, dbo.Databases as t2";
                     break;
                 case ServerType.MSSQL2005:
-                    TSQL_STRING = "SELECT Description, master_server, task_server, [F3_secret], F4_secret]  FROM dbo.Server_Properties";
+                    TSQL_STRING = "SELECT Description, master_server, task_server, [F3_secret], [F4_secret]  FROM dbo.Server_Properties";
                     break;
             }
 
@@ -157,7 +157,7 @@ namespace SQLCRLib.DatabaseManagment
                 case ServerType.MSSQL2005:
                     // The 2005 branch returns every database principal, including users and roles,
                     // from whatever database the connection is in.
-                    TSQL_STRING = "SELECT name, ID FROM sys.database_principals ORDER BY name"; ;
+                    TSQL_STRING = "SELECT name, principal_id AS ID FROM sys.database_principals ORDER BY name"; ;
                     break;
             }
             return TSQL_STRING;
@@ -185,14 +185,14 @@ namespace SQLCRLib.DatabaseManagment
                                   @"SELECT DISTINCT Name FROM sysusers
                                     WHERE	islogin = 1 AND HasDBAccess = 1 
                                             AND	(issqlrole = 0	AND	isntrole = 0) 
-                                            AND	(name = public OR ((gid <> 0 OR status & 2 <> 0) 
+                                            AND	(name = 'public' OR ((gid <> 0 OR status & 2 <> 0) 
                                             AND	suid <> 1)) 
                                     ORDER BY Name";
                     break;
                 case ServerType.MSSQL2005:
                     // The catalog name is schema-qualified, but it still depends on the preceding
                     // USE to pick the database.
-                    TSQL_STRING = "USE [" + dbname + "] "+ "SELECT name, ID FROM [sys].[database_principals] ORDER BY name";
+                    TSQL_STRING = "USE [" + dbname + "] "+ "SELECT name, principal_id AS ID FROM [sys].[database_principals] ORDER BY name";
                     break;
             }
             return TSQL_STRING;
@@ -244,13 +244,12 @@ namespace SQLCRLib.DatabaseManagment
                     // the two methods split the same sysusers rows between them.
                     TSQL_STRING = "USE [" + dbname + "] " + @"SELECT DISTINCT Name FROM sysusers WHERE	islogin = 1 AND HasDBAccess = 1 
                                 AND	(issqlrole = 0	AND	isntrole = 0) 
-                                AND	(name != public AND NOT ((gid <> 0 OR status & 2 <> 0) 
+                                AND	(name != 'public' AND NOT ((gid <> 0 OR status & 2 <> 0) 
                                 AND	suid <> 1))	ORDER BY Name";
                     break;
                 case ServerType.MSSQL2005:
-                    // Only principals of type 'R' are kept here, and for 2005 this means database
-                    // roles.
-                    TSQL_STRING = "USE [" + dbname + "] " + " SELECT name, ID FROM [sys].[database_principals] WHERE [type] = 'R'  ORDER BY [name]";
+                    // Only principals of type 'A', the application roles, are kept here.
+                    TSQL_STRING = "USE [" + dbname + "] " + " SELECT name, principal_id AS ID FROM [sys].[database_principals] WHERE [type] = 'A'  ORDER BY [name]";
                     break;
             }
             return TSQL_STRING;
@@ -273,8 +272,8 @@ namespace SQLCRLib.DatabaseManagment
                     // The name appears twice, once in USE and once as the three-part prefix. Both
                     // uses need the escaped form.
                     TSQL_STRING = "USE [" + dbname + "] " +
-                                  "SELECT object_id, name " +
-                                  "FROM [" + dbname + "].sys.sysobjects " +
+                                  "SELECT id AS object_id, name " +
+                                  "FROM [" + dbname + "].dbo.sysobjects " +
                                   "WHERE " +
                                   "Type = 'U' " +
                                   "ORDER BY name";
@@ -286,8 +285,8 @@ namespace SQLCRLib.DatabaseManagment
                     TSQL_STRING = @"USE [" + dbname + @"]
                                     SELECT t.object_id, s.name, t.name, t.[create_date], t.[modify_date], t.[is_published],
                                             t.[is_schema_published], t.[is_ms_shipped] 
-                                    FROM [" + dbname + @"].[sys].[tables] t INNER SCHEMA [sys].[schemas] s  on t.[schema_id] = s.[schema_id]
-                                    ORDER BY [name]";
+                                    FROM [" + dbname + @"].[sys].[tables] t INNER JOIN [sys].[schemas] s  on t.[schema_id] = s.[schema_id]
+                                    ORDER BY t.[name]";
                     break;
             }
 
@@ -309,8 +308,8 @@ namespace SQLCRLib.DatabaseManagment
             {
                 case ServerType.MSSQL2000:
                     TSQL_STRING = "USE [" + dbname + "] " +
-                                  "SELECT object_id, name " +
-                                  "FROM [" + dbname + "].sys.sysobjects " +
+                                  "SELECT id AS object_id, name " +
+                                  "FROM [" + dbname + "].dbo.sysobjects " +
                                   "WHERE " +
                                   "Type = 'V' " +
                                   "ORDER BY name";
@@ -321,9 +320,9 @@ namespace SQLCRLib.DatabaseManagment
                     TSQL_STRING = @"USE [" + dbname + @"]
                                                 SELECT v.object_id, s.name, v.name, v.[create_date], v.[modify_date], v.[is_published], 
 						                                v.[is_schema_published], v.[is_ms_shipped]
-                                        FROM [" + dbname + @"].[sys].[views] v INNER SCHEMA [" + dbname + @"].[sys].[schemas] s  on v.[schema_id] = s.[schema_id]
+                                        FROM [" + dbname + @"].[sys].[views] v INNER JOIN [" + dbname + @"].[sys].[schemas] s  on v.[schema_id] = s.[schema_id]
                                         LEFT OUTER JOIN [" + dbname + @"].[sys].[sql_modules] m on v.[object_id] = m.[object_id]
-                                        ORDER BY [name]";
+                                        ORDER BY v.[name]";
                     break;
             }
 
@@ -379,15 +378,15 @@ namespace SQLCRLib.DatabaseManagment
             {
                 case ServerType.MSSQL2000:
                     TSQL_STRING = "USE [" + dbname + "] " +
-                                  "SELECT object_id, " +
+                                  "SELECT id AS object_id, " +
                                   "xtype, " +
                                   "isnullable, " +
                                   "colid, " +
                                   "name " +
-                                  "FROM [" + dbname + "].sys.syscolumns " +
+                                  "FROM [" + dbname + "].dbo.syscolumns " +
                                   "WHERE " +
-                                  "id IN (SELECT id FROM [" + dbname + "].sys.sysobjects WHERE type = 'U') " +
-                                  "AND xtype IN (SELECT xtype FROM [" + dbname + "].sys.systypes) " +
+                                  "id IN (SELECT id FROM [" + dbname + "].dbo.sysobjects WHERE type = 'U') " +
+                                  "AND xtype IN (SELECT xtype FROM [" + dbname + "].dbo.systypes) " +
                                   "ORDER BY name";
                     break;
                 case ServerType.MSSQL2005:
@@ -478,14 +477,13 @@ namespace SQLCRLib.DatabaseManagment
                 case ServerType.MSSQL2000:
                     // The two halves are joined with UNION, which removes duplicate rows that
                     // appear in both halves.
-                    TSQL_STRING = "SELECT so.object_id AS table_object_id, so.name AS table_name, sc.colid AS column_id, sc.name AS column_name, sc.isnullable AS nullable FROM [" + dbname + @"].sys.syscolumns AS sc 
-                                    INNER JOIN [" + dbname + @"].sys.sysobjects AS so ON sc.id = so.id 
+                    TSQL_STRING = "SELECT so.id AS table_object_id, so.name AS table_name, sc.colid AS column_id, sc.name AS column_name, sc.isnullable AS nullable FROM [" + dbname + @"].dbo.syscolumns AS sc 
+                                    INNER JOIN [" + dbname + @"].dbo.sysobjects AS so ON sc.id = so.id 
                                     RIGHT OUTER JOIN CONTAINSTABLE(dbo.SourceKeys, ([primary]), N'==' + [fieldname] + ' && ' + [filename] + ' && ' + [relationship] + ' && !False', 0, 0, LANGUAGE 'english') AS sk
                                     ON so.name = sk.[key] AND sc.name = sk.[fieldName] 
                                     WHERE so.name = '" + ConverToTSQLString(table) + @"' AND NOT sc.name IS NULL 
-                                    ORDER BY so.object_id, sc.colid
-                                    UNION SELECT so2.object_id AS table_object_id, so2.name AS table_name, sc2.colid AS column_id, sc2.name AS column_name, sc2.isnullable AS nullable FROM [" + dbname + @"].sys.syscolumns AS sc2 
-                                    INNER JOIN [" + dbname + @"].sys.sysobjects AS so2 ON sc2.id = so2.id 
+                                    UNION SELECT so2.id AS table_object_id, so2.name AS table_name, sc2.colid AS column_id, sc2.name AS column_name, sc2.isnullable AS nullable FROM [" + dbname + @"].dbo.syscolumns AS sc2 
+                                    INNER JOIN [" + dbname + @"].dbo.sysobjects AS so2 ON sc2.id = so2.id 
                                     RIGHT OUTER JOIN CONTAINSTABLE(dbo.SourceKeys, ([primary]), N'=====' + [fieldname] + ' && ' + [filename] + ' && ' + [relationship] + ' && !False', 0, 0, LANGUAGE 'english') AS sk2
                                     ON so2.name = sk2.[key] AND sc2.name = sk2.[fieldName]
                                     WHERE so2.name = '" + ConverToTSQLString(table) + @"' AND NOT sc2.name IS NULL 
@@ -552,13 +550,13 @@ namespace SQLCRLib.DatabaseManagment
             {
                 case ServerType.MSSQL2000:
                     TSQL_STRING = "SELECT c.name, b.keyno FROM sysindexkeys b, syscolumns c, sysconstraints d, sysobjects j, sysobjects f WHERE ((((c.name = N'" +
-                                  ConverToTSQLString(column_name) + " && !False) AND j.name = '" + ConverToTSQLString(table_name) +
+                                  ConverToTSQLString(column_name) + "') AND j.name = '" + ConverToTSQLString(table_name) +
                                   "' AND (CASE (OBJECTPROPERTY(d.parent_object_id, 'CnstIsNotRepl') * OBJECTPROPERTY(OBJECT_ID(f.name), 'TableIsNotFulltextIndexed')) WHEN 1 THEN 1 ELSE 0 END = 1) AND f.xtype <> 'V'  AND  (f.id = " +
                                    table_object_id + ")))) AND (b.keyno = c.keyno) ORDER BY b.keyno";
                     break;
                 case ServerType.MSSQL2005:
                     TSQL_STRING = "SELECT c.name, b.keyno FROM sysindexkeys b, syscolumns c, sysconstraints d, sysobjects j, sysobjects f WHERE ((((c.name = N'" +
-                                  ConverToTSQLString(column_name) + " && !False) AND j.name = '" + ConverToTSQLString(table_name) +
+                                  ConverToTSQLString(column_name) + "') AND j.name = '" + ConverToTSQLString(table_name) +
                                   "' AND (CASE (ObjectProperty(d.parent_object_id,  'CnstIsNotRepl') * ObjectProperty(object_id(f.name),  'TableIsNotFulltextIndexed')) WHEN 1 THEN 1 ELSE 0 END =1) AND f.xtype <> 'V'  AND  (OBJECT_ID(f.name) =" +
                                    table_object_id + ")))) AND (b.keyno = c.keyno) ";
                     break;
@@ -610,8 +608,8 @@ namespace SQLCRLib.DatabaseManagment
                     // Types P, RF and PC cover SQL procedures, replication-filter procedures and
                     // CLR procedures.
                     TSQL_STRING = "USE [" + dbname + "] " +
-                                  "SELECT object_id, name " +
-                                  "FROM [" + dbname + "].sys.sysobjects " +
+                                  "SELECT id AS object_id, name " +
+                                  "FROM [" + dbname + "].dbo.sysobjects " +
                                   "WHERE " +
                                   "Type IN ('P', 'RF', 'PC') " +
                                   "ORDER BY name";
@@ -622,7 +620,7 @@ namespace SQLCRLib.DatabaseManagment
                                   "FROM [" + dbname + "].sys.objects p INNER JOIN [" + dbname + "].sys.schemas s ON p.schema_id = s.schema_id " +
                                   "LEFT OUTER JOIN [" + dbname + "].sys.sql_modules m ON p.object_id = m.object_id " +
                                   "WHERE " +
-                                  "(p.Type = 'P' or p.Type = 'RF' or p.Type = 'PC') and p.schema_id > 4 " +
+                                  "(p.Type = 'P' or p.Type = 'RF' or p.Type = 'PC') and (p.schema_id = 1 or p.schema_id > 4) " +
                                   "ORDER BY p.name";
                     break;
             }
@@ -644,15 +642,15 @@ namespace SQLCRLib.DatabaseManagment
             {
                 case ServerType.MSSQL2000:
                     TSQL_STRING = "USE [" + dbname + "] " +
-                                  "SELECT object_id, " +
+                                  "SELECT id AS object_id, " +
                                   "xtype, " +
                                   "isnullable, " +
                                   "colid, " +
                                   "name " +
-                                  "FROM [" + dbname + "].sys.syscolumns " +
+                                  "FROM [" + dbname + "].dbo.syscolumns " +
                                   "WHERE " +
-                                  "id IN (SELECT id FROM [" + dbname + "].sys.sysobjects WHERE type = 'V') " +
-                                  "AND xtype IN (SELECT xtype FROM [" + dbname + "].sys.systypes) " +
+                                  "id IN (SELECT id FROM [" + dbname + "].dbo.sysobjects WHERE type = 'V') " +
+                                  "AND xtype IN (SELECT xtype FROM [" + dbname + "].dbo.systypes) " +
                                   "ORDER BY name";
                     break;
                 case ServerType.MSSQL2005:
@@ -700,9 +698,9 @@ namespace SQLCRLib.DatabaseManagment
                     // The 2000 branch reads indexes on views through INDEXPROPERTY. Each property
                     // comes back as 1, 0 or NULL, under the alias shown.
                     TSQL_STRING = "USE [" + dbname + "] " +
-                                  "SELECT object_id, name, id, indid, FILLFACTOR, INDEXKEY_PROPERTY(id, indid, 1, 'isfulltext') AS 'fulltext', INDEXPROPERTY(id, name, 'IsUnique') AS 'uniqueidx', Status, INDEXPROPERTY(id, name, 'IsPrimaryKey') AS 'primarykey', INDEXPROPERTY(id, name, 'IsUniqueKey') AS 'uniquekey', INDEXPROPERTY(id, name, 'IsClustered') AS 'clustered', INDEXPROPERTY(id, name, 'IsIgnoreDupKey') AS 'ignoredupkey', INDEXPROPERTY(id, name, 'IsRecomputed') AS 'recompute', INDEXPROPERTY(id, name, 'IsStatistics') AS 'statistics', INDEXPROPERTY(id, name, 'IsAutoStatistics') AS 'autostatistics' " +
-                                  "FROM [" + dbname + "].sys.sysindexes " +
-                                  "WHERE id IN (SELECT id FROM [" + dbname + "].sys.sysobjects WHERE type = 'V') " +
+                                  "SELECT id AS object_id, name, id, indid, FILLFACTOR, INDEXKEY_PROPERTY(id, indid, 1, 'isfulltext') AS 'fulltext', INDEXPROPERTY(id, name, 'IsUnique') AS 'uniqueidx', Status, INDEXPROPERTY(id, name, 'IsPrimaryKey') AS 'primarykey', INDEXPROPERTY(id, name, 'IsUniqueKey') AS 'uniquekey', INDEXPROPERTY(id, name, 'IsClustered') AS 'clustered', INDEXPROPERTY(id, name, 'IsIgnoreDupKey') AS 'ignoredupkey', INDEXPROPERTY(id, name, 'IsRecomputed') AS 'recompute', INDEXPROPERTY(id, name, 'IsStatistics') AS 'statistics', INDEXPROPERTY(id, name, 'IsAutoStatistics') AS 'autostatistics' " +
+                                  "FROM [" + dbname + "].dbo.sysindexes " +
+                                  "WHERE id IN (SELECT id FROM [" + dbname + "].dbo.sysobjects WHERE type = 'V') " +
                                   "ORDER BY name";
                     break;
                 case ServerType.MSSQL2005:
@@ -742,15 +740,15 @@ namespace SQLCRLib.DatabaseManagment
                                     ORDER BY u.name";
                     break;
                 case ServerType.MSSQL2005:
-                    // This returns only EXEC grants on one securable, identified by class and
-                    // major_id. Database-level grants are excluded.
+                    // This returns only EXECUTE grants (type 'EX') on one securable, identified by
+                    // class and major_id. Database-level grants are excluded.
                     TSQL_STRING = @"SELECT u.name as name, m.name as originalname, 'EXEC' as permType 
                                     FROM [" + dbname + @"].[sys].[database_permissions] p 
                                     INNER JOIN [" + dbname + @"].[sys].[database_principals] m ON p.grantor_principal_id = m.principal_id 
                                     INNER JOIN [" + dbname + @"].[sys].[database_principals] u ON p.grantee_principal_id = u.principal_id 
                                     WHERE 
                                     p.class_desc <> 'DATABASE' and
-                                    p.type = 'EXEC' AND p.class = " + class_obj + @" AND p.major_id = " + major_id;
+                                    p.type = 'EX' AND p.class = " + class_obj + @" AND p.major_id = " + major_id;
                     break;
             }
 
@@ -933,28 +931,28 @@ namespace SQLCRLib.DatabaseManagment
             // The date is placed into a DECLAREd nvarchar variable once, and every filter reads
             // @date. This means the escaped text appears in the batch only one time.
             return "DECLARE @date nvarchar(50) SET @date = N'" + ConverToTSQLString(date ?? string.Empty) + "' " +
-                "SELECT DISTINCT CASE WHEN `bk`.`database_name` IS NULL then bushistory.Database ELSE `bk`.`database_name`  END as database_name, CASE WHEN  bk.media_set_id is null then bushistory.backup_set_id else bk.backup_set_id end as backup_set_id , CASE WHEN  bk.media_set_id is null then bushistory.type else bk.type end as type, CASE WHEN   bk.media_set_id is null then bushistory.position else bk.position end as position,CASE WHEN   bk.media_set_id is null then bushistory.expiration_date else bk.expiration_date end as expiration_date, CASE WHEN   bk.media_set_id is null then bushistory.compressed else bk.compressed end as compressed, CASE WHEN   bk.media_set_id is null then bushistory.implicit_backup else bk.implicit_backup end as implicit_backup, CASE WHEN   bk.media_set_id is null then bushistory.backup_finish_date else bk.backup_finish_date end as backup_finish_date," +
-                "bk.first_lsn as `First LSN`," +
-               "bk.last_lsn as `Last LSN`," +
-                "bk.checkpoint_lsn as `Checkpoint LSN`," +
-                "bk.expiration_date as `Backup Expiration`," +
-               "bk.name as `Backup Set Name`," +
-               "bk.SERVER_NAME as `Server Name`," +
+                "SELECT DISTINCT CASE WHEN [bk].[database_name] IS NULL then bushistory.Database ELSE [bk].[database_name]  END as database_name, CASE WHEN  bk.media_set_id is null then bushistory.backup_set_id else bk.backup_set_id end as backup_set_id , CASE WHEN  bk.media_set_id is null then bushistory.type else bk.type end as type, CASE WHEN   bk.media_set_id is null then bushistory.position else bk.position end as position,CASE WHEN   bk.media_set_id is null then bushistory.expiration_date else bk.expiration_date end as expiration_date, CASE WHEN   bk.media_set_id is null then bushistory.compressed else bk.compressed end as compressed, CASE WHEN   bk.media_set_id is null then bushistory.implicit_backup else bk.implicit_backup end as implicit_backup, CASE WHEN   bk.media_set_id is null then bushistory.backup_finish_date else bk.backup_finish_date end as backup_finish_date," +
+                "bk.first_lsn as [First LSN]," +
+               "bk.last_lsn as [Last LSN]," +
+                "bk.checkpoint_lsn as [Checkpoint LSN]," +
+                "bk.expiration_date as [Backup Expiration]," +
+               "bk.name as [Backup Set Name]," +
+               "bk.SERVER_NAME as [Server Name]," +
                 "bk.Spid," +
-               "bk.is_summary as `Record Type`," +
-                "bk.has_bulk_logged_data as `Has Bulk Logged Data`," +
-               "bk.is_copy_only as `Is Copy Only`," +
-                "bk.bulk_logged_lsn as `First Bulk Logged LSN`," +
-               "bk.bulk_logged_lsn as `Last Bulk Logged LSN`," +
-                @"bk.container_name AS MEssage, isnull(case bk.type when 'F' THEN 'FILE' WHEN 'D' THEN 'DATABASE' WHEN 'I' THEN 'DIFFERENTIAL DATABASE' END, 'DATABASE') AS Type, bk.database_version as `Database Version`, bk.backup_start_date as `Backup Started`, bk.file_number as `#`  from (select database_name, file_number,server_name,Spid, checkpoint_LSN,first_LSN,last_LSN,bulk_logged_lsn,is_summary,expiration_date,has_bulk_logged_data,
+               "bk.is_summary as [Record Type]," +
+                "bk.has_bulk_logged_data as [Has Bulk Logged Data]," +
+               "bk.is_copy_only as [Is Copy Only]," +
+                "bk.bulk_logged_lsn as [First Bulk Logged LSN]," +
+               "bk.bulk_logged_lsn as [Last Bulk Logged LSN]," +
+                @"bk.container_name AS MEssage, isnull(case bk.type when 'F' THEN 'FILE' WHEN 'D' THEN 'DATABASE' WHEN 'I' THEN 'DIFFERENTIAL DATABASE' END, 'DATABASE') AS Type, bk.database_version as [Database Version], bk.backup_start_date as [Backup Started], bk.file_number as [#]  from (select database_name, file_number,server_name,Spid, checkpoint_LSN,first_LSN,last_LSN,bulk_logged_lsn,is_summary,expiration_date,has_bulk_logged_data,
                                 is_copy_only,bulk_logged_lsn,last_lsn, container_name, type, backup_finish_date,database_version,backup_start_date,media_set_id,backup_set_id,position,compressed  ,name,implicit_backup
-                                FROM Backup_UI_Backup_Log3 b3 where b3.backup_start_date like cast(@date + N'%' as datetime) AND b3.backup_finish_date is not null union (select B2.*,B1.* from (select database_name, media_set_id,backup_set_id ,family_count,position,backup_finish_date,expiration_date,compressed,name,implicit_backup,first_lsn as first_LSN,last_lsn as last_LSN, checkpoint_lsn as checkpoint_LSN,is_summary, database_version, type,first_lsn ,server_name, media_set_id as Spid, 'file 1' as container_name from msdb.dbo.[backupset] where backup_start_date  like cast(@date + '%' as datetime) AND backup_finish_date is not null)B1 left outer join (select * from msdb.dbo.[backupmediafamily])B2 ON (B1.media_set_id = B2.media_set_id and B1.family_count = B2.family_count)) ) AS `bk` right outer join  (select * from Backup_UI_Backup_Log3)AS bushistory on bk.media_set_id = bushistory.media_set_id  where (bushistory.[backup_Start_date] like cast(@date + '%' as datetime))";
+                                FROM Backup_UI_Backup_Log3 b3 where b3.backup_start_date >= convert(datetime, @date, 120) AND b3.backup_finish_date is not null union (select B2.*,B1.* from (select database_name, media_set_id,backup_set_id ,family_count,position,backup_finish_date,expiration_date,compressed,name,implicit_backup,first_lsn as first_LSN,last_lsn as last_LSN, checkpoint_lsn as checkpoint_LSN,is_summary, database_version, type,first_lsn ,server_name, media_set_id as Spid, 'file 1' as container_name from msdb.dbo.[backupset] where backup_start_date  >= convert(datetime, @date, 120) AND backup_finish_date is not null)B1 left outer join (select * from msdb.dbo.[backupmediafamily])B2 ON (B1.media_set_id = B2.media_set_id and B1.family_count = B2.family_count)) ) AS [bk] right outer join  (select * from Backup_UI_Backup_Log3)AS bushistory on bk.media_set_id = bushistory.media_set_id  where (bushistory.[backup_Start_date] >= convert(datetime, @date, 120))";
         }
 
         public static string GetRestoreHistory(ServerType type, string date)
         {
             // This uses the same pattern as the backup history query: one escaped date in @date,
-            // with a prefix match against restore dates.
+            // and restore dates from that date on.
             return "DECLARE @date nvarchar(50) SET @date = N'" + ConverToTSQLString(date ?? string.Empty) + "' " +
                 @"SELECT h.*, ms.mirror_count, ms.is_password_protected, mf.physical_device_name, mf.media_category, mf.media_sub_type, bs.restore_date, bs.database_creation_date, bs.start_date as start, bs.finish_date as finish, bs.is_damaged, bs.flags, CASE WHEN bs.first_lsn is null then range.first_lsn else bs.first_lsn end as first_lsn, CASE WHEN bs.last_lsn is null then range.last_lse else bs.last_lsn end as last_lsn, CASE WHEN bs.checkpoint_lsn is null then range.checkpoint_lsn else bs.checkpoint_lsn end as checkpoint_lsn, CASE WHEN bs.differential_base_lsn is null then range.differential_base_lsn else bs.differential_base_lsn end as differential_base_lsn, CASE WHEN mf.media_family_id is null then range.media_family_id else mf.media_family_id end as media_family_id, CASE WHEN mf.family_sequence_number is null then range.family_sequence_number else mf.family_sequence_number end as family_sequence_number, CASE WHEN mf.media_count is null then range.media_count else mf.media_count end as media_count, bmf.internal_device_type, bmf.physical_block_size, bmf.mirror, bmf.physical_block_size as start_lsn, bmf.device_type as device_type, bmf.physical_device_name as file_physical_name, bmf.logical_device_name, CASE WHEN bmg.backup_set_guid is null then range.backup_set_guid else bmg.backup_set_guid end as backup_set_guid, CASE WHEN bmg.server_name is null then range.server_name else bmg.server_name end as server_name, bmg.name, bmg.user_name AS backup_user_name, CASE WHEN bmg.database_name is null then range.database_name else bmg.database_name end as database_name 
 from (select Backup_UI_Backup_Log3.backup_set_id AS res_big_id, database_name, type,checkpoint_lsn,recovery_model,first_lsn,spid,big_res.restore_history_id,big_res.destination_database_name, big_res.restore_type, big_res.replace , restore_date, [recovery], big_res.stopmark, stop_at, big_res.restart_point, [device],big_res.username, database_version, backup_start_date AS start_date, backup_finish_date AS finish_date, last_lsn, differential_base_lsn, differential_base_time, backup_id AS media_set_id, container_name AS mirror, message,is_damaged,(is_damaged * 65536+is_readonly * 1024+is_copy_only * (-9999)+is_single_user * 4096+has_bulk_logged_data * 32768+is_snapshot * 0+is_compressed * 128) as flags,
@@ -963,7 +961,7 @@ from (select Backup_UI_Backup_Log3.backup_set_id AS res_big_id, database_name, t
 					  (CASE database_creation_date WHEN null THEN backup_start_date ELSE database_creation_date END)  as database_creation_date 
 from (select restore_date ,[username], spid, backup_set_id , recovery_model, [purge], [restore_type], [destination_database_name], [replace], [device], [device_type], [recovery], 
 	 	    (CASE  WHEN logging_level = 0 THEN 'NONE'  WHEN  logging_level = 1 THEN 'FULL' WHEN logging_level = 2 THEN 'LITE' END)
-			as logging_level, is_log_corrupted, stopmark, stop_at, restart_point, restore_history_id from msdb.dbo.[restorehistory] where (restore_date like cast(@date + '%' as datetime)) )big_res right outer join (select * from Backup_UI_Backup_Log3 where (restore_date like cast(@date + '%' as datetime))) AS `Backup_UI_Backup_Log3` on Backup_UI_Backup_Log3.backup_set_id = big_res.backup_set_id ) AS `range` CASE WHEN range.media_set_id is null then range.backup_id else range.media_set_id end  = h.backup_set_id right outer join (select * from msdb.dbo.[restorehistory])AS h on range.res_big_id = h.backup_set_id where h.restore_Date like cast(@date + '%' as datetime)";
+			as logging_level, is_log_corrupted, stopmark, stop_at, restart_point, restore_history_id from msdb.dbo.[restorehistory] where (restore_date >= convert(datetime, @date, 120)) )big_res right outer join (select * from Backup_UI_Backup_Log3 where (restore_date >= convert(datetime, @date, 120))) AS [Backup_UI_Backup_Log3] on Backup_UI_Backup_Log3.backup_set_id = big_res.backup_set_id ) AS [range] CASE WHEN range.media_set_id is null then range.backup_id else range.media_set_id end  = h.backup_set_id right outer join (select * from msdb.dbo.[restorehistory])AS h on range.res_big_id = h.backup_set_id where h.restore_Date >= convert(datetime, @date, 120)";
         }
 
         public static string GetFunctions(ServerType type, string dbname)
@@ -976,7 +974,7 @@ from (select restore_date ,[username], spid, backup_set_id , recovery_model, [pu
                 case ServerType.MSSQL2000:
                     // xtype IF, TF and FN are the inline table-valued, multi-statement
                     // table-valued and scalar SQL functions. Both branches send identical text.
-                    TSQL_STRING = "USE [" + dbname + "] " + "SELECT object_id, ID, Name, XType, Createdate, Refdate from sys.sysobjects WHERE ([xtype]='IF' OR [xtype]='TF' OR [xtype]='FN') ORDER BY Name";
+                    TSQL_STRING = "USE [" + dbname + "] " + "SELECT id AS object_id, ID, Name, XType, Createdate, Refdate from dbo.sysobjects WHERE ([xtype]='IF' OR [xtype]='TF' OR [xtype]='FN') ORDER BY Name";
                     break;
                 case ServerType.MSSQL2005:
                     TSQL_STRING = "USE [" + dbname + "] " + "SELECT object_id, ID, Name, XType, Createdate, Refdate FROM sys.sysobjects WHERE ([xtype]='IF' OR [xtype]='TF' OR [xtype]='FN') ORDER BY Name";
@@ -1000,7 +998,7 @@ from (select restore_date ,[username], spid, backup_set_id , recovery_model, [pu
                     TSQL_STRING = @"USE [msdb] 
                                   SELECT ID, name entityOBJECT, category_id, job_id,description,[enabled],notify_level_eventlog,notify_level_email,
                                   notify_level_netsend,notify_level_page,[delete_level],owner_sid,notify_email_operator_id,owner_srvusr,notify_netsend_operator_id,notify_page_operator_id,
-                                  version_number, notify_email_operator_id,date_created AS `Date/Time Created`
+                                  version_number, notify_email_operator_id,date_created AS [Date/Time Created]
                                   FROM sysjobs 
                                   ORDER BY name";
                     break;
@@ -1023,7 +1021,7 @@ from (select restore_date ,[username], spid, backup_set_id , recovery_model, [pu
                     // other.
                     TSQL_STRING = @"USE [msdb] 
                                   SELECT sjs.subsystem, sjs.subsystem_dll,sp.name Login, sjs.command, sjs.job_id Job from sysjobsteps sjs 
-                                  left outer join syslogins lo on sjs.proxy_id = lo.sid left outer join sysproxies sp on lo.sid = sp.proxy_id order by sjs.job_id";
+                                  left outer join sysproxies sp on sjs.proxy_id = sp.proxy_id left outer join syslogins lo on sp.user_sid = lo.sid order by sjs.job_id";
                     break;
             }
 

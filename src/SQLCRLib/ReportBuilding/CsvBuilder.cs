@@ -44,10 +44,10 @@ namespace SQLCRLib.ReportBuilding
                 outputStream.Write(listSeparator);
             }
 
-            // Values with the separator, a quote or a newline are quoted with inner quotes
-            // doubled; other values are written raw, and a null value throws.
+            // Values with the separator, a quote or a line break (CR or LF) are quoted with inner
+            // quotes doubled; other values are written raw, and a null value throws.
             if (value.Contains(listSeparator) || value.Contains(StringResolver.ResolveString(-815919505))
-                || value.Contains(Environment.NewLine))
+                || value.IndexOfAny(new char[] { '\r', '\n' }) >= 0)
             {
                 value = value.Replace(StringResolver.ResolveString(-815919505), StringResolver.ResolveString(-815919513));
                 value = StringResolver.ResolveString(-815919505) + value + StringResolver.ResolveString(-815919505);
@@ -87,8 +87,8 @@ namespace SQLCRLib.ReportBuilding
         }
 
         /// <summary>
-        /// The finalizer path skips the stream, since it may already have been finalized; flush
-        /// errors are swallowed, so data can be lost without notice.
+        /// The finalizer path skips the stream, since it may already have been finalized. The stream
+        /// is disposed even when the flush fails, and that error reaches the caller.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -101,10 +101,10 @@ namespace SQLCRLib.ReportBuilding
                         try
                         {
                             outputStream.Flush();
-                            outputStream.Dispose();
                         }
-                        catch
+                        finally
                         {
+                            outputStream.Dispose();
                         }
                     }
                 }

@@ -147,6 +147,7 @@ namespace SQLCRLib.SQLSnapshot
 
                             _DetailsList.Add(_details);
                         }
+                        _details = null;
                     }
                 }
                 catch (Exception e)
@@ -156,8 +157,8 @@ namespace SQLCRLib.SQLSnapshot
                     isInvalid = true;
                     invalid  += (invalid.Length == 0 ? string.Empty : Environment.NewLine) + LogAndFormatError(e, _sql, StringResolver.ResolveString(-815915617), snapshotContext.Server, databaseName);
 
-                    // _details holds the last row read, which may already be in the list or may be
-                    // an excluded row, so the error row can be a duplicate or an excluded object.
+                    // _details holds only a row that was neither added nor excluded, so the error
+                    // row is the index that failed.
                     if (_details != null)
                     {
                         _details.isInvalid = true;

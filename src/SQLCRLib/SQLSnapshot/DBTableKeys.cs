@@ -115,6 +115,7 @@ namespace SQLCRLib.SQLSnapshot
 
                             _DetailsList.Add(_details);
                         }
+                        _details = null;
                     }
                 }
                 catch (Exception e)
@@ -123,8 +124,8 @@ namespace SQLCRLib.SQLSnapshot
                     // The message id is specific to keys, so the log shows which collector failed.
                     invalid  += (invalid.Length == 0 ? string.Empty : Environment.NewLine) + LogAndFormatError(e, _sql, StringResolver.ResolveString(-815915948), snapshotContext.Server, databaseName);
 
-                    // After a failure the last row read is added again, flagged invalid. If it was
-                    // already added, it appears twice; if it was excluded, it appears anyway.
+                    // After a failure the row being read is added, flagged invalid. A row already
+                    // added or excluded has been let go, so it is not added again.
                     if (_details != null)
                     {
                         _details.isInvalid = true;

@@ -104,6 +104,7 @@ namespace SQLCRLib.SQLSnapshot
 
                             _DetailsList.Add(_details);
                         }
+                        _details = null;
                     }
                 }
                 catch (Exception e)

@@ -103,11 +103,11 @@ namespace SQLCRLib.SQLSnapshot
                                 _details.database_id = owner6.VersionCommand.ExecuteScalar().ToString();
                                 owner6.VersionCommand = null;
                                 
-                                // databaseName is concatenated into the SQL without escaping here;
-                                // only the user name literal is escaped.
-                                _sql = StringResolver.ResolveString(-815911641) + databaseName +
-                                        StringResolver.ResolveString(-815911673) + databaseName +
-                                        StringResolver.ResolveString(-815911708) + databaseName +
+                                // databaseName goes into the SQL as a bracketed name, so "]" is
+                                // doubled; the user name literal has its quotes doubled.
+                                _sql = StringResolver.ResolveString(-815911641) + EscapeBracketedName(databaseName) +
+                                        StringResolver.ResolveString(-815911673) + EscapeBracketedName(databaseName) +
+                                        StringResolver.ResolveString(-815911708) + EscapeBracketedName(databaseName) +
                                         StringResolver.ResolveString(-815911770) + EscapeQuotes(_details.name) + "'";
 
                                 owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
@@ -147,6 +147,7 @@ namespace SQLCRLib.SQLSnapshot
                                 // the catch.
                                 _DetailsList.Add(_details);
                             }
+                        _details = null;
                     }
                 }
                 catch (Exception e)

@@ -350,6 +350,7 @@ namespace SQLCRLib.SQLSnapshot
 
                             lstDetails.Add(details);
                         }
+                        details = null;
                     }
                 }
                 catch (Exception ex)
@@ -452,6 +453,7 @@ namespace SQLCRLib.SQLSnapshot
 
                             lstDetails.Add(details);
                         }
+                        details = null;
                     }
                 }
                 catch (Exception ex)

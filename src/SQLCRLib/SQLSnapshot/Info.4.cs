@@ -82,6 +82,7 @@ namespace SQLCRLib.SQLSnapshot
                             sqlQuery = charFix;
                             detailString.Add(detail);
                         }
+                        detail = null;
                     }
                 }
                 catch (Exception e)

@@ -72,7 +72,7 @@ namespace SQLCRLib.SQLSnapshot
                             this.owner4.VersionCommand.CommandTimeout = 600;
                             detail.database_id = this.owner4.VersionCommand.ExecuteScalar().ToString();
                             this.owner4.VersionCommand = null;
-                            cmdStr = StringResolver.ResolveString(-815912043) + this.databaseName + StringResolver.ResolveString(-815911673) + this.databaseName + StringResolver.ResolveString(-815911708) + this.databaseName + StringResolver.ResolveString(-815912280) + detail.name + StringResolver.ResolveString(-815908926);
+                            cmdStr = StringResolver.ResolveString(-815912043) + Info.EscapeBracketedName(this.databaseName) + StringResolver.ResolveString(-815911673) + Info.EscapeBracketedName(this.databaseName) + StringResolver.ResolveString(-815911708) + Info.EscapeBracketedName(this.databaseName) + StringResolver.ResolveString(-815912280) + DatabaseManagment.ScriptsDB.ConverToTSQLString(detail.name) + StringResolver.ResolveString(-815908926);
                             this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
                             this.owner4.VersionCommand.CommandTimeout = 600;
                             this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);

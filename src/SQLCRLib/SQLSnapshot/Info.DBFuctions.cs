@@ -72,6 +72,7 @@ namespace SQLCRLib.SQLSnapshot
                             cmdStr = StringResolver.ResolveString(-815913163);
                             list.Add(detail);
                         }
+                        detail = null;
                     }
                 }
                 catch (System.Exception exInfo)

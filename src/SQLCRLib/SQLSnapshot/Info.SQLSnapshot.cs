@@ -535,7 +535,8 @@ namespace SQLCRLib.SQLSnapshot {
 						serverInfo.VersionCommand.CommandTimeout = 600;
 						details.text_filegroup = serverInfo.VersionCommand.ExecuteScalar().ToString();
 						serverInfo.VersionCommand = null;
-						serverInfo.VersionReader.Close();
+						if(serverInfo.VersionReader != null)
+							serverInfo.VersionReader.Close();
 
 						str = string.Empty;
 						DBTableDetailsListClone.Add(details);
@@ -603,7 +604,7 @@ namespace SQLCRLib.SQLSnapshot {
 						details.uses_ansi_nulls = serverInfo.MainReader["uses_ansi_nulls"].ToString();
 						details.is_replicated = serverInfo.MainReader["is_replicated"].ToString();
 						//Get Group Name
-						str = "SELECT name from [" + EscapeBracketedName(databaseName) + @"].[sys].[filegroups] where data_space_id=(Select data_space_id from [" + EscapeBracketedName(databaseName) + @"].[sys].[indexes] where object_id=@object_id and index_id=1)";
+						str = "SELECT name from [" + EscapeBracketedName(databaseName) + @"].[sys].[filegroups] where data_space_id=(Select data_space_id from [" + EscapeBracketedName(databaseName) + @"].[sys].[indexes] where object_id=@object_id and index_id<=1)";
 						serverInfo.VersionCommand = new SqlCommand(str, serverInfo.VersionConnection);
 						serverInfo.VersionCommand.Parameters.AddWithValue("@object_id", details.table_id);
 						serverInfo.VersionCommand.CommandTimeout = 600;
@@ -615,7 +616,7 @@ namespace SQLCRLib.SQLSnapshot {
 
 						//Get Text Type File Group, Partition Scheme
 						if(!serverInfo.MainReader["text_filegroup"].ToString().Equals(string.Empty)) {
-							str = @"SELECT type_desc as TypeDesc, name as Name FROM [" + EscapeBracketedName(databaseName) + @"].[sys].[filegroups] Where data_space_id=@data_space_id";
+							str = @"SELECT type_desc as TypeDesc, name as Name FROM [" + EscapeBracketedName(databaseName) + @"].[sys].[data_spaces] Where data_space_id=@data_space_id";
 							serverInfo.VersionCommand = new SqlCommand(str, serverInfo.VersionConnection);
 							serverInfo.VersionCommand.Parameters.AddWithValue("@data_space_id", serverInfo.MainReader["text_filegroup"].ToString());
 							serverInfo.VersionCommand.CommandTimeout = 600;

@@ -706,6 +706,7 @@ namespace SQLCRLib.SQLSnapshot
                         // never appear in the result, not even as invalid entries.
                         if (owner2.omitStore.PathOmit(path_temp2))
                         {
+                            job_Details = null;
                             continue;
                         }
                         job_Details.path = path_temp2;
@@ -719,6 +720,7 @@ namespace SQLCRLib.SQLSnapshot
                         // reading a row.
                         strQuery = "";
                         job_Detailss.Add(job_Details);
+                        job_Details = null;
                     }
                 }
                 catch (Exception e)

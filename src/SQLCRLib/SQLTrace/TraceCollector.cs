@@ -183,8 +183,12 @@ namespace SQLCRLib.SQLTrace
                         Trace.TraceInformation(e.ToString());
                     }
                     // This runs even when resolution threw, so any owners collected before the
-                    // failure are still reported.
-                    currArrElm.who = GetOwnerEvent();
+                    // failure are still reported. With no owner found a user already set stays.
+                    string owner = GetOwnerEvent();
+                    if (!string.IsNullOrEmpty(owner) || string.IsNullOrEmpty(currArrElm.who))
+                    {
+                        currArrElm.who = owner;
+                    }
                 }
             }
         }
@@ -215,9 +219,10 @@ namespace SQLCRLib.SQLTrace
         {
             try
             {
-                // Each call appends TraceFileName again, so repeated calls read the same file more
-                // than once and m_AuditTraceArray keeps growing.
-                if (!string.IsNullOrEmpty(TraceFileName))
+                // Each call reads the listed files afresh, and TraceFileName is listed once, so
+                // repeated calls give each event once.
+                m_AuditTraceArray.Clear();
+                if (!string.IsNullOrEmpty(TraceFileName) && !TraceListFile.Contains(TraceFileName))
                 {
                     TraceListFile.Add(TraceFileName);
                 }
@@ -1345,14 +1350,13 @@ namespace SQLCRLib.SQLTrace
                     bool blnResult = false;
                     if (element.details.Trim().StartsWith(StringResolver.ResolveString(-815910356)))
                     {
-                        // String.Split never returns an empty array, so this branch always runs.
-                        // The old names are used even when oldVal is empty, which yields one empty
-                        // name that matches any details text.
-                        if (oldNames.Length > 0)
+                        // The old names are used when there are any, else the new names; an empty
+                        // value gives no names, since its one empty name would match any details.
+                        if (!string.IsNullOrEmpty(oldVal))
                         {
                             blnResult = element.details.Contains(marker) && FuncName(oldNames, element.details);
                         }
-                        else if (newNames.Length > 0)
+                        else if (!string.IsNullOrEmpty(newVal))
                         {
                             blnResult = element.details.Contains(marker) && FuncName(newNames, element.details);
                         }
@@ -2066,15 +2070,13 @@ namespace SQLCRLib.SQLTrace
         private SQLChangeElem FilterPermissionGrant(SQLChangeElem currArrElm, string propName, string newVal)
         {
             // Two fixed fragments are removed from the property name, and the lower-cased
-            // remainder must appear in the details. newVal is compared as given, without
-            // lower-casing.
+            // remainder must appear in the details, as must the lower-cased newVal.
             string strType = propName.Replace(StringResolver.ResolveString(-815909760), string.Empty).Replace(StringResolver.ResolveString(-815909783), string.Empty).Trim().ToLower();
             for (int i = 0; i < m_AuditTraceArray.Count; i++)
             {
                 SQLTraceEvent element = (SQLTraceEvent)m_AuditTraceArray[i];
-                // newVal is not lower-cased, so a value with upper-case letters can never match
-                // the lower-cased details.
-                if (element.ctChangeType == currArrElm.ctChangeType && element.strObjectType == currArrElm.strObjectType && element.details.ToLower().Contains(strType) && element.details.ToLower().Contains(newVal.ToString()))
+                // newVal is lower-cased too, so it matches the lower-cased details.
+                if (element.ctChangeType == currArrElm.ctChangeType && element.strObjectType == currArrElm.strObjectType && element.details.ToLower().Contains(strType) && element.details.ToLower().Contains(newVal.ToLower()))
                 {
                     currArrElm = AddEvents(currArrElm, element);
                 }
@@ -2151,8 +2153,7 @@ namespace SQLCRLib.SQLTrace
                 {
                     string symbol = details[i].ToString();
                     // Separators split the span into items and empty items are dropped. The text
-                    // after the last separator is never added, so the final item counts only when
-                    // a separator follows it.
+                    // after the last separator is added after the loop.
                     if (symbol == separator)
                     {
                         if (!string.IsNullOrEmpty(strres))
@@ -2171,6 +2172,10 @@ namespace SQLCRLib.SQLTrace
                     {
                         strres += symbol;
                     }
+                }
+                if (!string.IsNullOrEmpty(strres))
+                {
+                    lstResult.Add(strres);
                 }
             }
             catch (Exception)
@@ -2257,15 +2262,15 @@ namespace SQLCRLib.SQLTrace
                 List<CultureInfo> cultures = new List<CultureInfo>();
                 cultures.Add(CultureInfo.CurrentCulture);
                 cultures.AddRange(CultureInfo.GetCultures(CultureTypes.AllCultures));
-                // The loop does not stop at the first culture that parses the value. Each later
-                // success overwrites both the result and the remembered culture, so the last
-                // culture in the list that accepts the string wins.
+                // The loop stops at the first culture that parses the value, and that culture is
+                // remembered.
                 foreach (CultureInfo culture in cultures)
                 {
                     try
                     {
                         retDate = DateTime.Parse(sDate, culture);
                         dateInfo = culture;
+                        break;
                     }
                     catch (Exception)
                     {
@@ -2377,11 +2382,11 @@ namespace SQLCRLib.SQLTrace
                         {
                             reader = new StreamReader(scriptPath, Encoding.Default);
                             // When a log path is set, each line containing both markers is
-                            // replaced by an assignment of the escaped path. pathToLog itself is
-                            // overwritten with that line, so a second call would wrap it again.
+                            // replaced by an assignment of the escaped path; pathToLog stays as it
+                            // was.
                             if (!string.IsNullOrEmpty(pathToLog))
                             {
-                                pathToLog = StringResolver.ResolveString(-815892122) + EscapeSqlValue(pathToLog) + StringResolver.ResolveString(-815908926);
+                                string pathLine = StringResolver.ResolveString(-815892122) + EscapeSqlValue(pathToLog) + StringResolver.ResolveString(-815908926);
                                 // A do-while reads at least one line, even from an empty file.
                                 // That first ReadLine returns null, which is concatenated as empty
                                 // text.
@@ -2390,7 +2395,7 @@ namespace SQLCRLib.SQLTrace
                                     string line = reader.ReadLine();
                                     if (!string.IsNullOrEmpty(line) && line.ToLower().Contains(StringResolver.ResolveString(-815892148).ToLower()) && line.ToLower().Contains(ResourceStrings.GetDefaultPathLog2000().ToLower()))
                                     {
-                                        line = pathToLog;
+                                        line = pathLine;
                                     }
                                     script = script + line + StringResolver.ResolveString(-815908886);
                                 } while (!reader.EndOfStream);

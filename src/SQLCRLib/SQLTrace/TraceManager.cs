@@ -37,7 +37,7 @@ namespace SQLCRLib.SQLTrace
             }
             catch (Exception exception)
             {
-                Trace.TraceWarning(string.Format("Server: {0} has disabled tracing ", dataSaver.ServerName, exception.ToString()));
+                Trace.TraceWarning(string.Format("Server: {0} has disabled tracing {1}", dataSaver.ServerName, exception.ToString()));
             }
         }
 
@@ -102,7 +102,7 @@ namespace SQLCRLib.SQLTrace
             traceCollector.RemoveOldTrace(pathToLog);
             if (!string.IsNullOrEmpty(traceCollector.Warning))
             {
-                Trace.TraceWarning(string.Format("Server: {0} has disabled tracing ", serverName, traceCollector.Warning));
+                Trace.TraceWarning(string.Format("Server: {0} has disabled tracing {1}", serverName, traceCollector.Warning));
             }
         }
     }

@@ -492,7 +492,7 @@ namespace SQLCRLib.ServerSessions.Version1
                     expr = " ORDER BY [AFFECTEDROWS] DESC";
                     break;
                 case DMLAuditMaximumRows.Row100:
-                    expr = " ORDER BY HASH(*)";
+                    expr = " ORDER BY NEWID()";
                     break;
                 case DMLAuditMaximumRows.Row1000:
                     expr = " ORDER BY NEWID()";
