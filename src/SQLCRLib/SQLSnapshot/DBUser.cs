@@ -13,12 +13,12 @@ namespace SQLCRLib.SQLSnapshot
             /// Owning snapshot, which supplies the connections, the readers and the exclusion list.
             /// </summary>
             string databaseName;
-            Info owner6;
+            Info serverInfo;
             public bool isInvalid = false;
             public string invalid = string.Empty;
             public DBUser(Info index, string dbname)
             {
-                owner6 = index;
+                serverInfo = index;
                 databaseName = dbname;
                 isInvalid = false;
                 invalid = string.Empty;
@@ -29,7 +29,7 @@ namespace SQLCRLib.SQLSnapshot
 
                 // MSSQL2005 goes through LoadUsers2; every other server type goes through
                 // LoadUsers.
-                if (owner6.ServerType == ServerType.MSSQL2005)
+                if (serverInfo.ServerType == ServerType.MSSQL2005)
                 { return LoadUsers2(); }
                 else
                 { return LoadUsers(); }
@@ -47,61 +47,61 @@ namespace SQLCRLib.SQLSnapshot
                 string _path;
                 // User paths sit under a fixed "Users" segment, which keeps them apart from table
                 // object paths.
-                string _pathNoType = owner6.Server + @"." + databaseName + @"\Users\";
+                string _pathNoType = serverInfo.Server + @"." + databaseName + @"\Users\";
                 try
                 {
                     // close up any data readers
-                    if (owner6.MainReader != null)
-                    { owner6.MainReader.Close(); }
-                    if (owner6.VersionReader != null)
-                    { owner6.VersionReader.Close(); }
+                    if (serverInfo.MainReader != null)
+                    { serverInfo.MainReader.Close(); }
+                    if (serverInfo.VersionReader != null)
+                    { serverInfo.VersionReader.Close(); }
 
                     // set up SQL using db name
-                    _sql = ScriptsDB.GetDBUsers(owner6.ServerType, databaseName);
+                    _sql = ScriptsDB.GetDBUsers(serverInfo.ServerType, databaseName);
 
                     // open up SQLCmd and Connect with CommandText
-                    owner6.cmd = new SqlCommand(_sql, owner6.MainConnection);
-                    owner6.cmd.CommandTimeout = 600; //10 minutes.
+                    serverInfo.cmd = new SqlCommand(_sql, serverInfo.MainConnection);
+                    serverInfo.cmd.CommandTimeout = 600; //10 minutes.
 
                     // execute the query
-                    owner6.MainReader = owner6.cmd.ExecuteReader(System.Data.CommandBehavior.Default);
+                    serverInfo.MainReader = serverInfo.cmd.ExecuteReader(System.Data.CommandBehavior.Default);
                     // Keeps the main query text so each row starts with it as the SQL to log,
                     // until the per user queries replace it.
                     string _usersSql = _sql;
 
                     // begin loop to get all rows
-                    while (owner6.MainReader.Read())
+                    while (serverInfo.MainReader.Read())
                     {
                         _sql = _usersSql;
 
                             _details = new Details();
                             _details.db = databaseName;
-                            _details.server = owner6.Server;
-                            _details.name = owner6.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                            _details.server = serverInfo.Server;
+                            _details.name = serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
                             // The name is wrapped in resolved prefix and suffix text, so exclusion
                             // entries must match that wrapped form.
                             _path = _pathNoType + StringResolver.ResolveString(-815908910) + _details.name + StringResolver.ResolveString(-815908918);
 
                             // now check if the path/filename/object type is omitted
-                            if (!owner6.omitStore.PathOmit(_path))
+                            if (!serverInfo.omitStore.PathOmit(_path))
                             {
                                 // no omits move on with adding this node
                                 _details.path = _path;
-                                _details.principal_id = owner6.MainReader[StringResolver.ResolveString(-815911584)].ToString();
+                                _details.principal_id = serverInfo.MainReader[StringResolver.ResolveString(-815911584)].ToString();
                                 // The default schema is always left empty on this path.
                                 _details.default_schema_name = string.Empty;
-                                _details.modify_date = FormatDateValue(owner6.MainReader[StringResolver.ResolveString(-815914142)]);
-                                _details.create_date = FormatDateValue(owner6.MainReader[StringResolver.ResolveString(-815914157)]);
+                                _details.modify_date = FormatDateValue(serverInfo.MainReader[StringResolver.ResolveString(-815914142)]);
+                                _details.create_date = FormatDateValue(serverInfo.MainReader[StringResolver.ResolveString(-815914157)]);
 
                                 // The database name goes in as a quoted literal, so embedded
                                 // quotes are doubled. Example: O'Brien becomes O''Brien.
                                 _sql = StringResolver.ResolveString(-815911594) + EscapeQuotes(databaseName) + "'";
-                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
-                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                serverInfo.VersionCommand = new SqlCommand(_sql, serverInfo.VersionConnection);
+                                serverInfo.VersionCommand.CommandTimeout = 600; //10 minutes.
                                 // ExecuteScalar returns null when there is no row, and ToString on
                                 // that throws, which ends the user loop through the catch.
-                                _details.database_id = owner6.VersionCommand.ExecuteScalar().ToString();
-                                owner6.VersionCommand = null;
+                                _details.database_id = serverInfo.VersionCommand.ExecuteScalar().ToString();
+                                serverInfo.VersionCommand = null;
                                 
                                 // databaseName goes into the SQL as a bracketed name, so "]" is
                                 // doubled; the user name literal has its quotes doubled.
@@ -110,35 +110,35 @@ namespace SQLCRLib.SQLSnapshot
                                         StringResolver.ResolveString(-815911708) + EscapeBracketedName(databaseName) +
                                         StringResolver.ResolveString(-815911770) + EscapeQuotes(_details.name) + "'";
 
-                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
-                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
-                                owner6.VersionReader = owner6.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
-                                while (owner6.VersionReader.Read())
-                                { _details.roles.Add(owner6.VersionReader[StringResolver.ResolveString(-815913013)].ToString()); }
-                                owner6.VersionCommand = null;
+                                serverInfo.VersionCommand = new SqlCommand(_sql, serverInfo.VersionConnection);
+                                serverInfo.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+                                while (serverInfo.VersionReader.Read())
+                                { _details.roles.Add(serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString()); }
+                                serverInfo.VersionCommand = null;
                                 // Closed before the next per user query, because only one reader
                                 // can be open on VersionConnection at a time.
-                                owner6.VersionReader.Close();
+                                serverInfo.VersionReader.Close();
 
                                 // The value 4 is passed through unchanged to
                                 // BuildVersionSpecificText together with the principal id.
-                                _sql = BuildVersionSpecificText(databaseName, 4, _details.principal_id, owner6.ServerType);
-                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
-                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
-                                owner6.VersionReader = owner6.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
-                                while (owner6.VersionReader.Read())
-                                { _details.ext_properties.Add(JoinTwoColumns(owner6.VersionReader)); }
-                                owner6.VersionCommand = null;
-                                owner6.VersionReader.Close();
+                                _sql = BuildVersionSpecificText(databaseName, 4, _details.principal_id, serverInfo.ServerType);
+                                serverInfo.VersionCommand = new SqlCommand(_sql, serverInfo.VersionConnection);
+                                serverInfo.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+                                while (serverInfo.VersionReader.Read())
+                                { _details.ext_properties.Add(JoinTwoColumns(serverInfo.VersionReader)); }
+                                serverInfo.VersionCommand = null;
+                                serverInfo.VersionReader.Close();
 
                                 _sql = GetFallbackValue(databaseName, _details.principal_id);
-                                owner6.VersionCommand = new SqlCommand(_sql, owner6.VersionConnection);
-                                owner6.VersionCommand.CommandTimeout = 600; //10 minutes.
-                                owner6.VersionReader = owner6.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
-                                while (owner6.VersionReader.Read())
-                                { _details.securables.Add(GetEmptyText(owner6.VersionReader)); }
-                                owner6.VersionCommand = null;
-                                owner6.VersionReader.Close();
+                                serverInfo.VersionCommand = new SqlCommand(_sql, serverInfo.VersionConnection);
+                                serverInfo.VersionCommand.CommandTimeout = 600; //10 minutes.
+                                serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(System.Data.CommandBehavior.Default);
+                                while (serverInfo.VersionReader.Read())
+                                { _details.securables.Add(GetEmptyText(serverInfo.VersionReader)); }
+                                serverInfo.VersionCommand = null;
+                                serverInfo.VersionReader.Close();
                                 
                                 // reset sql for next cycle
                                 _sql = string.Empty;
@@ -153,7 +153,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception e)
                 {
                     isInvalid = true;
-                    invalid += (invalid.Length == 0 ? string.Empty : Environment.NewLine) + LogAndFormatError(e, _sql, StringResolver.ResolveString(-815911845), owner6.Server, databaseName);
+                    invalid += (invalid.Length == 0 ? string.Empty : Environment.NewLine) + LogAndFormatError(e, _sql, StringResolver.ResolveString(-815911845), serverInfo.Server, databaseName);
 
                     if (_details != null)
                     {
@@ -163,13 +163,13 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (owner6.MainReader != null)
+                if (serverInfo.MainReader != null)
                 {
-                    owner6.MainReader.Close();
+                    serverInfo.MainReader.Close();
                 }
-                if (owner6.VersionReader != null)
+                if (serverInfo.VersionReader != null)
                 {
-                    owner6.VersionReader.Close();
+                    serverInfo.VersionReader.Close();
                 }
                 return _DetailsList;
             }

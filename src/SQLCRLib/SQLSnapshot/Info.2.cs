@@ -25,7 +25,7 @@ namespace SQLCRLib.SQLSnapshot
                 string strDBPath;
 
                 strDBPath = path + dbName;
-                if (owner10.omitStore.PathOmit(strDBPath))
+                if (serverInfo.omitStore.PathOmit(strDBPath))
                 {
                     return;
                 }
@@ -37,115 +37,115 @@ namespace SQLCRLib.SQLSnapshot
                 {
                     // Database detail
                     dbDetail = new Info.Database.Details();
-                    dbDetail.server = owner10.Server;
+                    dbDetail.server = serverInfo.Server;
                     dbDetail.name = dbName;
                     dbDetail.path = strDBPath;
 
-                    if (owner10.VersionReader != null)
-                        owner10.VersionReader.Close();
+                    if (serverInfo.VersionReader != null)
+                        serverInfo.VersionReader.Close();
 
                     strSQLCommand = StringResolver.ResolveString(-815908910) + dbName + StringResolver.ResolveString(-815913406);
-                    owner10.VersionCommand = new SqlCommand(strSQLCommand, owner10.VersionConnection);
-                    owner10.VersionCommand.CommandTimeout = 600;
-                    owner10.VersionCommand.CommandType = CommandType.StoredProcedure;
-                    owner10.VersionCommand.Parameters.Add(StringResolver.ResolveString(-815913423), SqlDbType.VarChar, 128);
-                    owner10.VersionCommand.Parameters[StringResolver.ResolveString(-815913423)].Value = dbName;
-                    owner10.VersionReader = owner10.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                    owner10.VersionReader.Read();
+                    serverInfo.VersionCommand = new SqlCommand(strSQLCommand, serverInfo.VersionConnection);
+                    serverInfo.VersionCommand.CommandTimeout = 600;
+                    serverInfo.VersionCommand.CommandType = CommandType.StoredProcedure;
+                    serverInfo.VersionCommand.Parameters.Add(StringResolver.ResolveString(-815913423), SqlDbType.VarChar, 128);
+                    serverInfo.VersionCommand.Parameters[StringResolver.ResolveString(-815913423)].Value = dbName;
+                    serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                    serverInfo.VersionReader.Read();
 
-                    dbDetail.database_id = owner10.VersionReader[StringResolver.ResolveString(-815913437)].ToString();
-                    dbDetail.owner = owner10.VersionReader[StringResolver.ResolveString(-815913450)].ToString();
-                    dbDetail.compatibility = owner10.VersionReader[StringResolver.ResolveString(-815913462)].ToString();
-                    dbDetail.options = owner10.VersionReader[StringResolver.ResolveString(-815913100)].ToString().Split(new char[] { ',' });
-                    owner10.VersionCommand = null;
-                    owner10.VersionReader.Close();
+                    dbDetail.database_id = serverInfo.VersionReader[StringResolver.ResolveString(-815913437)].ToString();
+                    dbDetail.owner = serverInfo.VersionReader[StringResolver.ResolveString(-815913450)].ToString();
+                    dbDetail.compatibility = serverInfo.VersionReader[StringResolver.ResolveString(-815913462)].ToString();
+                    dbDetail.options = serverInfo.VersionReader[StringResolver.ResolveString(-815913100)].ToString().Split(new char[] { ',' });
+                    serverInfo.VersionCommand = null;
+                    serverInfo.VersionReader.Close();
 
-                    strSQLCommand = (owner10.ServerType == ServerType.MSSQL2005) ? StringResolver.ResolveString(-815913538) + dbName + StringResolver.ResolveString(-815913632) + dbDetail.database_id : StringResolver.ResolveString(-815913488) + dbDetail.database_id;
-                    owner10.VersionCommand = new SqlCommand(strSQLCommand, owner10.VersionConnection);
-                    owner10.VersionCommand.CommandTimeout = 600;
-                    dbDetail.create_date = Info.FormatDateValue(owner10.VersionCommand.ExecuteScalar());
+                    strSQLCommand = (serverInfo.ServerType == ServerType.MSSQL2005) ? StringResolver.ResolveString(-815913538) + dbName + StringResolver.ResolveString(-815913632) + dbDetail.database_id : StringResolver.ResolveString(-815913488) + dbDetail.database_id;
+                    serverInfo.VersionCommand = new SqlCommand(strSQLCommand, serverInfo.VersionConnection);
+                    serverInfo.VersionCommand.CommandTimeout = 600;
+                    dbDetail.create_date = Info.FormatDateValue(serverInfo.VersionCommand.ExecuteScalar());
                     dbDetail.modify_date = dbDetail.create_date;
-                    owner10.VersionCommand = null;
+                    serverInfo.VersionCommand = null;
 
                     strSQLCommand = StringResolver.ResolveString(-815908910) + dbName + StringResolver.ResolveString(-815913671);
-                    owner10.VersionCommand = new SqlCommand(strSQLCommand, owner10.VersionConnection);
-                    owner10.VersionCommand.CommandTimeout = 600;
-                    owner10.VersionCommand.CommandType = CommandType.StoredProcedure;
-                    owner10.VersionReader = owner10.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                    owner10.VersionReader.Read();
-                    dbDetail.database_size = owner10.VersionReader[StringResolver.ResolveString(-815913693)].ToString();
-                    dbDetail.database_space_available = owner10.VersionReader[StringResolver.ResolveString(-815913713)].ToString();
-                    owner10.VersionCommand = null;
-                    owner10.VersionReader.Close();
+                    serverInfo.VersionCommand = new SqlCommand(strSQLCommand, serverInfo.VersionConnection);
+                    serverInfo.VersionCommand.CommandTimeout = 600;
+                    serverInfo.VersionCommand.CommandType = CommandType.StoredProcedure;
+                    serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                    serverInfo.VersionReader.Read();
+                    dbDetail.database_size = serverInfo.VersionReader[StringResolver.ResolveString(-815913693)].ToString();
+                    dbDetail.database_space_available = serverInfo.VersionReader[StringResolver.ResolveString(-815913713)].ToString();
+                    serverInfo.VersionCommand = null;
+                    serverInfo.VersionReader.Close();
 
                     strSQLCommand = StringResolver.ResolveString(-815908910) + dbName + StringResolver.ResolveString(-815913737);
-                    owner10.VersionCommand = new SqlCommand(strSQLCommand, owner10.VersionConnection);
-                    owner10.VersionCommand.CommandTimeout = 600;
-                    owner10.VersionCommand.CommandType = CommandType.StoredProcedure;
-                    owner10.VersionReader = owner10.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                    serverInfo.VersionCommand = new SqlCommand(strSQLCommand, serverInfo.VersionConnection);
+                    serverInfo.VersionCommand.CommandTimeout = 600;
+                    serverInfo.VersionCommand.CommandType = CommandType.StoredProcedure;
+                    serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
 
-                    while (owner10.VersionReader.Read())
+                    while (serverInfo.VersionReader.Read())
                     {
                         dbDetail.database_files.Add(
                             new DatabaseFiles(
-                            owner10.VersionReader[StringResolver.ResolveString(-815913013)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815913760)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815913771)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815913788)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815913804)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815913813)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815913827)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815913842)].ToString()
+                            serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815913760)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815913771)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815913788)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815913804)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815913813)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815913827)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815913842)].ToString()
                             )
                             );
                     }
-                    owner10.VersionCommand = null;
-                    owner10.VersionReader.Close();
+                    serverInfo.VersionCommand = null;
+                    serverInfo.VersionReader.Close();
 
                     strSQLCommand = StringResolver.ResolveString(-815913854) + dbName + StringResolver.ResolveString(-815913970);
-                    owner10.VersionCommand = new SqlCommand(strSQLCommand, owner10.VersionConnection);
-                    owner10.VersionCommand.CommandTimeout = 600;
-                    owner10.VersionReader = owner10.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                    serverInfo.VersionCommand = new SqlCommand(strSQLCommand, serverInfo.VersionConnection);
+                    serverInfo.VersionCommand.CommandTimeout = 600;
+                    serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
 
-                    while (owner10.VersionReader.Read())
+                    while (serverInfo.VersionReader.Read())
                     {
                         dbDetail.last_backup.Add(
                             new DatabaseLastBackup(
-                            owner10.VersionReader[StringResolver.ResolveString(-815914008)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815914017)].ToString()
-                            , owner10.VersionReader[StringResolver.ResolveString(-815914037)].ToString()
+                            serverInfo.VersionReader[StringResolver.ResolveString(-815914008)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815914017)].ToString()
+                            , serverInfo.VersionReader[StringResolver.ResolveString(-815914037)].ToString()
                             )
                             );
                     }
-                    owner10.VersionCommand = null;
-                    owner10.VersionReader.Close();
+                    serverInfo.VersionCommand = null;
+                    serverInfo.VersionReader.Close();
 
 
                     // get all permission
-                    if (owner10.ServerType == ServerType.MSSQL2005)
+                    if (serverInfo.ServerType == ServerType.MSSQL2005)
                     {
-                        strSQLCommand = SQLCRLib.DatabaseManagment.ScriptsDB.GetSelectPermissions(owner10.ServerType, dbDetail.name, 0, StringResolver.ResolveString(-815913155));
-                        owner10.VersionCommand = new SqlCommand(strSQLCommand, owner10.VersionConnection);
-                        owner10.VersionCommand.CommandTimeout = 600;
-                        owner10.VersionReader = owner10.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                        while (owner10.VersionReader.Read())
+                        strSQLCommand = SQLCRLib.DatabaseManagment.ScriptsDB.GetSelectPermissions(serverInfo.ServerType, dbDetail.name, 0, StringResolver.ResolveString(-815913155));
+                        serverInfo.VersionCommand = new SqlCommand(strSQLCommand, serverInfo.VersionConnection);
+                        serverInfo.VersionCommand.CommandTimeout = 600;
+                        serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                        while (serverInfo.VersionReader.Read())
                         {
-                            dbDetail.permissions.Add(Info.BuildDetailsText(owner10.VersionReader));
+                            dbDetail.permissions.Add(Info.BuildDetailsText(serverInfo.VersionReader));
                         }
-                        owner10.VersionCommand = null;
-                        owner10.VersionReader.Close();
+                        serverInfo.VersionCommand = null;
+                        serverInfo.VersionReader.Close();
                     }
 
-                    strSQLCommand = Info.BuildVersionSpecificText(dbDetail.name, 0, StringResolver.ResolveString(-815913155), owner10.ServerType);
-                    owner10.VersionCommand = new SqlCommand(strSQLCommand, owner10.VersionConnection);
-                    owner10.VersionCommand.CommandTimeout = 600;
-                    owner10.VersionReader = owner10.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                    while (owner10.VersionReader.Read())
+                    strSQLCommand = Info.BuildVersionSpecificText(dbDetail.name, 0, StringResolver.ResolveString(-815913155), serverInfo.ServerType);
+                    serverInfo.VersionCommand = new SqlCommand(strSQLCommand, serverInfo.VersionConnection);
+                    serverInfo.VersionCommand.CommandTimeout = 600;
+                    serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                    while (serverInfo.VersionReader.Read())
                     {
-                        dbDetail.ext_properties.Add(Info.JoinTwoColumns(owner10.VersionReader));
+                        dbDetail.ext_properties.Add(Info.JoinTwoColumns(serverInfo.VersionReader));
                     }
-                    owner10.VersionCommand = null;
-                    owner10.VersionReader.Close();
+                    serverInfo.VersionCommand = null;
+                    serverInfo.VersionReader.Close();
 
 
                     strSQLCommand = StringResolver.ResolveString(-815913163);
@@ -482,7 +482,7 @@ namespace SQLCRLib.SQLSnapshot
         {
             #region Private variables
             private string databaseName;
-            private Info owner3;
+            private Info serverInfo;
             public bool isInvalid;
             public string invalid = string.Empty;
             private List<ColumnRecord> columns = new List<ColumnRecord>();
@@ -493,7 +493,7 @@ namespace SQLCRLib.SQLSnapshot
             #region Constructor
             public DBColumns(Info snapshotInfo, string dbname, SQLCRLib.DMLAudit.DMLAuditManager dmlAuditManager, SqlDumper dumper)
             {
-                this.owner3 = snapshotInfo;
+                this.serverInfo = snapshotInfo;
                 this.databaseName = dbname;
                 isInvalid = false;
                 invalid = string.Empty;
@@ -505,14 +505,14 @@ namespace SQLCRLib.SQLSnapshot
             #region Public method
             public void GetDetails(List<DBTable.Details> lstDBTable)
             {
-                Trace.TraceInformation(owner3.Server + StringResolver.ResolveString(-815912989) + databaseName + StringResolver.ResolveString(-815917275));
+                Trace.TraceInformation(serverInfo.Server + StringResolver.ResolveString(-815912989) + databaseName + StringResolver.ResolveString(-815917275));
                 if (!Globals.RegistryConfiguration.LSSEnabled)
                 {
-                    LoadPrimaryKeys(lstDBTable, owner3.ServerType);
+                    LoadPrimaryKeys(lstDBTable, serverInfo.ServerType);
                 }
-                Trace.TraceInformation(owner3.Server + StringResolver.ResolveString(-815912989) + databaseName + StringResolver.ResolveString(-815917324));
+                Trace.TraceInformation(serverInfo.Server + StringResolver.ResolveString(-815912989) + databaseName + StringResolver.ResolveString(-815917324));
 
-                if (owner3.ServerType == ServerType.MSSQL2005)
+                if (serverInfo.ServerType == ServerType.MSSQL2005)
                 {
                     this.LoadColumns();
                 }
@@ -530,45 +530,45 @@ namespace SQLCRLib.SQLSnapshot
                 string strSQLCommand = string.Empty;
                 string savesql;
                 Details details = null;
-                string path = owner3.Server + StringResolver.ResolveString(-815909088) + databaseName + StringResolver.ResolveString(-815909443);
+                string path = serverInfo.Server + StringResolver.ResolveString(-815909088) + databaseName + StringResolver.ResolveString(-815909443);
                 string strPath = path;
 
                 try
                 {
-                    if (owner3.MainReader != null) owner3.MainReader.Close();
-                    if (owner3.VersionReader != null) owner3.VersionReader.Close();
-                    strSQLCommand = DatabaseManagment.ScriptsDB.GetColumns(owner3.ServerType, databaseName);
+                    if (serverInfo.MainReader != null) serverInfo.MainReader.Close();
+                    if (serverInfo.VersionReader != null) serverInfo.VersionReader.Close();
+                    strSQLCommand = DatabaseManagment.ScriptsDB.GetColumns(serverInfo.ServerType, databaseName);
 
-                    owner3.cmd = new SqlCommand(strSQLCommand, owner3.MainConnection);
-                    owner3.cmd.CommandTimeout = 600;
-                    owner3.MainReader = owner3.cmd.ExecuteReader(CommandBehavior.Default);
+                    serverInfo.cmd = new SqlCommand(strSQLCommand, serverInfo.MainConnection);
+                    serverInfo.cmd.CommandTimeout = 600;
+                    serverInfo.MainReader = serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
                     savesql = strSQLCommand;
 
-                    while (owner3.MainReader.Read())
+                    while (serverInfo.MainReader.Read())
                     {
                         strSQLCommand = savesql;
                         details = new Details();
-                        details.server = owner3.Server;
+                        details.server = serverInfo.Server;
                         details.db = databaseName;
-                        details.name = owner3.MainReader[StringResolver.ResolveString(-815913013)].ToString();
-                        details.table_object_id = owner3.MainReader[StringResolver.ResolveString(-815912746)].ToString();
-                        details.table_name = owner3.MainReader[StringResolver.ResolveString(-815917355)].ToString();
-                        details.schema_name = owner3.MainReader[StringResolver.ResolveString(-815912728)].ToString();
+                        details.name = serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        details.table_object_id = serverInfo.MainReader[StringResolver.ResolveString(-815912746)].ToString();
+                        details.table_name = serverInfo.MainReader[StringResolver.ResolveString(-815917355)].ToString();
+                        details.schema_name = serverInfo.MainReader[StringResolver.ResolveString(-815912728)].ToString();
 
 
                         strPath = path + details.schema_name + StringResolver.ResolveString(-815909427) + details.table_name + StringResolver.ResolveString(-815909460) + details.name;
-                        if (!owner3.omitStore.PathOmit(strPath))
+                        if (!serverInfo.omitStore.PathOmit(strPath))
                         {
                             details.path = strPath;
-                            details.column_id = owner3.MainReader[StringResolver.ResolveString(-815917374)].ToString();
-                            details.system_type = owner3.MainReader[StringResolver.ResolveString(-815914008)].ToString();
-                            details.max_length = owner3.MainReader[StringResolver.ResolveString(-815917386)].ToString();
-                            details.precision = owner3.MainReader[StringResolver.ResolveString(-815917397)].ToString();
-                            details.scale = owner3.MainReader[StringResolver.ResolveString(-815917410)].ToString();
-                            details.collation_name = owner3.MainReader[StringResolver.ResolveString(-815917422)].ToString();
-                            details.is_nullable = owner3.MainReader[StringResolver.ResolveString(-815917438)].ToString();
+                            details.column_id = serverInfo.MainReader[StringResolver.ResolveString(-815917374)].ToString();
+                            details.system_type = serverInfo.MainReader[StringResolver.ResolveString(-815914008)].ToString();
+                            details.max_length = serverInfo.MainReader[StringResolver.ResolveString(-815917386)].ToString();
+                            details.precision = serverInfo.MainReader[StringResolver.ResolveString(-815917397)].ToString();
+                            details.scale = serverInfo.MainReader[StringResolver.ResolveString(-815917410)].ToString();
+                            details.collation_name = serverInfo.MainReader[StringResolver.ResolveString(-815917422)].ToString();
+                            details.is_nullable = serverInfo.MainReader[StringResolver.ResolveString(-815917438)].ToString();
                             details.is_ansi_padded = string.Empty;
-                            details.is_computed = owner3.MainReader[StringResolver.ResolveString(-815917453)].ToString().Equals(StringResolver.ResolveString(-815917472), StringComparison.OrdinalIgnoreCase);
+                            details.is_computed = serverInfo.MainReader[StringResolver.ResolveString(-815917453)].ToString().Equals(StringResolver.ResolveString(-815917472), StringComparison.OrdinalIgnoreCase);
                             details.xml_collection_id = string.Empty;
 
                             if (!details.is_not_for_replication.Equals(StringResolver.ResolveString(-815917177)))
@@ -576,15 +576,15 @@ namespace SQLCRLib.SQLSnapshot
                                 details.is_not_for_replication = StringResolver.ResolveString(-815912716);
                             }
 
-                            details.is_identity = Info.ToBooleanText(owner3.MainReader[StringResolver.ResolveString(-815917481)].ToString());
+                            details.is_identity = Info.ToBooleanText(serverInfo.MainReader[StringResolver.ResolveString(-815917481)].ToString());
                             if (details.is_identity.Equals(StringResolver.ResolveString(-815917177)) || details.is_identity.Equals(StringResolver.ResolveString(-815914217)))
                             {
-                                details.seed_value = owner3.MainReader[StringResolver.ResolveString(-815917499)].ToString();
-                                details.increment_value = owner3.MainReader[StringResolver.ResolveString(-815917518)].ToString();
-                                details.last_value = owner3.MainReader[StringResolver.ResolveString(-815917540)].ToString();
+                                details.seed_value = serverInfo.MainReader[StringResolver.ResolveString(-815917499)].ToString();
+                                details.increment_value = serverInfo.MainReader[StringResolver.ResolveString(-815917518)].ToString();
+                                details.last_value = serverInfo.MainReader[StringResolver.ResolveString(-815917540)].ToString();
                             }
 
-                            details.system_type = owner3.MainReader[StringResolver.ResolveString(-815917555)].ToString();
+                            details.system_type = serverInfo.MainReader[StringResolver.ResolveString(-815917555)].ToString();
                             details.primary_key = RemovePrimaryKey(details.table_name, details.name);
 
                             strSQLCommand = StringResolver.ResolveString(-815913163);
@@ -601,7 +601,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception er)
                 {
                     isInvalid = true;
-                    invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + Info.LogAndFormatError(er, strSQLCommand, StringResolver.ResolveString(-815917571), owner3.Server, databaseName);
+                    invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + Info.LogAndFormatError(er, strSQLCommand, StringResolver.ResolveString(-815917571), serverInfo.Server, databaseName);
                     if (details != null)
                     {
                         details.isInvalid = true;
@@ -609,8 +609,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (owner3.MainReader != null) owner3.MainReader.Close();
-                if (owner3.VersionReader != null) owner3.VersionReader.Close();
+                if (serverInfo.MainReader != null) serverInfo.MainReader.Close();
+                if (serverInfo.VersionReader != null) serverInfo.VersionReader.Close();
 
             }
             #endregion

@@ -15,117 +15,117 @@ namespace SQLCRLib.SQLSnapshot
                 List<Details> d = new List<Details>();
                 string sql = String.Empty;
                 Details detail = null;
-                string path = this.owner6.Server + StringResolver.ResolveString(-815909088) + databaseName + StringResolver.ResolveString(-815911559);
+                string path = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + databaseName + StringResolver.ResolveString(-815911559);
                 string path_test = path;
 
                 try
                 {
-                    if (this.owner6.MainReader != null) this.owner6.MainReader.Close();
-                    if (this.owner6.VersionReader != null) this.owner6.VersionReader.Close();
+                    if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                    if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                     #region list users (sql)
-                    sql = ScriptsDB.GetDBUsers(this.owner6.ServerType, databaseName);
+                    sql = ScriptsDB.GetDBUsers(this.serverInfo.ServerType, databaseName);
 
-                    this.owner6.cmd = new SqlCommand(sql, this.owner6.MainConnection);
-                    this.owner6.cmd.CommandTimeout = 600;
+                    this.serverInfo.cmd = new SqlCommand(sql, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
 
-                    this.owner6.MainReader = this.owner6.cmd.ExecuteReader();
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader();
                     #endregion
 
                     string listSql = sql;
 
-                    while (this.owner6.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         sql = listSql;
                         detail = new Details();
                         detail.db = this.databaseName;
-                        detail.server = this.owner6.Server;
+                        detail.server = this.serverInfo.Server;
 
-                        detail.name = this.owner6.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
 
                         path_test = path + StringResolver.ResolveString(-815908910) + detail.name + StringResolver.ResolveString(-815908918);
 
-                        if (this.owner6.omitStore.PathOmit(path_test))
+                        if (this.serverInfo.omitStore.PathOmit(path_test))
                         {
                             continue;
                         }
 
                         detail.path = path_test;
 
-                        detail.principal_id = this.owner6.MainReader[StringResolver.ResolveString(-815914600)].ToString();
-                        detail.default_schema_name = this.owner6.MainReader[StringResolver.ResolveString(-815911865)].ToString();
-                        detail.modify_date = Info.FormatDateValue(this.owner6.MainReader[StringResolver.ResolveString(-815911891)]);
-                        detail.create_date = Info.FormatDateValue(this.owner6.MainReader[StringResolver.ResolveString(-815914651)]);
+                        detail.principal_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815914600)].ToString();
+                        detail.default_schema_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815911865)].ToString();
+                        detail.modify_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815911891)]);
+                        detail.create_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815914651)]);
 
                         sql = StringResolver.ResolveString(-815911909) + databaseName + StringResolver.ResolveString(-815908926);
 
-                        this.owner6.VersionCommand = new SqlCommand(sql, this.owner6.VersionConnection);
-                        this.owner6.VersionCommand.CommandTimeout = 600;
-                        detail.database_id = this.owner6.VersionCommand.ExecuteScalar().ToString();
-                        this.owner6.VersionCommand = null;
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
+                        detail.database_id = this.serverInfo.VersionCommand.ExecuteScalar().ToString();
+                        this.serverInfo.VersionCommand = null;
 
                         #region schemas (sql)
                         sql = StringResolver.ResolveString(-815911968) + databaseName + StringResolver.ResolveString(-815911994) + detail.principal_id;
 
-                        this.owner6.VersionCommand = new SqlCommand(sql, this.owner6.VersionConnection);
-                        this.owner6.VersionCommand.CommandTimeout = 600;
-                        this.owner6.VersionReader = this.owner6.VersionCommand.ExecuteReader();
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                        while (this.owner6.VersionReader.Read())
+                        while (this.serverInfo.VersionReader.Read())
                         {
-                            detail.schemas.Add(this.owner6.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
+                            detail.schemas.Add(this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
                         }
 
-                        this.owner6.VersionCommand = null;
-                        this.owner6.VersionReader.Close();
+                        this.serverInfo.VersionCommand = null;
+                        this.serverInfo.VersionReader.Close();
                         #endregion
 
                         #region roles (sql)
                         sql = StringResolver.ResolveString(-815912043) + databaseName + StringResolver.ResolveString(-815912065) + databaseName + StringResolver.ResolveString(-815912125) + detail.principal_id;
 
-                        this.owner6.VersionCommand = new SqlCommand(sql, this.owner6.VersionConnection);
-                        this.owner6.VersionCommand.CommandTimeout = 600;
-                        this.owner6.VersionReader = this.owner6.VersionCommand.ExecuteReader();
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                        while (this.owner6.VersionReader.Read())
+                        while (this.serverInfo.VersionReader.Read())
                         {
-                            detail.roles.Add(this.owner6.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
+                            detail.roles.Add(this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
                         }
 
-                        this.owner6.VersionCommand = null;
-                        this.owner6.VersionReader.Close();
+                        this.serverInfo.VersionCommand = null;
+                        this.serverInfo.VersionReader.Close();
                         #endregion
 
                         #region ext_properties (sql)
-                        sql = Info.BuildVersionSpecificText(databaseName, 4, detail.principal_id, this.owner6.ServerType);
+                        sql = Info.BuildVersionSpecificText(databaseName, 4, detail.principal_id, this.serverInfo.ServerType);
 
-                        this.owner6.VersionCommand = new SqlCommand(sql, this.owner6.VersionConnection);
-                        this.owner6.VersionCommand.CommandTimeout = 600;
-                        this.owner6.VersionReader = this.owner6.VersionCommand.ExecuteReader();
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                        while (this.owner6.VersionReader.Read())
+                        while (this.serverInfo.VersionReader.Read())
                         {
-                            detail.ext_properties.Add(Info.JoinTwoColumns(this.owner6.VersionReader));
+                            detail.ext_properties.Add(Info.JoinTwoColumns(this.serverInfo.VersionReader));
                         }
 
-                        this.owner6.VersionCommand = null;
-                        this.owner6.VersionReader.Close();
+                        this.serverInfo.VersionCommand = null;
+                        this.serverInfo.VersionReader.Close();
                         #endregion
 
                         #region security (sql)
                         sql = Info.GetFallbackValue(databaseName, detail.principal_id);
 
-                        this.owner6.VersionCommand = new SqlCommand(sql, this.owner6.VersionConnection);
-                        this.owner6.VersionCommand.CommandTimeout = 600;
-                        this.owner6.VersionReader = this.owner6.VersionCommand.ExecuteReader();
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                        while (this.owner6.VersionReader.Read())
+                        while (this.serverInfo.VersionReader.Read())
                         {
-                            detail.securables.Add(Info.GetEmptyText(this.owner6.VersionReader));
+                            detail.securables.Add(Info.GetEmptyText(this.serverInfo.VersionReader));
                         }
 
-                        this.owner6.VersionCommand = null;
-                        this.owner6.VersionReader.Close();
+                        this.serverInfo.VersionCommand = null;
+                        this.serverInfo.VersionReader.Close();
                         #endregion
 
                         sql = StringResolver.ResolveString(-815913163);
@@ -135,7 +135,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception err)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815911845), this.owner6.Server, this.databaseName);
+                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815911845), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -145,8 +145,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner6.MainReader != null) this.owner6.MainReader.Close();
-                if (this.owner6.VersionReader != null) this.owner6.VersionReader.Close();
+                if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                 return d;
             }
@@ -176,14 +176,14 @@ namespace SQLCRLib.SQLSnapshot
         public class DBView
         {
             private string databaseName;
-            private Info owner7;
+            private Info serverInfo;
 
             public bool isInvalid = false;
             public string invalid = String.Empty;
 
             public DBView(Info infoC, string dbname)
             {
-                this.owner7 = infoC;
+                this.serverInfo = infoC;
                 this.databaseName = dbname;
                 this.isInvalid = false;
                 this.invalid = String.Empty;
@@ -191,7 +191,7 @@ namespace SQLCRLib.SQLSnapshot
 
             public List<Details> GetDetails()
             {
-                if (this.owner7.ServerType == ServerType.MSSQL2005)
+                if (this.serverInfo.ServerType == ServerType.MSSQL2005)
                 {
                     return LoadViewsExtended();
                 }
@@ -206,48 +206,48 @@ namespace SQLCRLib.SQLSnapshot
                 List<Details> d = new List<Details>();
                 string sql = String.Empty;
                 Details detail = null;
-                string path = this.owner7.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
+                string path = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
                 string path_test = path;
 
                 try
                 {
-                    if (this.owner7.MainReader != null) this.owner7.MainReader.Close();
-                    if (this.owner7.VersionReader != null) this.owner7.VersionReader.Close();
+                    if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                    if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                     #region list views (sql)
-                    sql = ScriptsDB.GetView(this.owner7.ServerType, this.databaseName);
+                    sql = ScriptsDB.GetView(this.serverInfo.ServerType, this.databaseName);
 
-                    this.owner7.cmd = new SqlCommand(sql, this.owner7.MainConnection);
-                    this.owner7.cmd.CommandTimeout = 600;
+                    this.serverInfo.cmd = new SqlCommand(sql, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
 
-                    this.owner7.MainReader = this.owner7.cmd.ExecuteReader();
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader();
                     #endregion
 
                     string listSql = sql;
 
-                    while (this.owner7.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         sql = listSql;
                         detail = new Details();
-                        detail.server = this.owner7.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
 
-                        detail.name = this.owner7.MainReader[StringResolver.ResolveString(-815913013)].ToString();
-                        detail.schema_name = this.owner7.MainReader[StringResolver.ResolveString(-815912728)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.schema_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815912728)].ToString();
 
                         path_test = path + detail.schema_name + StringResolver.ResolveString(-815909427) + detail.name;
 
-                        if (this.owner7.omitStore.PathOmit(path_test))
+                        if (this.serverInfo.omitStore.PathOmit(path_test))
                         {
                             continue;
                         }
 
                         detail.path = path_test;
 
-                        detail.view_id = this.owner7.MainReader[StringResolver.ResolveString(-815912746)].ToString();
-                        detail.schema_id = this.owner7.MainReader[StringResolver.ResolveString(-815911584)].ToString();
-                        detail.modify_date = Info.FormatDateValue(this.owner7.MainReader[StringResolver.ResolveString(-815912753)]);
-                        detail.create_date = Info.FormatDateValue(this.owner7.MainReader[StringResolver.ResolveString(-815912767)]);
+                        detail.view_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815912746)].ToString();
+                        detail.schema_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815911584)].ToString();
+                        detail.modify_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815912753)]);
+                        detail.create_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815912767)]);
                         detail.encrypted = String.Empty;
                         detail.uses_ansi_nulls = String.Empty;
                         detail.uses_quoted_indentifier = String.Empty;
@@ -260,7 +260,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception err)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815917190), this.owner7.Server, this.databaseName);
+                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815917190), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -270,8 +270,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner7.MainReader != null) this.owner7.MainReader.Close();
-                if (this.owner7.VersionReader != null) this.owner7.VersionReader.Close();
+                if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                 return d;
             }
@@ -281,67 +281,67 @@ namespace SQLCRLib.SQLSnapshot
                 List<Details> d = new List<Details>();
                 string sql = String.Empty;
                 Details detail = null;
-                string path = this.owner7.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
+                string path = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
                 string path_test = path;
 
                 try
                 {
-                    if (this.owner7.MainReader != null) this.owner7.MainReader.Close();
-                    if (this.owner7.VersionReader != null) this.owner7.VersionReader.Close();
+                    if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                    if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                     #region list views (sql)
-                    sql = ScriptsDB.GetView(this.owner7.ServerType, this.databaseName);
+                    sql = ScriptsDB.GetView(this.serverInfo.ServerType, this.databaseName);
 
-                    this.owner7.cmd = new SqlCommand(sql, this.owner7.MainConnection);
-                    this.owner7.cmd.CommandTimeout = 600;
+                    this.serverInfo.cmd = new SqlCommand(sql, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
 
-                    this.owner7.MainReader = this.owner7.cmd.ExecuteReader();
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader();
                     #endregion
 
                     string listSql = sql;
 
-                    while (this.owner7.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         sql = listSql;
                         detail = new Details();
-                        detail.server = this.owner7.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
 
-                        detail.name = this.owner7.MainReader[StringResolver.ResolveString(-815913013)].ToString();
-                        detail.schema_name = this.owner7.MainReader[StringResolver.ResolveString(-815912728)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.schema_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815912728)].ToString();
 
                         path_test = path + detail.schema_name + StringResolver.ResolveString(-815909427) + detail.name;
 
-                        if (this.owner7.omitStore.PathOmit(path_test))
+                        if (this.serverInfo.omitStore.PathOmit(path_test))
                         {
                             continue;
                         }
 
                         detail.path = path_test;
 
-                        detail.view_id = this.owner7.MainReader[StringResolver.ResolveString(-815912896)].ToString();
-                        detail.schema_id = this.owner7.MainReader[StringResolver.ResolveString(-815912678)].ToString();
-                        detail.modify_date = Info.FormatDateValue(this.owner7.MainReader[StringResolver.ResolveString(-815913026)]);
-                        detail.create_date = Info.FormatDateValue(this.owner7.MainReader[StringResolver.ResolveString(-815914651)]);
-                        detail.encrypted = this.owner7.MainReader[StringResolver.ResolveString(-815917210)].ToString();
-                        detail.uses_ansi_nulls = this.owner7.MainReader[StringResolver.ResolveString(-815912912)].ToString();
-                        detail.uses_quoted_indentifier = this.owner7.MainReader[StringResolver.ResolveString(-815917226)].ToString();
-                        detail.is_schema_bound = this.owner7.MainReader[StringResolver.ResolveString(-815917253)].ToString();
+                        detail.view_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815912896)].ToString();
+                        detail.schema_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815912678)].ToString();
+                        detail.modify_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815913026)]);
+                        detail.create_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815914651)]);
+                        detail.encrypted = this.serverInfo.MainReader[StringResolver.ResolveString(-815917210)].ToString();
+                        detail.uses_ansi_nulls = this.serverInfo.MainReader[StringResolver.ResolveString(-815912912)].ToString();
+                        detail.uses_quoted_indentifier = this.serverInfo.MainReader[StringResolver.ResolveString(-815917226)].ToString();
+                        detail.is_schema_bound = this.serverInfo.MainReader[StringResolver.ResolveString(-815917253)].ToString();
 
                         #region object permission (sql)
-                        sql = ScriptsDB.GetSelectPermissions(this.owner7.ServerType, this.databaseName, 1, detail.view_id);
+                        sql = ScriptsDB.GetSelectPermissions(this.serverInfo.ServerType, this.databaseName, 1, detail.view_id);
 
-                        this.owner7.VersionCommand = new SqlCommand(sql, this.owner7.VersionConnection);
-                        this.owner7.VersionCommand.CommandTimeout = 600;
-                        this.owner7.VersionReader = this.owner7.VersionCommand.ExecuteReader();
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                        while (this.owner7.VersionReader.Read())
+                        while (this.serverInfo.VersionReader.Read())
                         {
-                            detail.permissions.Add(Info.BuildDetailsText(this.owner7.VersionReader));
+                            detail.permissions.Add(Info.BuildDetailsText(this.serverInfo.VersionReader));
                         }
 
-                        this.owner7.VersionCommand = null;
-                        this.owner7.VersionReader.Close();
+                        this.serverInfo.VersionCommand = null;
+                        this.serverInfo.VersionReader.Close();
                         #endregion
 
                         sql = StringResolver.ResolveString(-815913163);
@@ -351,7 +351,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception err)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815917190), this.owner7.Server, this.databaseName);
+                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815917190), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -361,8 +361,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner7.MainReader != null) this.owner7.MainReader.Close();
-                if (this.owner7.VersionReader != null) this.owner7.VersionReader.Close();
+                if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                 return d;
             }
@@ -394,14 +394,14 @@ namespace SQLCRLib.SQLSnapshot
         public class DBViewColumn
         {
             private string databaseName;
-            private Info owner8;
+            private Info serverInfo;
 
             public bool isInvalid = false;
             public string invalid = String.Empty;
 
             public DBViewColumn(Info infoC, string dbname)
             {
-                this.owner8 = infoC;
+                this.serverInfo = infoC;
                 this.databaseName = dbname;
                 this.isInvalid = false;
                 this.invalid = String.Empty;
@@ -409,7 +409,7 @@ namespace SQLCRLib.SQLSnapshot
 
             public List<Details> GetDetails()
             {
-                if (this.owner8.ServerType == ServerType.MSSQL2005)
+                if (this.serverInfo.ServerType == ServerType.MSSQL2005)
                 {
                     return LoadColumnsExtended();
                 }
@@ -425,55 +425,55 @@ namespace SQLCRLib.SQLSnapshot
                 List<Details> d = new List<Details>();
                 string sql = String.Empty;
                 Details detail = null;
-                string path = this.owner8.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
+                string path = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
                 string path_test = path;
 
                 try
                 {
-                    if (this.owner8.MainReader != null) this.owner8.MainReader.Close();
-                    if (this.owner8.VersionReader != null) this.owner8.VersionReader.Close();
+                    if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                    if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                     #region list view columns (sql)
-                    sql = ScriptsDB.GetDBViewColumns(this.owner8.ServerType, this.databaseName);
+                    sql = ScriptsDB.GetDBViewColumns(this.serverInfo.ServerType, this.databaseName);
 
-                    this.owner8.cmd = new SqlCommand(sql, this.owner8.MainConnection);
-                    this.owner8.cmd.CommandTimeout = 600;
+                    this.serverInfo.cmd = new SqlCommand(sql, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
 
-                    this.owner8.MainReader = this.owner8.cmd.ExecuteReader();
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader();
                     #endregion
 
                     string listSql = sql;
 
-                    while (this.owner8.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         sql = listSql;
                         detail = new Details();
-                        detail.server = this.owner8.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
 
-                        detail.name = this.owner8.MainReader[StringResolver.ResolveString(-815913013)].ToString();
-                        detail.view_object_id = this.owner8.MainReader[StringResolver.ResolveString(-815912746)].ToString();
-                        detail.view_name = this.owner8.MainReader[StringResolver.ResolveString(-815918698)].ToString();
-                        detail.schema_name = this.owner8.MainReader[StringResolver.ResolveString(-815912728)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.view_object_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815912746)].ToString();
+                        detail.view_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815918698)].ToString();
+                        detail.schema_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815912728)].ToString();
 
                         path_test = path + detail.schema_name + StringResolver.ResolveString(-815909427) + detail.view_name + StringResolver.ResolveString(-815909460) + detail.name;
 
-                        if (this.owner8.omitStore.PathOmit(path_test))
+                        if (this.serverInfo.omitStore.PathOmit(path_test))
                         {
                             continue;
                         }
 
                         detail.path = path_test;
 
-                        detail.column_id = this.owner8.MainReader[StringResolver.ResolveString(-815917374)].ToString();
-                        detail.system_type = this.owner8.MainReader[StringResolver.ResolveString(-815914008)].ToString();
-                        detail.max_length = this.owner8.MainReader[StringResolver.ResolveString(-815917386)].ToString();
-                        detail.precision = this.owner8.MainReader[StringResolver.ResolveString(-815917397)].ToString();
-                        detail.scale = this.owner8.MainReader[StringResolver.ResolveString(-815917410)].ToString();
-                        detail.collation_name = this.owner8.MainReader[StringResolver.ResolveString(-815917422)].ToString();
-                        detail.is_nullable = this.owner8.MainReader[StringResolver.ResolveString(-815917438)].ToString();
+                        detail.column_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917374)].ToString();
+                        detail.system_type = this.serverInfo.MainReader[StringResolver.ResolveString(-815914008)].ToString();
+                        detail.max_length = this.serverInfo.MainReader[StringResolver.ResolveString(-815917386)].ToString();
+                        detail.precision = this.serverInfo.MainReader[StringResolver.ResolveString(-815917397)].ToString();
+                        detail.scale = this.serverInfo.MainReader[StringResolver.ResolveString(-815917410)].ToString();
+                        detail.collation_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815917422)].ToString();
+                        detail.is_nullable = this.serverInfo.MainReader[StringResolver.ResolveString(-815917438)].ToString();
                         detail.is_ansi_padded = String.Empty;
-                        detail.is_computed = Info.ToBooleanText(this.owner8.MainReader[StringResolver.ResolveString(-815917453)].ToString());
+                        detail.is_computed = Info.ToBooleanText(this.serverInfo.MainReader[StringResolver.ResolveString(-815917453)].ToString());
                         detail.xml_collection_id = String.Empty;
 
                         if (!detail.is_not_for_replication.Equals(StringResolver.ResolveString(-815917177)))
@@ -481,16 +481,16 @@ namespace SQLCRLib.SQLSnapshot
                             detail.is_not_for_replication = StringResolver.ResolveString(-815912716);
                         }
 
-                        detail.is_identity = this.owner8.MainReader[StringResolver.ResolveString(-815917481)].ToString();
+                        detail.is_identity = this.serverInfo.MainReader[StringResolver.ResolveString(-815917481)].ToString();
 
                         if (detail.is_identity.Equals(StringResolver.ResolveString(-815917177)) || detail.is_identity.Equals(StringResolver.ResolveString(-815914217)))
                         {
-                            detail.seed_value = this.owner8.MainReader[StringResolver.ResolveString(-815917499)].ToString();
-                            detail.increment_value = this.owner8.MainReader[StringResolver.ResolveString(-815917518)].ToString();
-                            detail.last_value = this.owner8.MainReader[StringResolver.ResolveString(-815917540)].ToString();
+                            detail.seed_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917499)].ToString();
+                            detail.increment_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917518)].ToString();
+                            detail.last_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917540)].ToString();
                         }
 
-                        detail.system_type = this.owner8.MainReader[StringResolver.ResolveString(-815917555)].ToString();
+                        detail.system_type = this.serverInfo.MainReader[StringResolver.ResolveString(-815917555)].ToString();
 
                         sql = StringResolver.ResolveString(-815913163);
                         d.Add(detail);
@@ -499,7 +499,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception err)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815918714), this.owner8.Server, this.databaseName);
+                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815918714), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -509,8 +509,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner8.MainReader != null) this.owner8.MainReader.Close();
-                if (this.owner8.VersionReader != null) this.owner8.VersionReader.Close();
+                if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                 return d;
             }
@@ -522,82 +522,82 @@ namespace SQLCRLib.SQLSnapshot
                 List<Details> d = new List<Details>();
                 string sql = String.Empty;
                 Details detail = null;
-                string path = this.owner8.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
+                string path = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909525);
                 string path_test = path;
 
                 try
                 {
-                    if (this.owner8.MainReader != null) this.owner8.MainReader.Close();
-                    if (this.owner8.VersionReader != null) this.owner8.VersionReader.Close();
+                    if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                    if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                     #region list view columns (sql)
-                    sql = ScriptsDB.GetDBViewColumns(this.owner8.ServerType, this.databaseName);
+                    sql = ScriptsDB.GetDBViewColumns(this.serverInfo.ServerType, this.databaseName);
 
-                    this.owner8.cmd = new SqlCommand(sql, this.owner8.MainConnection);
-                    this.owner8.cmd.CommandTimeout = 600;
+                    this.serverInfo.cmd = new SqlCommand(sql, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
 
-                    this.owner8.MainReader = this.owner8.cmd.ExecuteReader();
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader();
                     #endregion
 
                     string listSql = sql;
 
-                    while (this.owner8.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         sql = listSql;
                         detail = new Details();
-                        detail.server = this.owner8.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
 
-                        detail.name = this.owner8.MainReader[StringResolver.ResolveString(-815913013)].ToString();
-                        detail.view_object_id = this.owner8.MainReader[StringResolver.ResolveString(-815912896)].ToString();
-                        detail.view_name = this.owner8.MainReader[StringResolver.ResolveString(-815918698)].ToString();
-                        detail.schema_name = this.owner8.MainReader[StringResolver.ResolveString(-815912728)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.view_object_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815912896)].ToString();
+                        detail.view_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815918698)].ToString();
+                        detail.schema_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815912728)].ToString();
 
                         path_test = path + detail.schema_name + StringResolver.ResolveString(-815909427) + detail.view_name + StringResolver.ResolveString(-815909460) + detail.name;
 
-                        if (this.owner8.omitStore.PathOmit(path_test))
+                        if (this.serverInfo.omitStore.PathOmit(path_test))
                         {
                             continue;
                         }
 
                         detail.path = path_test;
 
-                        detail.column_id = this.owner8.MainReader[StringResolver.ResolveString(-815917599)].ToString();
-                        detail.system_type = this.owner8.MainReader[StringResolver.ResolveString(-815917615)].ToString();
-                        detail.max_length = this.owner8.MainReader[StringResolver.ResolveString(-815917638)].ToString();
-                        detail.precision = this.owner8.MainReader[StringResolver.ResolveString(-815917653)].ToString();
-                        detail.scale = this.owner8.MainReader[StringResolver.ResolveString(-815917410)].ToString();
-                        detail.collation_name = this.owner8.MainReader[StringResolver.ResolveString(-815917669)].ToString();
-                        detail.is_nullable = this.owner8.MainReader[StringResolver.ResolveString(-815917692)].ToString();
-                        detail.is_ansi_padded = this.owner8.MainReader[StringResolver.ResolveString(-815917710)].ToString();
-                        detail.is_computed = Info.ToBooleanText(this.owner8.MainReader[StringResolver.ResolveString(-815917729)].ToString());
-                        detail.xml_collection_id = this.owner8.MainReader[StringResolver.ResolveString(-815917747)].ToString();
+                        detail.column_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917599)].ToString();
+                        detail.system_type = this.serverInfo.MainReader[StringResolver.ResolveString(-815917615)].ToString();
+                        detail.max_length = this.serverInfo.MainReader[StringResolver.ResolveString(-815917638)].ToString();
+                        detail.precision = this.serverInfo.MainReader[StringResolver.ResolveString(-815917653)].ToString();
+                        detail.scale = this.serverInfo.MainReader[StringResolver.ResolveString(-815917410)].ToString();
+                        detail.collation_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815917669)].ToString();
+                        detail.is_nullable = this.serverInfo.MainReader[StringResolver.ResolveString(-815917692)].ToString();
+                        detail.is_ansi_padded = this.serverInfo.MainReader[StringResolver.ResolveString(-815917710)].ToString();
+                        detail.is_computed = Info.ToBooleanText(this.serverInfo.MainReader[StringResolver.ResolveString(-815917729)].ToString());
+                        detail.xml_collection_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917747)].ToString();
 
-                        string computed_class_id = this.owner8.MainReader[StringResolver.ResolveString(-815917771)].ToString();
-                        string default_cnst_id = this.owner8.MainReader[StringResolver.ResolveString(-815917794)].ToString();
+                        string computed_class_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917771)].ToString();
+                        string default_cnst_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917794)].ToString();
 
                         if (!detail.is_not_for_replication.Equals(StringResolver.ResolveString(-815917177)))
                         {
                             detail.is_not_for_replication = StringResolver.ResolveString(-815912716);
                         }
 
-                        detail.is_identity = this.owner8.MainReader[StringResolver.ResolveString(-815917481)].ToString();
+                        detail.is_identity = this.serverInfo.MainReader[StringResolver.ResolveString(-815917481)].ToString();
 
                         if (detail.is_identity.Equals(StringResolver.ResolveString(-815917177)) || detail.is_identity.Equals(StringResolver.ResolveString(-815914217)))
                         {
-                            detail.seed_value = this.owner8.MainReader[StringResolver.ResolveString(-815917499)].ToString();
-                            detail.increment_value = this.owner8.MainReader[StringResolver.ResolveString(-815917518)].ToString();
-                            detail.last_value = this.owner8.MainReader[StringResolver.ResolveString(-815917540)].ToString();
+                            detail.seed_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917499)].ToString();
+                            detail.increment_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917518)].ToString();
+                            detail.last_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917540)].ToString();
                         }
 
                         #region data type (sql)
                         sql = StringResolver.ResolveString(-815912385) + this.databaseName + StringResolver.ResolveString(-815917818) + detail.system_type + StringResolver.ResolveString(-815908926);
-                        this.owner8.VersionCommand = new SqlCommand(sql, this.owner8.VersionConnection);
-                        this.owner8.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
 
-                        detail.system_type = this.owner8.VersionCommand.ExecuteScalar().ToString();
+                        detail.system_type = this.serverInfo.VersionCommand.ExecuteScalar().ToString();
 
-                        this.owner8.VersionCommand = null;
+                        this.serverInfo.VersionCommand = null;
                         #endregion
 
                         if (detail.is_computed.Equals(StringResolver.ResolveString(-815917177)))
@@ -605,46 +605,46 @@ namespace SQLCRLib.SQLSnapshot
                             #region is_computed->==true (sql)
                             sql = StringResolver.ResolveString(-815917859) + this.databaseName + StringResolver.ResolveString(-815917892) + detail.view_object_id + StringResolver.ResolveString(-815917939) + detail.column_id + StringResolver.ResolveString(-815908926);
 
-                            this.owner8.VersionCommand = new SqlCommand(sql, this.owner8.VersionConnection);
-                            this.owner8.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
 
-                            detail.computed_text = this.owner8.VersionCommand.ExecuteScalar().ToString();
+                            detail.computed_text = this.serverInfo.VersionCommand.ExecuteScalar().ToString();
 
-                            this.owner8.VersionCommand = null;
+                            this.serverInfo.VersionCommand = null;
                             #endregion
                         }
 
                         #region fulltext (sql)
                         sql = StringResolver.ResolveString(-815912043) + this.databaseName + StringResolver.ResolveString(-815917965) + detail.view_object_id + StringResolver.ResolveString(-815917939) + detail.column_id + StringResolver.ResolveString(-815908926);
 
-                        this.owner8.VersionCommand = new SqlCommand(sql, this.owner8.VersionConnection);
-                        this.owner8.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
 
-                        if (this.owner8.VersionCommand.ExecuteScalar() != null)
+                        if (this.serverInfo.VersionCommand.ExecuteScalar() != null)
                         {
                             detail.full_text = StringResolver.ResolveString(-815917177);
                         }
 
-                        this.owner8.VersionCommand = null;
+                        this.serverInfo.VersionCommand = null;
                         #endregion
 
                         #region xml_collection (sql)
                         sql = StringResolver.ResolveString(-815918022) + this.databaseName + StringResolver.ResolveString(-815918076) + this.databaseName + StringResolver.ResolveString(-815918117) + detail.xml_collection_id + StringResolver.ResolveString(-815918173);
 
-                        this.owner8.VersionCommand = new SqlCommand(sql, this.owner8.VersionConnection);
-                        this.owner8.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
 
-                        this.owner8.VersionReader = this.owner8.VersionCommand.ExecuteReader();
+                        this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                        if (this.owner8.VersionReader.Read())
+                        if (this.serverInfo.VersionReader.Read())
                         {
-                            detail.xml_namespace = this.owner8.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
-                            detail.xml_namespace_schema = this.owner8.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
+                            detail.xml_namespace = this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
+                            detail.xml_namespace_schema = this.serverInfo.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
                         }
 
-                        this.owner8.VersionCommand = null;
+                        this.serverInfo.VersionCommand = null;
 
-                        this.owner8.VersionReader.Close();
+                        this.serverInfo.VersionReader.Close();
                         #endregion
 
                         #region default_constraint (sql)
@@ -652,39 +652,39 @@ namespace SQLCRLib.SQLSnapshot
                         {
                             sql = StringResolver.ResolveString(-815918218) + this.databaseName + StringResolver.ResolveString(-815918259) + default_cnst_id + StringResolver.ResolveString(-815908926);
 
-                            this.owner8.VersionCommand = new SqlCommand(sql, this.owner8.VersionConnection);
-                            this.owner8.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
 
-                            this.owner8.VersionReader = this.owner8.VersionCommand.ExecuteReader();
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                            while (this.owner8.VersionReader.Read())
+                            while (this.serverInfo.VersionReader.Read())
                             {
-                                detail.default_constraint = this.owner8.VersionReader[StringResolver.ResolveString(-815918317)].ToString();
+                                detail.default_constraint = this.serverInfo.VersionReader[StringResolver.ResolveString(-815918317)].ToString();
                             }
 
-                            this.owner8.VersionCommand = null;
+                            this.serverInfo.VersionCommand = null;
 
-                            this.owner8.VersionReader.Close();
+                            this.serverInfo.VersionReader.Close();
                         }
                         #endregion
 
                         #region rule (sql)
                         sql = StringResolver.ResolveString(-815918336) + this.databaseName + StringResolver.ResolveString(-815918388) + this.databaseName + StringResolver.ResolveString(-815918414) + computed_class_id + StringResolver.ResolveString(-815918460);
 
-                        this.owner8.VersionCommand = new SqlCommand(sql, this.owner8.VersionConnection);
-                        this.owner8.VersionCommand.CommandTimeout = 600;
+                        this.serverInfo.VersionCommand = new SqlCommand(sql, this.serverInfo.VersionConnection);
+                        this.serverInfo.VersionCommand.CommandTimeout = 600;
 
-                        this.owner8.VersionReader = this.owner8.VersionCommand.ExecuteReader();
+                        this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader();
 
-                        if (this.owner8.VersionReader.Read())
+                        if (this.serverInfo.VersionReader.Read())
                         {
-                            detail.rule = this.owner8.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
-                            detail.rule_schema = this.owner8.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
+                            detail.rule = this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
+                            detail.rule_schema = this.serverInfo.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
                         }
 
-                        this.owner8.VersionCommand = null;
+                        this.serverInfo.VersionCommand = null;
 
-                        this.owner8.VersionReader.Close();
+                        this.serverInfo.VersionReader.Close();
                         #endregion
 
                         sql = StringResolver.ResolveString(-815913163);
@@ -694,7 +694,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception err)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815918714), this.owner8.Server, this.databaseName);
+                    this.invalid = this.invalid + ((this.invalid.Length == 0) ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, StringResolver.ResolveString(-815918714), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -704,8 +704,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner8.MainReader != null) this.owner8.MainReader.Close();
-                if (this.owner8.VersionReader != null) this.owner8.VersionReader.Close();
+                if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                 return d;
             }
@@ -755,14 +755,14 @@ namespace SQLCRLib.SQLSnapshot
         public partial class DBViewIndex
         {
             private string databaseName;
-            private Info owner9;
+            private Info serverInfo;
 
             public bool isInvalid = false;
             public string invalid = String.Empty;
 
             public DBViewIndex(Info infoC, string dbname)
             {
-                this.owner9 = infoC;
+                this.serverInfo = infoC;
                 this.databaseName = dbname;
                 this.isInvalid = false;
                 this.invalid = String.Empty;
@@ -770,7 +770,7 @@ namespace SQLCRLib.SQLSnapshot
 
             public List<Details> GetDetails()
             {
-                if (this.owner9.ServerType == ServerType.MSSQL2005)
+                if (this.serverInfo.ServerType == ServerType.MSSQL2005)
                 {
                     return GetDetails_MSSQL05();
                 }

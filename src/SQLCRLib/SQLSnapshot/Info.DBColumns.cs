@@ -13,119 +13,119 @@ namespace SQLCRLib.SQLSnapshot
             {
                 string cmdStr = string.Empty;
                 DBColumns.Details detail = null;
-                string originalPath = this.owner3.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909443);
+                string originalPath = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815909443);
                 string path = originalPath;
 
                 try
                 {                   
-                    if (this.owner3.MainReader != null)
-                        this.owner3.MainReader.Close();
+                    if (this.serverInfo.MainReader != null)
+                        this.serverInfo.MainReader.Close();
 
-                    if (this.owner3.VersionReader != null)
-                        this.owner3.VersionReader.Close();
+                    if (this.serverInfo.VersionReader != null)
+                        this.serverInfo.VersionReader.Close();
 
-                    cmdStr = DatabaseManagment.ScriptsDB.GetColumns(this.owner3.ServerType, this.databaseName);                   
-                    this.owner3.cmd = new SqlCommand(cmdStr, this.owner3.MainConnection);
-                    this.owner3.cmd.CommandTimeout = 600;
-                    this.owner3.MainReader = this.owner3.cmd.ExecuteReader(CommandBehavior.Default);
+                    cmdStr = DatabaseManagment.ScriptsDB.GetColumns(this.serverInfo.ServerType, this.databaseName);                   
+                    this.serverInfo.cmd = new SqlCommand(cmdStr, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
 
-                    while (this.owner3.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         detail = new Info.DBColumns.Details();
-                        detail.server = this.owner3.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
-                        detail.name = this.owner3.MainReader[StringResolver.ResolveString(-815913013)].ToString();
-                        detail.table_object_id = this.owner3.MainReader[StringResolver.ResolveString(-815912896)].ToString();
-                        detail.table_name = this.owner3.MainReader[StringResolver.ResolveString(-815917355)].ToString();
-                        detail.schema_name = this.owner3.MainReader[StringResolver.ResolveString(-815912728)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.table_object_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815912896)].ToString();
+                        detail.table_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815917355)].ToString();
+                        detail.schema_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815912728)].ToString();
                         path = originalPath + detail.schema_name + StringResolver.ResolveString(-815909427) + detail.table_name + StringResolver.ResolveString(-815909460) + detail.name;
-                        if (this.owner3.omitStore.PathOmit(path) == false)
+                        if (this.serverInfo.omitStore.PathOmit(path) == false)
                         {
                             detail.path = path;
-                            detail.column_id = this.owner3.MainReader[StringResolver.ResolveString(-815917599)].ToString();
-                            detail.system_type = this.owner3.MainReader[StringResolver.ResolveString(-815917615)].ToString();
-                            detail.max_length = this.owner3.MainReader[StringResolver.ResolveString(-815917638)].ToString();
-                            detail.precision = this.owner3.MainReader[StringResolver.ResolveString(-815917653)].ToString();
-                            detail.scale = this.owner3.MainReader[StringResolver.ResolveString(-815917410)].ToString();
-                            detail.collation_name = this.owner3.MainReader[StringResolver.ResolveString(-815917669)].ToString();
-                            detail.is_nullable = this.owner3.MainReader[StringResolver.ResolveString(-815917692)].ToString();
-                            detail.is_ansi_padded = this.owner3.MainReader[StringResolver.ResolveString(-815917710)].ToString();
-                            detail.is_computed = this.owner3.MainReader[StringResolver.ResolveString(-815917729)].ToString().Equals(StringResolver.ResolveString(-815917472), StringComparison.OrdinalIgnoreCase);
-                            detail.xml_collection_id = this.owner3.MainReader[StringResolver.ResolveString(-815917747)].ToString();
-                            string rule_object_id = this.owner3.MainReader[StringResolver.ResolveString(-815917771)].ToString();
-                            string default_object_id = this.owner3.MainReader[StringResolver.ResolveString(-815917794)].ToString();
+                            detail.column_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917599)].ToString();
+                            detail.system_type = this.serverInfo.MainReader[StringResolver.ResolveString(-815917615)].ToString();
+                            detail.max_length = this.serverInfo.MainReader[StringResolver.ResolveString(-815917638)].ToString();
+                            detail.precision = this.serverInfo.MainReader[StringResolver.ResolveString(-815917653)].ToString();
+                            detail.scale = this.serverInfo.MainReader[StringResolver.ResolveString(-815917410)].ToString();
+                            detail.collation_name = this.serverInfo.MainReader[StringResolver.ResolveString(-815917669)].ToString();
+                            detail.is_nullable = this.serverInfo.MainReader[StringResolver.ResolveString(-815917692)].ToString();
+                            detail.is_ansi_padded = this.serverInfo.MainReader[StringResolver.ResolveString(-815917710)].ToString();
+                            detail.is_computed = this.serverInfo.MainReader[StringResolver.ResolveString(-815917729)].ToString().Equals(StringResolver.ResolveString(-815917472), StringComparison.OrdinalIgnoreCase);
+                            detail.xml_collection_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917747)].ToString();
+                            string rule_object_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917771)].ToString();
+                            string default_object_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815917794)].ToString();
                             if (detail.is_not_for_replication.Equals(StringResolver.ResolveString(-815917177)) == false)
                                 detail.is_not_for_replication = StringResolver.ResolveString(-815912716);
 
-                            detail.is_identity = Info.ToBooleanText(this.owner3.MainReader[StringResolver.ResolveString(-815917481)].ToString());
+                            detail.is_identity = Info.ToBooleanText(this.serverInfo.MainReader[StringResolver.ResolveString(-815917481)].ToString());
                             if (detail.is_identity.Equals(StringResolver.ResolveString(-815917177)) || detail.is_identity.Equals(StringResolver.ResolveString(-815914217)))
                             {
-                                detail.seed_value = this.owner3.MainReader[StringResolver.ResolveString(-815917499)].ToString();
-                                detail.increment_value = this.owner3.MainReader[StringResolver.ResolveString(-815917518)].ToString();
-                                detail.last_value = this.owner3.MainReader[StringResolver.ResolveString(-815917540)].ToString();
+                                detail.seed_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917499)].ToString();
+                                detail.increment_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917518)].ToString();
+                                detail.last_value = this.serverInfo.MainReader[StringResolver.ResolveString(-815917540)].ToString();
                             }
                             cmdStr = StringResolver.ResolveString(-815912385) + this.databaseName + StringResolver.ResolveString(-815917818) + detail.system_type + StringResolver.ResolveString(-815908926);
-                            this.owner3.VersionCommand = new SqlCommand(cmdStr, this.owner3.VersionConnection);
-                            this.owner3.VersionCommand.CommandTimeout = 600;
-                            detail.system_type = this.owner3.VersionCommand.ExecuteScalar().ToString();
-                            this.owner3.VersionCommand = null;
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            detail.system_type = this.serverInfo.VersionCommand.ExecuteScalar().ToString();
+                            this.serverInfo.VersionCommand = null;
                             detail.primary_key = RemovePrimaryKey(detail.table_name , detail.name);
                             cmdStr = StringResolver.ResolveString(-815917859) + this.databaseName + StringResolver.ResolveString(-815917892) + detail.table_object_id + StringResolver.ResolveString(-815917939) + detail.column_id + StringResolver.ResolveString(-815908926);
-                            this.owner3.VersionCommand = new SqlCommand(cmdStr, this.owner3.VersionConnection);
-                            this.owner3.VersionCommand.CommandTimeout = 600;
-                            object oComputedText = this.owner3.VersionCommand.ExecuteScalar();
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            object oComputedText = this.serverInfo.VersionCommand.ExecuteScalar();
 
                             if (oComputedText != null)
                                 detail.computed_text = oComputedText.ToString();
 
-                            this.owner3.VersionCommand = null;
+                            this.serverInfo.VersionCommand = null;
                             cmdStr = StringResolver.ResolveString(-815912043) + this.databaseName + StringResolver.ResolveString(-815917965) + detail.table_object_id + StringResolver.ResolveString(-815917939) + detail.column_id + StringResolver.ResolveString(-815908926);
-                            this.owner3.VersionCommand = new SqlCommand(cmdStr, this.owner3.VersionConnection);
-                            this.owner3.VersionCommand.CommandTimeout = 600;
-                            object oFullText = this.owner3.VersionCommand.ExecuteScalar();
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            object oFullText = this.serverInfo.VersionCommand.ExecuteScalar();
                             if (oFullText != null)
                                 detail.full_text = StringResolver.ResolveString(-815917177);
 
-                            this.owner3.VersionCommand = null;
+                            this.serverInfo.VersionCommand = null;
                             cmdStr = StringResolver.ResolveString(-815918022) + this.databaseName + StringResolver.ResolveString(-815918076) + this.databaseName + StringResolver.ResolveString(-815918117) + detail.xml_collection_id + StringResolver.ResolveString(-815918173);
-                            this.owner3.VersionCommand = new SqlCommand(cmdStr, this.owner3.VersionConnection);
-                            this.owner3.VersionCommand.CommandTimeout = 600;
-                            this.owner3.VersionReader = this.owner3.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            if (this.owner3.VersionReader.Read())
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            if (this.serverInfo.VersionReader.Read())
                             {
-                                detail.xml_namespace = this.owner3.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
-                                detail.xml_namespace_schema = this.owner3.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
+                                detail.xml_namespace = this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
+                                detail.xml_namespace_schema = this.serverInfo.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
                             }
 
-                            this.owner3.VersionCommand = null;
-                            this.owner3.VersionReader.Close();
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
                             if (default_object_id.Equals(StringResolver.ResolveString(-815913155)) == false)
                             {
                                 cmdStr = StringResolver.ResolveString(-815918218) + this.databaseName + StringResolver.ResolveString(-815918259) + default_object_id + StringResolver.ResolveString(-815908926);
-                                this.owner3.VersionCommand = new SqlCommand(cmdStr, this.owner3.VersionConnection);
-                                this.owner3.VersionCommand.CommandTimeout = 600;
-                                this.owner3.VersionReader = this.owner3.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                                while (this.owner3.VersionReader.Read())
+                                this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                                this.serverInfo.VersionCommand.CommandTimeout = 600;
+                                this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                                while (this.serverInfo.VersionReader.Read())
                                 {
-                                    detail.default_constraint = this.owner3.VersionReader[StringResolver.ResolveString(-815918317)].ToString();
+                                    detail.default_constraint = this.serverInfo.VersionReader[StringResolver.ResolveString(-815918317)].ToString();
                                 }
 
-                                this.owner3.VersionCommand = null;
-                                this.owner3.VersionReader.Close();
+                                this.serverInfo.VersionCommand = null;
+                                this.serverInfo.VersionReader.Close();
                             }
 
                             cmdStr = StringResolver.ResolveString(-815918336) + this.databaseName + StringResolver.ResolveString(-815918388) + this.databaseName + StringResolver.ResolveString(-815918414) + rule_object_id + StringResolver.ResolveString(-815918460);
-                            this.owner3.VersionCommand = new SqlCommand(cmdStr, this.owner3.VersionConnection);
-                            this.owner3.VersionCommand.CommandTimeout = 600;
-                            this.owner3.VersionReader = this.owner3.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            if (this.owner3.VersionReader.Read())
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            if (this.serverInfo.VersionReader.Read())
                             {
-                                detail.rule = this.owner3.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
-                                detail.rule_schema = this.owner3.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
+                                detail.rule = this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString();
+                                detail.rule_schema = this.serverInfo.VersionReader[StringResolver.ResolveString(-815912728)].ToString();
                             }
 
-                            this.owner3.VersionCommand = null;
-                            this.owner3.VersionReader.Close();
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
                             cmdStr = StringResolver.ResolveString(-815913163);
 
                             this.auditManager.GenerateTriggerByColumnInfo(detail);
@@ -136,7 +136,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (System.Exception exInfo)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815917571), this.owner3.Server, this.databaseName);
+                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815917571), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -145,11 +145,11 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner3.MainReader != null)
-                    this.owner3.MainReader.Close();
+                if (this.serverInfo.MainReader != null)
+                    this.serverInfo.MainReader.Close();
 
-                if (this.owner3.VersionReader != null)
-                    this.owner3.VersionReader.Close();
+                if (this.serverInfo.VersionReader != null)
+                    this.serverInfo.VersionReader.Close();
             }           
 
             private bool RemovePrimaryKey(string tableName,string columnName)
@@ -169,20 +169,20 @@ namespace SQLCRLib.SQLSnapshot
 
             private void LoadPrimaryKeys(List<DBTable.Details> tables, ServerType version)
             {
-                if(this.owner3.MainReader != null)
-                  this.owner3.MainReader.Close();
+                if(this.serverInfo.MainReader != null)
+                  this.serverInfo.MainReader.Close();
 
                 if (version == SQLCRLib.ServerType.MSSQL2005)
                 {
                     try
                     {
                         string cmdStr = DatabaseManagment.ScriptsDB.GetAllPrimaryKeys(version, this.databaseName);
-                        this.owner3.cmd = new SqlCommand(cmdStr, this.owner3.MainConnection);
-                        this.owner3.cmd.CommandTimeout = 6000;
-                        this.owner3.MainReader = this.owner3.cmd.ExecuteReader(CommandBehavior.Default);
-                        while (owner3.MainReader.Read())
+                        this.serverInfo.cmd = new SqlCommand(cmdStr, this.serverInfo.MainConnection);
+                        this.serverInfo.cmd.CommandTimeout = 6000;
+                        this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
+                        while (serverInfo.MainReader.Read())
                         {
-                            columns.Add(new ColumnRecord(owner3.MainReader[StringResolver.ResolveString(-815918499)].ToString(), owner3.MainReader[StringResolver.ResolveString(-815918518)].ToString()));
+                            columns.Add(new ColumnRecord(serverInfo.MainReader[StringResolver.ResolveString(-815918499)].ToString(), serverInfo.MainReader[StringResolver.ResolveString(-815918518)].ToString()));
                         }
                     }
                     catch (System.Exception exSql)
@@ -191,8 +191,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                     finally
                     {
-                        if (this.owner3.MainReader != null)
-                        this.owner3.MainReader.Close();
+                        if (this.serverInfo.MainReader != null)
+                        this.serverInfo.MainReader.Close();
                     }
                 }
                 else
@@ -202,12 +202,12 @@ namespace SQLCRLib.SQLSnapshot
                         try
                         {
                             string cmdStr = DatabaseManagment.ScriptsDB.GetPrimaryKeys(version, this.databaseName, tables[i].name);
-                            this.owner3.cmd = new SqlCommand(cmdStr, this.owner3.MainConnection);
-                            this.owner3.cmd.CommandTimeout = 600;
-                            this.owner3.MainReader = this.owner3.cmd.ExecuteReader(CommandBehavior.Default);
-                            while (owner3.MainReader.Read())
+                            this.serverInfo.cmd = new SqlCommand(cmdStr, this.serverInfo.MainConnection);
+                            this.serverInfo.cmd.CommandTimeout = 600;
+                            this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
+                            while (serverInfo.MainReader.Read())
                             {
-                                columns.Add(new ColumnRecord(tables[i].name, owner3.MainReader[StringResolver.ResolveString(-815918518)].ToString()));
+                                columns.Add(new ColumnRecord(tables[i].name, serverInfo.MainReader[StringResolver.ResolveString(-815918518)].ToString()));
                             }
                         }
                         catch (System.Exception exSql)
@@ -216,8 +216,8 @@ namespace SQLCRLib.SQLSnapshot
                         }
                         finally
                         {
-                            if (this.owner3.MainReader != null)
-                                this.owner3.MainReader.Close();
+                            if (this.serverInfo.MainReader != null)
+                                this.serverInfo.MainReader.Close();
                         }
                     }
                 }

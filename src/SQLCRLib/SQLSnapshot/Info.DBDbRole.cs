@@ -12,11 +12,11 @@ namespace SQLCRLib.SQLSnapshot
             public bool isInvalid;
             public string invalid = string.Empty;
             private string databaseName;
-            private Info owner4;
+            private Info serverInfo;
 
             public DBDbRole(Info parent, string dbname)
             {
-                this.owner4 = parent;
+                this.serverInfo = parent;
                 this.databaseName = dbname;
                 this.isInvalid = false;
                 this.invalid = string.Empty;
@@ -24,7 +24,7 @@ namespace SQLCRLib.SQLSnapshot
 
             public List<Details> GetDetails()
             {
-                if (this.owner4.ServerType != SQLCRLib.ServerType.MSSQL2005)
+                if (this.serverInfo.ServerType != SQLCRLib.ServerType.MSSQL2005)
                     return ReadRolesLegacy();
                 else
                     return ReadRoles2005();
@@ -36,75 +36,75 @@ namespace SQLCRLib.SQLSnapshot
                 List<DBDbRole.Details> list = new List<DBDbRole.Details>();
                 string cmdStr = string.Empty;
                 DBDbRole.Details detail = null;
-                string path = this.owner4.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815912242);
+                string path = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815912242);
                 string originalPath = path;
 
                 try
                 {
-                    if (this.owner4.MainReader != null)
-                        this.owner4.MainReader.Close();
+                    if (this.serverInfo.MainReader != null)
+                        this.serverInfo.MainReader.Close();
 
-                    if (this.owner4.VersionReader != null)
-                        this.owner4.VersionReader.Close();
+                    if (this.serverInfo.VersionReader != null)
+                        this.serverInfo.VersionReader.Close();
 
-                    cmdStr = DatabaseManagment.ScriptsDB.GetDBRoles(this.owner4.ServerType, this.databaseName);
-                    this.owner4.cmd = new SqlCommand(cmdStr, this.owner4.MainConnection);
-                    this.owner4.cmd.CommandTimeout = 600;
-                    this.owner4.MainReader = this.owner4.cmd.ExecuteReader(CommandBehavior.Default);
+                    cmdStr = DatabaseManagment.ScriptsDB.GetDBRoles(this.serverInfo.ServerType, this.databaseName);
+                    this.serverInfo.cmd = new SqlCommand(cmdStr, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
                     tempCmd = cmdStr;
 
-                    while (this.owner4.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         cmdStr = tempCmd;
                         detail = new Info.DBDbRole.Details();
-                        detail.server = this.owner4.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
-                        detail.name = this.owner4.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
                         path = originalPath + detail.name;
-                        if (this.owner4.omitStore.PathOmit(path) == false)
+                        if (this.serverInfo.omitStore.PathOmit(path) == false)
                         {
                             detail.path = path;
-                            detail.principal_id = this.owner4.MainReader[StringResolver.ResolveString(-815911584)].ToString();
-                            detail.modify_date = Info.FormatDateValue(this.owner4.MainReader[StringResolver.ResolveString(-815914142)]);
-                            detail.create_date = Info.FormatDateValue(this.owner4.MainReader[StringResolver.ResolveString(-815914157)]);
-                            cmdStr = DatabaseManagment.ScriptsDB.GetDBID(this.owner4.ServerType, this.databaseName);
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            detail.database_id = this.owner4.VersionCommand.ExecuteScalar().ToString();
-                            this.owner4.VersionCommand = null;
+                            detail.principal_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815911584)].ToString();
+                            detail.modify_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815914142)]);
+                            detail.create_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815914157)]);
+                            cmdStr = DatabaseManagment.ScriptsDB.GetDBID(this.serverInfo.ServerType, this.databaseName);
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            detail.database_id = this.serverInfo.VersionCommand.ExecuteScalar().ToString();
+                            this.serverInfo.VersionCommand = null;
                             cmdStr = StringResolver.ResolveString(-815912043) + Info.EscapeBracketedName(this.databaseName) + StringResolver.ResolveString(-815911673) + Info.EscapeBracketedName(this.databaseName) + StringResolver.ResolveString(-815911708) + Info.EscapeBracketedName(this.databaseName) + StringResolver.ResolveString(-815912280) + DatabaseManagment.ScriptsDB.ConverToTSQLString(detail.name) + StringResolver.ResolveString(-815908926);
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            while (this.owner4.VersionReader.Read())
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            while (this.serverInfo.VersionReader.Read())
                             {
-                                detail.members.Add(owner4.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
+                                detail.members.Add(serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
                             }
 
-                            this.owner4.VersionCommand = null;
-                            this.owner4.VersionReader.Close();
-                            cmdStr = Info.BuildVersionSpecificText(this.databaseName, 4, detail.principal_id, this.owner4.ServerType);
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            while (owner4.VersionReader.Read())
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
+                            cmdStr = Info.BuildVersionSpecificText(this.databaseName, 4, detail.principal_id, this.serverInfo.ServerType);
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            while (serverInfo.VersionReader.Read())
                             {
-                                detail.ext_properties.Add(Info.JoinTwoColumns(this.owner4.VersionReader));
+                                detail.ext_properties.Add(Info.JoinTwoColumns(this.serverInfo.VersionReader));
                             }
 
-                            this.owner4.VersionCommand = null;
-                            this.owner4.VersionReader.Close();
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
                             cmdStr = Info.GetFallbackValue(this.databaseName, detail.principal_id);
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            while (owner4.VersionReader.Read())
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            while (serverInfo.VersionReader.Read())
                             {
-                                detail.securables.Add(Info.GetEmptyText(owner4.VersionReader));
+                                detail.securables.Add(Info.GetEmptyText(serverInfo.VersionReader));
                             }
 
-                            this.owner4.VersionCommand = null;
-                            this.owner4.VersionReader.Close();
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
                             cmdStr = StringResolver.ResolveString(-815913163);
                             list.Add(detail);
                         }                        
@@ -114,7 +114,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (System.Exception exInfo)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815912358), this.owner4.Server, this.databaseName);
+                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815912358), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -124,11 +124,11 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner4.MainReader != null)
-                    this.owner4.MainReader.Close();
+                if (this.serverInfo.MainReader != null)
+                    this.serverInfo.MainReader.Close();
 
-                if (this.owner4.VersionReader != null)
-                    this.owner4.VersionReader.Close();
+                if (this.serverInfo.VersionReader != null)
+                    this.serverInfo.VersionReader.Close();
 
                 return list;
             }
@@ -139,92 +139,92 @@ namespace SQLCRLib.SQLSnapshot
                 List<DBDbRole.Details> list = new List<DBDbRole.Details>();
                 string cmdStr = string.Empty;
                 DBDbRole.Details detail = null;
-                string path = this.owner4.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815912242);
+                string path = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815912242);
                 string originalPath = path;
 
                 try
                 {
-                    if (this.owner4.MainReader != null)
-                        this.owner4.MainReader.Close();
+                    if (this.serverInfo.MainReader != null)
+                        this.serverInfo.MainReader.Close();
 
-                    if (this.owner4.VersionReader != null)
-                        this.owner4.VersionReader.Close();
+                    if (this.serverInfo.VersionReader != null)
+                        this.serverInfo.VersionReader.Close();
 
-                    cmdStr = DatabaseManagment.ScriptsDB.GetDBRoles(this.owner4.ServerType, this.databaseName);
-                    this.owner4.cmd = new SqlCommand(cmdStr, this.owner4.MainConnection);
-                    this.owner4.cmd.CommandTimeout = 600;
-                    this.owner4.MainReader = this.owner4.cmd.ExecuteReader(CommandBehavior.Default);
+                    cmdStr = DatabaseManagment.ScriptsDB.GetDBRoles(this.serverInfo.ServerType, this.databaseName);
+                    this.serverInfo.cmd = new SqlCommand(cmdStr, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
                     tempCmd = cmdStr;
                     
-                    while (owner4.MainReader.Read())
+                    while (serverInfo.MainReader.Read())
                     {
                         cmdStr = tempCmd;
                         detail = new Info.DBDbRole.Details();
-                        detail.server = this.owner4.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
-                        detail.name = this.owner4.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
                         path = originalPath + detail.name;
 
-                        if (this.owner4.omitStore.PathOmit(path) == false)
+                        if (this.serverInfo.omitStore.PathOmit(path) == false)
                         {
                             detail.path = path;
-                            detail.principal_id = this.owner4.MainReader[StringResolver.ResolveString(-815914600)].ToString();
-                            cmdStr = StringResolver.ResolveString(-815912385) + this.databaseName + StringResolver.ResolveString(-815912412) + this.owner4.MainReader[StringResolver.ResolveString(-815912464)].ToString();
-                            SqlCommand cmd7 = new SqlCommand(cmdStr, this.owner4.VersionConnection);
+                            detail.principal_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815914600)].ToString();
+                            cmdStr = StringResolver.ResolveString(-815912385) + this.databaseName + StringResolver.ResolveString(-815912412) + this.serverInfo.MainReader[StringResolver.ResolveString(-815912464)].ToString();
+                            SqlCommand cmd7 = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
                             cmd7.CommandTimeout = 600;
                             detail.owner = cmd7.ExecuteScalar().ToString();
-                            detail.modify_date = Info.FormatDateValue(this.owner4.MainReader[StringResolver.ResolveString(-815913026)]);
-                            detail.create_date = Info.FormatDateValue(this.owner4.MainReader[StringResolver.ResolveString(-815914651)]);
-                            cmdStr = DatabaseManagment.ScriptsDB.GetDBID(this.owner4.ServerType, this.databaseName);
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            detail.database_id = this.owner4.VersionCommand.ExecuteScalar().ToString();
-                            this.owner4.VersionCommand = null;
+                            detail.modify_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815913026)]);
+                            detail.create_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815914651)]);
+                            cmdStr = DatabaseManagment.ScriptsDB.GetDBID(this.serverInfo.ServerType, this.databaseName);
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            detail.database_id = this.serverInfo.VersionCommand.ExecuteScalar().ToString();
+                            this.serverInfo.VersionCommand = null;
                             cmdStr = StringResolver.ResolveString(-815911968) + this.databaseName + StringResolver.ResolveString(-815911994) + detail.principal_id;
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            while (this.owner4.VersionReader.Read())
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            while (this.serverInfo.VersionReader.Read())
                             {
-                                detail.schemas.Add(this.owner4.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
+                                detail.schemas.Add(this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
                             }
 
-                            this.owner4.VersionCommand = null;
-                            this.owner4.VersionReader.Close();
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
                             cmdStr = StringResolver.ResolveString(-815912043) + this.databaseName + StringResolver.ResolveString(-815912065) + this.databaseName + StringResolver.ResolveString(-815912490) + detail.principal_id;
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
 
-                            while (this.owner4.VersionReader.Read())
+                            while (this.serverInfo.VersionReader.Read())
                             {
-                                detail.members.Add(this.owner4.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
+                                detail.members.Add(this.serverInfo.VersionReader[StringResolver.ResolveString(-815913013)].ToString());
                             }
 
-                            this.owner4.VersionCommand = null;
-                            this.owner4.VersionReader.Close();
-                            cmdStr = Info.BuildVersionSpecificText(this.databaseName, 4, detail.principal_id, this.owner4.ServerType);
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            while (this.owner4.VersionReader.Read())
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
+                            cmdStr = Info.BuildVersionSpecificText(this.databaseName, 4, detail.principal_id, this.serverInfo.ServerType);
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            while (this.serverInfo.VersionReader.Read())
                             {
-                                detail.ext_properties.Add(Info.JoinTwoColumns(this.owner4.VersionReader));
+                                detail.ext_properties.Add(Info.JoinTwoColumns(this.serverInfo.VersionReader));
                             }
 
-                            this.owner4.VersionCommand = null;
-                            this.owner4.VersionReader.Close();
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
                             cmdStr = Info.GetFallbackValue(this.databaseName, detail.principal_id);
-                            this.owner4.VersionCommand = new SqlCommand(cmdStr, this.owner4.VersionConnection);
-                            this.owner4.VersionCommand.CommandTimeout = 600;
-                            this.owner4.VersionReader = this.owner4.VersionCommand.ExecuteReader(CommandBehavior.Default);
-                            while (this.owner4.VersionReader.Read())
+                            this.serverInfo.VersionCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            this.serverInfo.VersionCommand.CommandTimeout = 600;
+                            this.serverInfo.VersionReader = this.serverInfo.VersionCommand.ExecuteReader(CommandBehavior.Default);
+                            while (this.serverInfo.VersionReader.Read())
                             {
-                                detail.securables.Add(Info.GetEmptyText(this.owner4.VersionReader));
+                                detail.securables.Add(Info.GetEmptyText(this.serverInfo.VersionReader));
                             }
 
-                            this.owner4.VersionCommand = null;
-                            this.owner4.VersionReader.Close();
+                            this.serverInfo.VersionCommand = null;
+                            this.serverInfo.VersionReader.Close();
                             cmdStr = StringResolver.ResolveString(-815913163);
                             list.Add(detail);
                         }                        
@@ -233,7 +233,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (System.Exception exInfo)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815912358), this.owner4.Server, this.databaseName);
+                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815912358), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -243,11 +243,11 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner4.MainReader != null)
-                    this.owner4.MainReader.Close();
+                if (this.serverInfo.MainReader != null)
+                    this.serverInfo.MainReader.Close();
 
-                if (this.owner4.VersionReader != null)
-                    this.owner4.VersionReader.Close();
+                if (this.serverInfo.VersionReader != null)
+                    this.serverInfo.VersionReader.Close();
 
                 return list;
             }

@@ -15,11 +15,11 @@ namespace SQLCRLib.SQLSnapshot
 
             private string databaseName;
 
-            private Info owner5;
+            private Info serverInfo;
 
             public DBFuctions(Info parent, string dbname)
             {
-                this.owner5 = parent;
+                this.serverInfo = parent;
                 this.databaseName = dbname;
                 this.isInvalid = false;
                 this.invalid = string.Empty;
@@ -27,7 +27,7 @@ namespace SQLCRLib.SQLSnapshot
 
             public List<Details> GetDetails()
             {
-                if (this.owner5.ServerType != SQLCRLib.ServerType.MSSQL2005)
+                if (this.serverInfo.ServerType != SQLCRLib.ServerType.MSSQL2005)
                     return ReadFunctionsLegacy();
                 else
                     return GetFunctionDetails();
@@ -39,36 +39,36 @@ namespace SQLCRLib.SQLSnapshot
                 List<DBFuctions.Details> list = new List<DBFuctions.Details>();
                 string cmdStr = string.Empty;
                 DBFuctions.Details detail = null;
-                string originalPath = this.owner5.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815916063);
+                string originalPath = this.serverInfo.Server + StringResolver.ResolveString(-815909088) + this.databaseName + StringResolver.ResolveString(-815916063);
                 string path = originalPath;
 
                 try
                 {
-                    if (this.owner5.MainReader != null)
-                        this.owner5.MainReader.Close();
+                    if (this.serverInfo.MainReader != null)
+                        this.serverInfo.MainReader.Close();
 
-                    if (this.owner5.VersionReader != null)
-                        this.owner5.VersionReader.Close();                    
-                    cmdStr = DatabaseManagment.ScriptsDB.GetFunctions(this.owner5.ServerType, this.databaseName);
-                    this.owner5.cmd = new SqlCommand(cmdStr, this.owner5.MainConnection);
-                    this.owner5.cmd.CommandTimeout = 600;
-                    this.owner5.MainReader = this.owner5.cmd.ExecuteReader(CommandBehavior.Default);                    
+                    if (this.serverInfo.VersionReader != null)
+                        this.serverInfo.VersionReader.Close();                    
+                    cmdStr = DatabaseManagment.ScriptsDB.GetFunctions(this.serverInfo.ServerType, this.databaseName);
+                    this.serverInfo.cmd = new SqlCommand(cmdStr, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader(CommandBehavior.Default);                    
                     tempCmd = cmdStr;
-                    while (this.owner5.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         cmdStr = tempCmd;
                         detail = new Info.DBFuctions.Details();
-                        detail.server = this.owner5.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
-                        detail.name = this.owner5.MainReader[StringResolver.ResolveString(-815913013)].ToString();
-                        detail.object_id = this.owner5.MainReader[StringResolver.ResolveString(-815912746)].ToString();
-                        detail.type = this.owner5.MainReader[StringResolver.ResolveString(-815916081)].ToString();
+                        detail.name = this.serverInfo.MainReader[StringResolver.ResolveString(-815913013)].ToString();
+                        detail.object_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815912746)].ToString();
+                        detail.type = this.serverInfo.MainReader[StringResolver.ResolveString(-815916081)].ToString();
                         path = originalPath + detail.type + StringResolver.ResolveString(-815907835) + detail.name;                       
-                        if (this.owner5.omitStore.PathOmit(path) == false)
+                        if (this.serverInfo.omitStore.PathOmit(path) == false)
                         {
                             detail.path = path;                        
-                            detail.modify_date = Info.FormatDateValue(this.owner5.MainReader[StringResolver.ResolveString(-815913026)]);
-                            detail.create_date = Info.FormatDateValue(this.owner5.MainReader[StringResolver.ResolveString(-815916100)]);                                 
+                            detail.modify_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815913026)]);
+                            detail.create_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815916100)]);                                 
                             cmdStr = StringResolver.ResolveString(-815913163);
                             list.Add(detail);
                         }
@@ -78,7 +78,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (System.Exception exInfo)
                 {
                     this.isInvalid = true;
-                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815918536), this.owner5.Server, this.databaseName);
+                    this.invalid = this.invalid + (this.invalid.Length == 0 ? string.Empty : System.Environment.NewLine) + Info.LogAndFormatError(exInfo, cmdStr, StringResolver.ResolveString(-815918536), this.serverInfo.Server, this.databaseName);
 
                     if (detail != null)
                     {
@@ -88,11 +88,11 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner5.MainReader != null)
-                    this.owner5.MainReader.Close();
+                if (this.serverInfo.MainReader != null)
+                    this.serverInfo.MainReader.Close();
 
-                if (this.owner5.VersionReader != null)
-                    this.owner5.VersionReader.Close();
+                if (this.serverInfo.VersionReader != null)
+                    this.serverInfo.VersionReader.Close();
 
                 return list;
             }

@@ -47,32 +47,32 @@ namespace SQLCRLib.SQLSnapshot
                 List<Details> d = new List<Details>();
                 string sql = string.Empty;
                 Details detail = null;
-                string pathNoName = this.owner9.Server + @"." + this.databaseName + @"\";
+                string pathNoName = this.serverInfo.Server + @"." + this.databaseName + @"\";
                 try
                 {
-                    if (this.owner9.MainReader != null) this.owner9.MainReader.Close();
-                    if (this.owner9.VersionReader != null) this.owner9.VersionReader.Close();
+                    if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                    if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                     sql = ScriptsDB.GetDBViewIndex(type, this.databaseName);
-                    this.owner9.cmd = new SqlCommand(sql, this.owner9.MainConnection);
-                    this.owner9.cmd.CommandTimeout = 600;
-                    this.owner9.MainReader = this.owner9.cmd.ExecuteReader(CommandBehavior.Default);
+                    this.serverInfo.cmd = new SqlCommand(sql, this.serverInfo.MainConnection);
+                    this.serverInfo.cmd.CommandTimeout = 600;
+                    this.serverInfo.MainReader = this.serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
 
-                    while (this.owner9.MainReader.Read())
+                    while (this.serverInfo.MainReader.Read())
                     {
                         detail = new Details();
-                        detail.server = this.owner9.Server;
+                        detail.server = this.serverInfo.Server;
                         detail.db = this.databaseName;
-                        detail.name = this.owner9.MainReader["name"].ToString();
+                        detail.name = this.serverInfo.MainReader["name"].ToString();
                         string path = pathNoName + detail.name;
-                        if (!this.owner9.omitStore.PathOmit(path))
+                        if (!this.serverInfo.omitStore.PathOmit(path))
                         {
                             detail.path = path;
-                            detail.object_id = this.owner9.MainReader["object_id"].ToString();
-                            detail.id = this.owner9.MainReader["id"].ToString();
-                            for (int i = 0; i < this.owner9.MainReader.FieldCount; i++)
+                            detail.object_id = this.serverInfo.MainReader["object_id"].ToString();
+                            detail.id = this.serverInfo.MainReader["id"].ToString();
+                            for (int i = 0; i < this.serverInfo.MainReader.FieldCount; i++)
                             {
-                                detail.properties.Add(this.owner9.MainReader.GetName(i) + "=" + this.owner9.MainReader[i].ToString());
+                                detail.properties.Add(this.serverInfo.MainReader.GetName(i) + "=" + this.serverInfo.MainReader[i].ToString());
                             }
                             d.Add(detail);
                         }
@@ -81,7 +81,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception err)
                 {
                     this.isInvalid = true;
-                    this.invalid += (this.invalid.Length == 0 ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, "DBViewIndex", this.owner9.Server, this.databaseName);
+                    this.invalid += (this.invalid.Length == 0 ? String.Empty : Environment.NewLine) + Info.LogAndFormatError(err, sql, "DBViewIndex", this.serverInfo.Server, this.databaseName);
                     if (detail != null)
                     {
                         detail.isInvalid = true;
@@ -90,8 +90,8 @@ namespace SQLCRLib.SQLSnapshot
                     }
                 }
 
-                if (this.owner9.MainReader != null) this.owner9.MainReader.Close();
-                if (this.owner9.VersionReader != null) this.owner9.VersionReader.Close();
+                if (this.serverInfo.MainReader != null) this.serverInfo.MainReader.Close();
+                if (this.serverInfo.VersionReader != null) this.serverInfo.VersionReader.Close();
 
                 return d;
             }

@@ -764,55 +764,55 @@ namespace SQLCRLib.SQLSnapshot {
 					List<Details> DBFunctionsListClone = new List<Details>();
 					string str = string.Empty;
 					Details details = null;
-					string dbpath = owner5.Server + @"/" + this.databaseName + @"/Database Server Schemas/";
+					string dbpath = serverInfo.Server + @"/" + this.databaseName + @"/Database Server Schemas/";
 					string _path = dbpath;
 					try {
-						if(owner5.MainReader != null)
-							owner5.MainReader.Close();
-						if(owner5.VersionReader != null)
-							owner5.VersionReader.Close();
+						if(serverInfo.MainReader != null)
+							serverInfo.MainReader.Close();
+						if(serverInfo.VersionReader != null)
+							serverInfo.VersionReader.Close();
 
-						str = ScriptsDB.GetFunctions(owner5.ServerType, databaseName);
+						str = ScriptsDB.GetFunctions(serverInfo.ServerType, databaseName);
 
-						owner5.cmd = new SqlCommand(str, owner5.MainConnection);
-						owner5.cmd.CommandTimeout = 600;
-						owner5.MainReader = owner5.cmd.ExecuteReader();
+						serverInfo.cmd = new SqlCommand(str, serverInfo.MainConnection);
+						serverInfo.cmd.CommandTimeout = 600;
+						serverInfo.MainReader = serverInfo.cmd.ExecuteReader();
 						string temp = str;
-						while(owner5.MainReader.Read()) {
+						while(serverInfo.MainReader.Read()) {
 							str = temp;
 							details = new Details();
 
-							details.server = owner5.Server;
+							details.server = serverInfo.Server;
 
 							details.db = databaseName;
 
-							details.name = owner5.MainReader["name"].ToString();
-							details.object_id = owner5.MainReader["object_id"].ToString();
-							details.type = owner5.MainReader["type"].ToString();
+							details.name = serverInfo.MainReader["name"].ToString();
+							details.object_id = serverInfo.MainReader["object_id"].ToString();
+							details.type = serverInfo.MainReader["type"].ToString();
 
 							// The path uses the object's type column in place of a schema name, so
 							// exclusions for functions must be written as server/db/Database
 							// Server Schemas/type/name.
 							_path = dbpath + details.type + @"/" + details.name;
-							if(owner5.omitStore.PathOmit(_path))
+							if(serverInfo.omitStore.PathOmit(_path))
 								continue;
 							details.path = _path;
 
-							details.modify_date = FormatDateValue(owner5.MainReader["modify_date"]);
-							details.create_date = FormatDateValue(owner5.MainReader["create_date"]);
+							details.modify_date = FormatDateValue(serverInfo.MainReader["modify_date"]);
+							details.create_date = FormatDateValue(serverInfo.MainReader["create_date"]);
 
 							// Permission Queries
 							// Get Function Permissions
-							str = ScriptsDB.GetSelectPermissions(owner5.ServerType, databaseName, 1, details.object_id);
+							str = ScriptsDB.GetSelectPermissions(serverInfo.ServerType, databaseName, 1, details.object_id);
 
-							owner5.VersionCommand = new SqlCommand(str, owner5.VersionConnection);
-							owner5.VersionCommand.CommandTimeout = 600;
-							owner5.VersionReader = owner5.VersionCommand.ExecuteReader();
-							while(owner5.VersionReader.Read()) {
-								details.permissions.Add(BuildDetailsText(owner5.VersionReader));
+							serverInfo.VersionCommand = new SqlCommand(str, serverInfo.VersionConnection);
+							serverInfo.VersionCommand.CommandTimeout = 600;
+							serverInfo.VersionReader = serverInfo.VersionCommand.ExecuteReader();
+							while(serverInfo.VersionReader.Read()) {
+								details.permissions.Add(BuildDetailsText(serverInfo.VersionReader));
 							}
-							owner5.VersionCommand = null;
-							owner5.VersionReader.Close();
+							serverInfo.VersionCommand = null;
+							serverInfo.VersionReader.Close();
 
 							str = string.Empty;
 							DBFunctionsListClone.Add(details);
@@ -822,7 +822,7 @@ namespace SQLCRLib.SQLSnapshot {
 						isInvalid = true;
 						// Uses the same joining and partial-item rule as the other collectors,
 						// tagged "DB_Functions".
-						invalid += (invalid.Length == 0 ? string.Empty : Environment.NewLine) + LogAndFormatError(ex, str, "DB_Functions", owner5.Server, databaseName);
+						invalid += (invalid.Length == 0 ? string.Empty : Environment.NewLine) + LogAndFormatError(ex, str, "DB_Functions", serverInfo.Server, databaseName);
 						if(details != null) {
 							details.isInvalid = true;
 							details.invalid = FormatErrorStamp(ex);
@@ -830,11 +830,11 @@ namespace SQLCRLib.SQLSnapshot {
 						}
 					}
 
-					if(owner5.MainReader != null)
-						owner5.MainReader.Close();
+					if(serverInfo.MainReader != null)
+						serverInfo.MainReader.Close();
 
-					if(owner5.VersionReader != null)
-						owner5.VersionReader.Close();
+					if(serverInfo.VersionReader != null)
+						serverInfo.VersionReader.Close();
 
 					return DBFunctionsListClone;
 				}

@@ -633,14 +633,14 @@ namespace SQLCRLib.SQLSnapshot
 
         public class Credential
         {
-            Info owner2;
+            Info serverInfo;
 
             public bool isInvalid;
             public string invalid = string.Empty;
 
             public Credential(Info info)
             {
-                owner2 = info;
+                serverInfo = info;
 
                 isInvalid = false;
                 invalid = string.Empty;
@@ -650,7 +650,7 @@ namespace SQLCRLib.SQLSnapshot
             {
                 // Credentials are read only when the server is MSSQL2005, which covers version 9
                 // and above. Other server types get an empty list and no error.
-                if (owner2.ServerType != ServerType.MSSQL2005)
+                if (serverInfo.ServerType != ServerType.MSSQL2005)
                 {
                     return EmptyDetails();
                 }
@@ -673,47 +673,47 @@ namespace SQLCRLib.SQLSnapshot
 
                 // Item paths are built as the server name, a fixed segment and the credential
                 // name. omitStore is checked against this full path.
-                string path_temp = owner2.Server + StringResolver.ResolveString(-815911353);
+                string path_temp = serverInfo.Server + StringResolver.ResolveString(-815911353);
                 string path_temp2 = path_temp;
 
                 try
                 {
-                    if (owner2.MainReader != null)
+                    if (serverInfo.MainReader != null)
                     {
-                        owner2.MainReader.Close();
+                        serverInfo.MainReader.Close();
                     }
-                    if (owner2.VersionReader != null)
+                    if (serverInfo.VersionReader != null)
                     {
-                        owner2.VersionReader.Close();
+                        serverInfo.VersionReader.Close();
                     }
 
                     strQuery = StringResolver.ResolveString(-815911384);
 
-                    owner2.cmd = new SqlCommand(strQuery, owner2.MainConnection);
-                    owner2.cmd.CommandTimeout = 600;
-                    owner2.MainReader = owner2.cmd.ExecuteReader(CommandBehavior.Default);
+                    serverInfo.cmd = new SqlCommand(strQuery, serverInfo.MainConnection);
+                    serverInfo.cmd.CommandTimeout = 600;
+                    serverInfo.MainReader = serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
 
                     string query = strQuery;
-                    while (owner2.MainReader.Read())
+                    while (serverInfo.MainReader.Read())
                     {
                         strQuery = query;
                         job_Details = new Details();
-                        job_Details.server = owner2.Server;
+                        job_Details.server = serverInfo.Server;
 
-                        job_Details.name = owner2.MainReader["name"].ToString();
+                        job_Details.name = serverInfo.MainReader["name"].ToString();
                         path_temp2 = path_temp + job_Details.name;
                         // Omitted paths are skipped before the other columns are read, so they
                         // never appear in the result, not even as invalid entries.
-                        if (owner2.omitStore.PathOmit(path_temp2))
+                        if (serverInfo.omitStore.PathOmit(path_temp2))
                         {
                             job_Details = null;
                             continue;
                         }
                         job_Details.path = path_temp2;
-                        job_Details.credential_id = owner2.MainReader["credential_id"].ToString();
-                        job_Details.credential_identity = owner2.MainReader["credential_identity"].ToString();
-                        job_Details.modify_date = SQLSnapshot.Info.FormatDateValue(owner2.MainReader["modify_date"]);
-                        job_Details.create_date = SQLSnapshot.Info.FormatDateValue(owner2.MainReader["create_date"]);
+                        job_Details.credential_id = serverInfo.MainReader["credential_id"].ToString();
+                        job_Details.credential_identity = serverInfo.MainReader["credential_identity"].ToString();
+                        job_Details.modify_date = SQLSnapshot.Info.FormatDateValue(serverInfo.MainReader["modify_date"]);
+                        job_Details.create_date = SQLSnapshot.Info.FormatDateValue(serverInfo.MainReader["create_date"]);
 
                         // strQuery is cleared once a row is added. The error log therefore shows
                         // the query text only when the failure happened during execution or while
@@ -726,7 +726,7 @@ namespace SQLCRLib.SQLSnapshot
                 catch (Exception e)
                 {
                     isInvalid = true;
-                    invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + SQLSnapshot.Info.LogAndFormatError(e, strQuery, StringResolver.ResolveString(-815910299), owner2.Server, StringResolver.ResolveString(-815913111));
+                    invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + SQLSnapshot.Info.LogAndFormatError(e, strQuery, StringResolver.ResolveString(-815910299), serverInfo.Server, StringResolver.ResolveString(-815913111));
 
                     // A row that fails partway is still added, marked invalid and holding whatever
                     // fields were already filled. Any rows after it are not read, because the loop
@@ -740,13 +740,13 @@ namespace SQLCRLib.SQLSnapshot
                 }
                 // These closes run on both the success and the error path, leaving MainConnection
                 // free for the next collector.
-                if (owner2.MainReader != null)
+                if (serverInfo.MainReader != null)
                 {
-                    owner2.MainReader.Close();
+                    serverInfo.MainReader.Close();
                 }
-                if (owner2.VersionReader != null)
+                if (serverInfo.VersionReader != null)
                 {
-                    owner2.VersionReader.Close();
+                    serverInfo.VersionReader.Close();
                 }
 
                 return job_Detailss;
@@ -773,14 +773,14 @@ namespace SQLCRLib.SQLSnapshot
 
         public partial class Database
         {
-            Info owner10;
+            Info serverInfo;
 
             public bool isInvalid;
             public string invalid = string.Empty;
 
             public Database(Info info)
             {
-                owner10 = info;
+                serverInfo = info;
             }
 
             public List<Details> GetDetails()
@@ -788,25 +788,25 @@ namespace SQLCRLib.SQLSnapshot
                 List<Details> _Details = new List<Details>();
                 string strQuery = string.Empty;
 
-                string path_temp = owner10.Server + @"\DATABASES\";
+                string path_temp = serverInfo.Server + @"\DATABASES\";
                 try
                 {
-                    if (owner10.MainReader != null)
+                    if (serverInfo.MainReader != null)
                     {
-                        owner10.MainReader.Close();
+                        serverInfo.MainReader.Close();
                     }
-                    if (owner10.VersionReader != null)
+                    if (serverInfo.VersionReader != null)
                     {
-                        owner10.VersionReader.Close();
+                        serverInfo.VersionReader.Close();
                     }
 
-                    strQuery = DatabaseManagment.ScriptsDB.GetDatabases(owner10.ServerType);
+                    strQuery = DatabaseManagment.ScriptsDB.GetDatabases(serverInfo.ServerType);
 
-                    owner10.cmd = new SqlCommand(strQuery, owner10.MainConnection);
-                    owner10.cmd.CommandTimeout = 600;
-                    owner10.MainReader = owner10.cmd.ExecuteReader(CommandBehavior.Default);
+                    serverInfo.cmd = new SqlCommand(strQuery, serverInfo.MainConnection);
+                    serverInfo.cmd.CommandTimeout = 600;
+                    serverInfo.MainReader = serverInfo.cmd.ExecuteReader(CommandBehavior.Default);
 
-                    while (owner10.MainReader.Read())
+                    while (serverInfo.MainReader.Read())
                     {
                         string database_name = string.Empty;
                         // A failure inside ReadDatabase is recorded against that database name and
@@ -814,30 +814,30 @@ namespace SQLCRLib.SQLSnapshot
                         // recorded under a generic title.
                         try
                         {
-                            database_name = owner10.MainReader["Name"].ToString();
+                            database_name = serverInfo.MainReader["Name"].ToString();
                             ReadDatabase(_Details, path_temp, database_name);
                         }
                         catch (Exception e2)
                         {
                             isInvalid = true;
-                            invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + SQLSnapshot.Info.LogAndFormatError(e2, strQuery, StringResolver.ResolveString(-815909235), owner10.Server, string.IsNullOrEmpty(database_name) ? StringResolver.ResolveString(-815913111) : database_name);
+                            invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + SQLSnapshot.Info.LogAndFormatError(e2, strQuery, StringResolver.ResolveString(-815909235), serverInfo.Server, string.IsNullOrEmpty(database_name) ? StringResolver.ResolveString(-815913111) : database_name);
                         }
                     }
                 }
                 catch (Exception e)
                 {
                     isInvalid = true;
-                    invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + SQLSnapshot.Info.LogAndFormatError(e, strQuery, StringResolver.ResolveString(-815909235), owner10.Server, StringResolver.ResolveString(-815913111));
+                    invalid = invalid + (invalid.Length == 0 ? string.Empty : Environment.NewLine) + SQLSnapshot.Info.LogAndFormatError(e, strQuery, StringResolver.ResolveString(-815909235), serverInfo.Server, StringResolver.ResolveString(-815913111));
                 }
                 finally
                 {
-                    if (owner10.MainReader != null)
+                    if (serverInfo.MainReader != null)
                     {
-                        owner10.MainReader.Close();
+                        serverInfo.MainReader.Close();
                     }
-                    if (owner10.VersionReader != null)
+                    if (serverInfo.VersionReader != null)
                     {
-                        owner10.VersionReader.Close();
+                        serverInfo.VersionReader.Close();
                     }
                 }
 
