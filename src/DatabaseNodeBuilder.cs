@@ -430,7 +430,7 @@ internal sealed class NodeDispatcher : ISqlRowReader
 		}
 		string objectName = reader[StringResolver.ResolveString(-815892765)].ToString();
 		string details = reader[StringResolver.ResolveString(-815892786)].ToString();
-		if (ColumnIndexMaps.NameIndexMap2 == null)
+		if (StringSwitchMaps.NodeBuilderIndexes == null)
 		{
 			Dictionary<string, int> dictionary = new Dictionary<string, int>(20);
 			dictionary.Add(StringResolver.ResolveString(-815892799), 0);
@@ -453,10 +453,10 @@ internal sealed class NodeDispatcher : ISqlRowReader
 			dictionary.Add(StringResolver.ResolveString(-815893208), 17);
 			dictionary.Add(StringResolver.ResolveString(-815893231), 18);
 			dictionary.Add(StringResolver.ResolveString(-815893258), 19);
-			ColumnIndexMaps.NameIndexMap2 = dictionary;
+			StringSwitchMaps.NodeBuilderIndexes = dictionary;
 		}
 		int value;
-		if (ColumnIndexMaps.NameIndexMap2.TryGetValue(objectType, out value))
+		if (StringSwitchMaps.NodeBuilderIndexes.TryGetValue(objectType, out value))
 		{
 			switch (value)
 			{

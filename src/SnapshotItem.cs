@@ -4,51 +4,51 @@
 /// </summary>
 internal sealed class SnapshotItem
 {
-    private readonly string _dataSourceReference;
-    private readonly string _objectPath;
-    private readonly string _objectName;
-    private readonly string _objectType;
-    private readonly string _parentPath;
-    private readonly string serverName;
+    private readonly string _title;
+    private readonly string _kind;
+    private readonly string _owner;
+    private readonly string _category;
+    private readonly string _path;
+    private readonly string _script;
 
-    public SnapshotItem(string dataSourceReference, string parentPath, string objectName, string objectType, string objectPath, string serverName = null)
+    public SnapshotItem(string title, string path, string owner, string category, string kind, string script = null)
     {
-        _dataSourceReference = dataSourceReference;
-        _parentPath = parentPath;
-        _objectName = objectName;
-        _objectType = objectType;
-        _objectPath = objectPath;
-        this.serverName = serverName;
+        _title = title;
+        _path = path;
+        _owner = owner;
+        _category = category;
+        _kind = kind;
+        _script = script;
     }
 
     public string GetScript()
     {
-        return serverName;
+        return _script;
     }
 
     public string GetKind()
     {
-        return _objectPath;
+        return _kind;
     }
 
     public string GetCategory()
     {
-        return _objectType;
+        return _category;
     }
 
     public string GetOwner()
     {
-        return _objectName;
+        return _owner;
     }
 
     public string GetPath()
     {
-        return _parentPath;
+        return _path;
     }
 
     public string GetTitle()
     {
-        return _dataSourceReference;
+        return _title;
     }
 
     /// <summary>

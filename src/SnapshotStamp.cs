@@ -6,29 +6,29 @@ using System;
 /// </summary>
 internal sealed class SnapshotStamp
 {
-    private readonly string _objectPath;
-    private readonly string _objectType;
-    private readonly DateTime serverName;
+    private readonly string _label;
+    private readonly string _detail;
+    private readonly DateTime _capturedAt;
 
-    public SnapshotStamp(string objectPath, DateTime serverName, string objectType)
+    public SnapshotStamp(string label, DateTime capturedAt, string detail)
     {
-        _objectPath = objectPath;
-        _objectType = objectType;
-        this.serverName = serverName;
+        _label = label;
+        _detail = detail;
+        _capturedAt = capturedAt;
     }
 
     public string GetLabel()
     {
-        return _objectPath;
+        return _label;
     }
 
     public string GetDetail()
     {
-        return _objectType;
+        return _detail;
     }
 
     public DateTime GetCapturedAt()
     {
-        return serverName;
+        return _capturedAt;
     }
 }

@@ -13,7 +13,6 @@ using TraceLogType = SQLCRLib.SQLTrace.TraceLogType;
 
 internal sealed class SqlSnapshotExporter
 {
-    // Fields
     public TraceLogType LogType;
     public string ReportName;
     public string ReportTitle;
@@ -27,10 +26,9 @@ internal sealed class SqlSnapshotExporter
     public int ResultCount;
     private ServerType SQLTraceServerType;
     private SqlConnection sqlConnServer;
-    private SqlCommand sqlCSMMServer;
+    private SqlCommand sqlCmdServer;
     private SqlDataReader sqlDRData;
 
-    // Methods
     public SqlSnapshotExporter(TraceLogType logType)
     {
         this.LogType = logType;
@@ -47,11 +45,11 @@ internal sealed class SqlSnapshotExporter
         {
             this.sqlConnServer = new SqlConnection(sqlAccessLine);
             this.sqlConnServer.Open();
-            this.sqlCSMMServer = new SqlCommand(sqlTraceLine, this.sqlConnServer);
+            this.sqlCmdServer = new SqlCommand(sqlTraceLine, this.sqlConnServer);
             // Ten minutes, in seconds. Reading a large trace table can take longer than the
             // default command timeout.
-            this.sqlCSMMServer.CommandTimeout = 600;
-            this.sqlDRData = this.sqlCSMMServer.ExecuteReader(CommandBehavior.Default);
+            this.sqlCmdServer.CommandTimeout = 600;
+            this.sqlDRData = this.sqlCmdServer.ExecuteReader(CommandBehavior.Default);
             // The server type is stored before dispatch because the row processors and
             // AppendAction branch on it for every row.
             this.SQLTraceServerType = serverType;
@@ -69,7 +67,7 @@ internal sealed class SqlSnapshotExporter
             {
                 this.ProcessRawLogs(ref saveFilesStreem);
             }
-            this.sqlCSMMServer = null;
+            this.sqlCmdServer = null;
             this.sqlDRData.Close();
             this.sqlDRData.Dispose();
             this.sqlConnServer.Close();
@@ -78,7 +76,7 @@ internal sealed class SqlSnapshotExporter
         catch (Exception exception)
         {
             Trace.TraceError(this.SourceName + StringResolver.ResolveString(-815880366) + exception.ToString());
-            this.sqlCSMMServer = null;
+            this.sqlCmdServer = null;
             if (this.sqlDRData != null)
             {
                 this.sqlDRData.Close();
@@ -167,7 +165,7 @@ internal sealed class SqlSnapshotExporter
         {
             try
             {
-                this.writeD(sqlProcessing.ReadEntries(this.sqlDRData, this.SourceName), saveFilesStreem);
+                this.WriteItems(sqlProcessing.ReadEntries(this.sqlDRData, this.SourceName), saveFilesStreem);
             }
             catch (Exception exception)
             {
@@ -288,7 +286,7 @@ internal sealed class SqlSnapshotExporter
             // The type-to-index map is built on first use and cached statically for later rows.
             // Dictionary.Add throws on a repeated key, so the eleven resolved type names must all
             // be distinct.
-            if (ColumnIndexMaps.NameIndexMap7 == null)
+            if (StringSwitchMaps.ObjectTypeIndexes == null)
             {
                 Dictionary<string, int> map = new Dictionary<string, int>(11);
                 map.Add(StringResolver.ResolveString(-815880727), 0);
@@ -302,11 +300,11 @@ internal sealed class SqlSnapshotExporter
                 map.Add(StringResolver.ResolveString(-815880822), 8);
                 map.Add(StringResolver.ResolveString(-815880834), 9);
                 map.Add(StringResolver.ResolveString(-815880846), 10);
-                ColumnIndexMaps.NameIndexMap7 = map;
+                StringSwitchMaps.ObjectTypeIndexes = map;
             }
             int index;
             // An object type that is not in the map produces no record and returns false.
-            if (!ColumnIndexMaps.NameIndexMap7.TryGetValue(objectType, out index))
+            if (!StringSwitchMaps.ObjectTypeIndexes.TryGetValue(objectType, out index))
             {
                 return flag;
             }
@@ -569,7 +567,7 @@ internal sealed class SqlSnapshotExporter
         string serverName = this.sqlDRData[StringResolver.ResolveString(-815892765)].ToString();
         // Built once and reused. The nine event-class names must be distinct, because
         // Dictionary.Add throws on a repeated key.
-        if (ColumnIndexMaps.NameIndexMap8 == null)
+        if (StringSwitchMaps.EventClassIndexes == null)
         {
             Dictionary<string, int> map = new Dictionary<string, int>(9);
             map.Add(StringResolver.ResolveString(-815880692), 0);
@@ -581,10 +579,10 @@ internal sealed class SqlSnapshotExporter
             map.Add(StringResolver.ResolveString(-815880602), 6);
             map.Add(StringResolver.ResolveString(-815881254), 7);
             map.Add(StringResolver.ResolveString(-815881264), 8);
-            ColumnIndexMaps.NameIndexMap8 = map;
+            StringSwitchMaps.EventClassIndexes = map;
         }
         int index;
-        if (!ColumnIndexMaps.NameIndexMap8.TryGetValue(eventClass, out index))
+        if (!StringSwitchMaps.EventClassIndexes.TryGetValue(eventClass, out index))
         {
             return flag;
         }
@@ -2004,7 +2002,7 @@ internal sealed class SqlSnapshotExporter
     /// <summary>
     /// Resets the buffer, then writes one record per snapshot item. An empty list writes nothing.
     /// </summary>
-    private void writeD(List<SnapshotItem> items, StreamWriter saveFilesStreem)
+    private void WriteItems(List<SnapshotItem> items, StreamWriter saveFilesStreem)
     {
         this.sbSaveString = new StringBuilder();
         foreach (SnapshotItem item in items)

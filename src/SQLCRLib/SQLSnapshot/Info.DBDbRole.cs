@@ -170,9 +170,9 @@ namespace SQLCRLib.SQLSnapshot
                             detail.path = path;
                             detail.principal_id = this.serverInfo.MainReader[StringResolver.ResolveString(-815914600)].ToString();
                             cmdStr = StringResolver.ResolveString(-815912385) + this.databaseName + StringResolver.ResolveString(-815912412) + this.serverInfo.MainReader[StringResolver.ResolveString(-815912464)].ToString();
-                            SqlCommand cmd7 = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
-                            cmd7.CommandTimeout = 600;
-                            detail.owner = cmd7.ExecuteScalar().ToString();
+                            SqlCommand ownerCommand = new SqlCommand(cmdStr, this.serverInfo.VersionConnection);
+                            ownerCommand.CommandTimeout = 600;
+                            detail.owner = ownerCommand.ExecuteScalar().ToString();
                             detail.modify_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815913026)]);
                             detail.create_date = Info.FormatDateValue(this.serverInfo.MainReader[StringResolver.ResolveString(-815914651)]);
                             cmdStr = DatabaseManagment.ScriptsDB.GetDBID(this.serverInfo.ServerType, this.databaseName);

@@ -216,14 +216,12 @@ namespace SQLCRLib.SQLSnapshot
 
         private static string BuildDetailsText(System.Data.SqlClient.SqlDataReader sdr)
         {
-            string _String = StringResolver.ResolveString(-815921758) + sdr[StringResolver.ResolveString(-815921773)].ToString()
+            return StringResolver.ResolveString(-815921758) + sdr[StringResolver.ResolveString(-815921773)].ToString()
                 + StringResolver.ResolveString(-815908910) + sdr[StringResolver.ResolveString(-815921987)].ToString()
                 + StringResolver.ResolveString(-815921911) + sdr[StringResolver.ResolveString(-815921929)].ToString()
                 + StringResolver.ResolveString(-815908878) + sdr[StringResolver.ResolveString(-815921950)].ToString()
                 + StringResolver.ResolveString(-815908878) + sdr[StringResolver.ResolveString(-815921972)].ToString()
                 + StringResolver.ResolveString(-815909080);
-
-            return _String;
         }
 
         private static string ResolveFlagLabel(string cr_id, string cr_keys_c, string cr_keys_v, string cr_constraint, string cr_cname)
@@ -260,12 +258,12 @@ namespace SQLCRLib.SQLSnapshot
             return StringResolver.ResolveString(-815922040) + column_name + StringResolver.ResolveString(-815922144);
         }
 
-        private static string JoinTwoColumns(SqlDataReader p_objSqlConnection)
+        private static string JoinTwoColumns(SqlDataReader reader)
         {
-            return p_objSqlConnection["Username"].ToString() + @": " + p_objSqlConnection["Details"].ToString();
+            return reader["Username"].ToString() + @": " + reader["Details"].ToString();
         }
 
-        private static string FormatDateValue(Object p_objSQLdm_value)
+        private static string FormatDateValue(Object value)
         {
             string strTemp = string.Empty;
 
@@ -273,16 +271,16 @@ namespace SQLCRLib.SQLSnapshot
             {
                 // Null, DBNull and empty text all give an empty string rather than a date. A value
                 // that cannot be converted is logged as a warning and also gives an empty string.
-                if (p_objSQLdm_value != null && p_objSQLdm_value != DBNull.Value && p_objSQLdm_value.ToString().Length > 0)
+                if (value != null && value != DBNull.Value && value.ToString().Length > 0)
                 {
-                    strTemp = Repository_Utils.DateTimeToString(Convert.ToDateTime(p_objSQLdm_value));
+                    strTemp = Repository_Utils.DateTimeToString(Convert.ToDateTime(value));
                 }
             }
             catch (Exception ex)
             {
-                // p_objSQLdm_value is not null here, because a null value never reaches the
+                // value is not null here, because a null value never reaches the
                 // conversion inside the try.
-                Trace.TraceWarning(@"[WARN]: can not convert " + p_objSQLdm_value.ToString() + Environment.NewLine + ex.ToString());
+                Trace.TraceWarning(@"[WARN]: can not convert " + value.ToString() + Environment.NewLine + ex.ToString());
             }
             return strTemp;
         }
@@ -297,7 +295,7 @@ namespace SQLCRLib.SQLSnapshot
             return StringResolver.ResolveString(-815922213);
         }
 
-        private static string GetEmptyText(SqlDataReader separatorTransformer)
+        private static string GetEmptyText(SqlDataReader reader)
         {
             return string.Empty;
         }
@@ -307,16 +305,16 @@ namespace SQLCRLib.SQLSnapshot
             return (Usertype.Equals(StringResolver.ResolveString(-815914217))).ToString();
         }
 
-        private static DateTime ParseDateExact(string dateTimeStame, string format)
+        private static DateTime ParseDateExact(string dateTimeStamp, string format)
         {
-            return DateTime.ParseExact(dateTimeStame, format, CultureInfo.CurrentCulture, DateTimeStyles.None);
+            return DateTime.ParseExact(dateTimeStamp, format, CultureInfo.CurrentCulture, DateTimeStyles.None);
         }
 
-        private static string BuildObjectScript(SqlDataReader separatorTransformer)
+        private static string BuildObjectScript(SqlDataReader reader)
         {
             try
             {
-                string type = separatorTransformer[StringResolver.ResolveString(-815916773)].ToString();
+                string type = reader[StringResolver.ResolveString(-815916773)].ToString();
 
                 // Two type values produce no description at all.
                 if (type.Equals(StringResolver.ResolveString(-815916789)) || type.Equals(StringResolver.ResolveString(-815916800)))
@@ -329,41 +327,41 @@ namespace SQLCRLib.SQLSnapshot
                 if (type.Equals(StringResolver.ResolveString(-815914217)))
                 {
                     return string.Format(Resources2.GetMessage20(),
-                        FormatDateOrNow(separatorTransformer[StringResolver.ResolveString(-815922242)]),
-                        FormatTimeValue(separatorTransformer[StringResolver.ResolveString(-815922266)].ToString()));
+                        FormatDateOrNow(reader[StringResolver.ResolveString(-815922242)]),
+                        FormatTimeValue(reader[StringResolver.ResolveString(-815922266)].ToString()));
                 }
 
                 string description = string.Empty;
 
                 if (type == StringResolver.ResolveString(-815922290))
                 {
-                    description = description + string.Format(Resources2.GetMessage17(), separatorTransformer[StringResolver.ResolveString(-815922324)].ToString());
+                    description = description + string.Format(Resources2.GetMessage17(), reader[StringResolver.ResolveString(-815922324)].ToString());
                 }
                 else if (type == StringResolver.ResolveString(-815922298))
                 {
                     description = description + string.Format(Resources2.GetMessage21(),
-                        separatorTransformer[StringResolver.ResolveString(-815922344)].ToString(),
-                        DescribePermissions(separatorTransformer[StringResolver.ResolveString(-815922324)].ToString()));
+                        reader[StringResolver.ResolveString(-815922344)].ToString(),
+                        DescribePermissions(reader[StringResolver.ResolveString(-815922324)].ToString()));
                 }
                 else if (type == StringResolver.ResolveString(-815922306))
                 {
                     description = description + string.Format(Resources2.GetMessage18(),
-                        separatorTransformer[StringResolver.ResolveString(-815922344)].ToString(),
-                        separatorTransformer[StringResolver.ResolveString(-815922324)].ToString());
+                        reader[StringResolver.ResolveString(-815922344)].ToString(),
+                        reader[StringResolver.ResolveString(-815922324)].ToString());
                 }
                 else if (type == StringResolver.ResolveString(-815922313))
                 {
                     description += string.Format(Resources2.GetMessage19(),
-                        GetTypeLabel(separatorTransformer[StringResolver.ResolveString(-815922371)].ToString()),
-                        GetKindLabel(separatorTransformer[StringResolver.ResolveString(-815922324)].ToString()),
-                        separatorTransformer[StringResolver.ResolveString(-815922344)].ToString());
+                        GetTypeLabel(reader[StringResolver.ResolveString(-815922371)].ToString()),
+                        GetKindLabel(reader[StringResolver.ResolveString(-815922324)].ToString()),
+                        reader[StringResolver.ResolveString(-815922344)].ToString());
                 }
 
                 string unit = string.Empty;
-                string subType = separatorTransformer[StringResolver.ResolveString(-815922402)].ToString();
+                string subType = reader[StringResolver.ResolveString(-815922402)].ToString();
                 if (subType == StringResolver.ResolveString(-815914217))
                 {
-                    description += string.Format(Resources2.GetMessage07(), FormatTimeValue(separatorTransformer[StringResolver.ResolveString(-815922266)].ToString()));
+                    description += string.Format(Resources2.GetMessage07(), FormatTimeValue(reader[StringResolver.ResolveString(-815922266)].ToString()));
                 }
                 else if (subType == StringResolver.ResolveString(-815922423))
                 {
@@ -384,14 +382,14 @@ namespace SQLCRLib.SQLSnapshot
                 if (!string.IsNullOrEmpty(unit))
                 {
                     description = description + string.Format(Resources2.GetMessage08(),
-                        separatorTransformer[StringResolver.ResolveString(-815922431)].ToString(),
+                        reader[StringResolver.ResolveString(-815922431)].ToString(),
                         unit,
-                        FormatTimeValue(separatorTransformer[StringResolver.ResolveString(-815922266)].ToString()),
-                        FormatTimeOrEmpty(separatorTransformer[StringResolver.ResolveString(-815922460)].ToString()));
+                        FormatTimeValue(reader[StringResolver.ResolveString(-815922266)].ToString()),
+                        FormatTimeOrEmpty(reader[StringResolver.ResolveString(-815922460)].ToString()));
                 }
 
-                string startDate = FormatDateOrNow(separatorTransformer[StringResolver.ResolveString(-815922242)]);
-                string endDate = FormatDateOrEmpty(separatorTransformer[StringResolver.ResolveString(-815922482)].ToString());
+                string startDate = FormatDateOrNow(reader[StringResolver.ResolveString(-815922242)]);
+                string endDate = FormatDateOrEmpty(reader[StringResolver.ResolveString(-815922482)].ToString());
                 // When the end-date text is empty, either because it matched the no-end value or
                 // because it failed to parse, the start-only message is used.
                 description += string.IsNullOrEmpty(endDate)
@@ -400,9 +398,9 @@ namespace SQLCRLib.SQLSnapshot
 
                 return description;
             }
-            catch (Exception str5)
+            catch (Exception ex)
             {
-                Trace.TraceWarning(StringResolver.ResolveString(-815922504) + str5.ToString());
+                Trace.TraceWarning(StringResolver.ResolveString(-815922504) + ex.ToString());
             }
 
             return string.Empty;
@@ -539,7 +537,7 @@ namespace SQLCRLib.SQLSnapshot
             return result;
         }
 
-        private static string FormatDateOrNow(object separatorTransformer)
+        private static string FormatDateOrNow(object value)
         {
             string strTemp = string.Empty;
             // A missing or empty value formats as the current local time, not as an empty string.
@@ -547,9 +545,9 @@ namespace SQLCRLib.SQLSnapshot
             DateTime dTemp = DateTime.Now;
             try
             {
-                if (separatorTransformer != null && separatorTransformer != DBNull.Value && separatorTransformer.ToString().Length != 0)
+                if (value != null && value != DBNull.Value && value.ToString().Length != 0)
                 {
-                    dTemp = ParseDateExact(separatorTransformer.ToString(), StringResolver.ResolveString(-815922705));
+                    dTemp = ParseDateExact(value.ToString(), StringResolver.ResolveString(-815922705));
                 }
 
                 strTemp = dTemp.ToString(StringResolver.ResolveString(-815922697), CultureInfo.CurrentCulture);
@@ -560,7 +558,7 @@ namespace SQLCRLib.SQLSnapshot
             return strTemp;
         }
 
-        private static string FormatDateOrEmpty(string separatorTransformer)
+        private static string FormatDateOrEmpty(string value)
         {
             string strTemp = string.Empty;
             DateTime dTemp = DateTime.Now;
@@ -568,11 +566,11 @@ namespace SQLCRLib.SQLSnapshot
             {
                 // A null argument throws inside the try and gives an empty string, the same result
                 // as the no-end marker.
-                if (separatorTransformer.Equals(StringResolver.ResolveString(-815922722)))
+                if (value.Equals(StringResolver.ResolveString(-815922722)))
                 {
                     return string.Empty;
                 }
-                dTemp = ParseDateExact(separatorTransformer, StringResolver.ResolveString(-815922705));
+                dTemp = ParseDateExact(value, StringResolver.ResolveString(-815922705));
                 strTemp = dTemp.ToString(StringResolver.ResolveString(-815922697), CultureInfo.CurrentCulture);
             }
             catch (Exception)
@@ -581,25 +579,25 @@ namespace SQLCRLib.SQLSnapshot
             return strTemp;
         }
 
-        private static string FormatTimeValue(string separatorTransformer)
+        private static string FormatTimeValue(string value)
         {
             DateTime dTemp = DateTime.Now;
             try
             {
                 // Five-character time text is padded on the left with a fixed prefix before
                 // parsing, so shorter stored times still fit the exact format.
-                if (separatorTransformer.Length == 5)
+                if (value.Length == 5)
                 {
-                    separatorTransformer = StringResolver.ResolveString(-815913155) + separatorTransformer;
+                    value = StringResolver.ResolveString(-815913155) + value;
                 }
                 // A value equal to the padding prefix alone is replaced by a fixed default time
                 // instead of being parsed.
-                if (separatorTransformer.Equals(StringResolver.ResolveString(-815913155)))
+                if (value.Equals(StringResolver.ResolveString(-815913155)))
                 {
                     dTemp = ParseDateExact(StringResolver.ResolveString(-815922735), StringResolver.ResolveString(-815922750));
                     return dTemp.ToString(StringResolver.ResolveString(-815922761), CultureInfo.CurrentCulture);
                 }
-                dTemp = ParseDateExact(separatorTransformer.ToString(), StringResolver.ResolveString(-815922750));
+                dTemp = ParseDateExact(value.ToString(), StringResolver.ResolveString(-815922750));
                 return dTemp.ToString(StringResolver.ResolveString(-815922761), CultureInfo.CurrentCulture);
             }
             catch (Exception)
@@ -608,18 +606,18 @@ namespace SQLCRLib.SQLSnapshot
             return string.Empty;
         }
 
-        private static string FormatTimeOrEmpty(string separatorTransformer)
+        private static string FormatTimeOrEmpty(string value)
         {
             DateTime dTemp = DateTime.Now;
             try
             {
                 // Unlike FormatTimeValue, this method treats the prefix value as "no time" and
                 // returns an empty string without padding.
-                if (separatorTransformer.Equals(StringResolver.ResolveString(-815913155)))
+                if (value.Equals(StringResolver.ResolveString(-815913155)))
                 {
                     return string.Empty;
                 }
-                dTemp = ParseDateExact(separatorTransformer.ToString(), StringResolver.ResolveString(-815922750));
+                dTemp = ParseDateExact(value.ToString(), StringResolver.ResolveString(-815922750));
                 return dTemp.ToString(StringResolver.ResolveString(-815922761), CultureInfo.CurrentCulture);
             }
             catch (Exception)
@@ -667,9 +665,9 @@ namespace SQLCRLib.SQLSnapshot
 
             private List<Details> ReadDetails()
             {
-                List<Details> job_Detailss = new List<Details>();
+                List<Details> credentialDetails = new List<Details>();
                 string strQuery = string.Empty;
-                Details job_Details = null;
+                Details credentialDetail = null;
 
                 // Item paths are built as the server name, a fixed segment and the credential
                 // name. omitStore is checked against this full path.
@@ -697,30 +695,30 @@ namespace SQLCRLib.SQLSnapshot
                     while (serverInfo.MainReader.Read())
                     {
                         strQuery = query;
-                        job_Details = new Details();
-                        job_Details.server = serverInfo.Server;
+                        credentialDetail = new Details();
+                        credentialDetail.server = serverInfo.Server;
 
-                        job_Details.name = serverInfo.MainReader["name"].ToString();
-                        path_temp2 = path_temp + job_Details.name;
+                        credentialDetail.name = serverInfo.MainReader["name"].ToString();
+                        path_temp2 = path_temp + credentialDetail.name;
                         // Omitted paths are skipped before the other columns are read, so they
                         // never appear in the result, not even as invalid entries.
                         if (serverInfo.omitStore.PathOmit(path_temp2))
                         {
-                            job_Details = null;
+                            credentialDetail = null;
                             continue;
                         }
-                        job_Details.path = path_temp2;
-                        job_Details.credential_id = serverInfo.MainReader["credential_id"].ToString();
-                        job_Details.credential_identity = serverInfo.MainReader["credential_identity"].ToString();
-                        job_Details.modify_date = SQLSnapshot.Info.FormatDateValue(serverInfo.MainReader["modify_date"]);
-                        job_Details.create_date = SQLSnapshot.Info.FormatDateValue(serverInfo.MainReader["create_date"]);
+                        credentialDetail.path = path_temp2;
+                        credentialDetail.credential_id = serverInfo.MainReader["credential_id"].ToString();
+                        credentialDetail.credential_identity = serverInfo.MainReader["credential_identity"].ToString();
+                        credentialDetail.modify_date = SQLSnapshot.Info.FormatDateValue(serverInfo.MainReader["modify_date"]);
+                        credentialDetail.create_date = SQLSnapshot.Info.FormatDateValue(serverInfo.MainReader["create_date"]);
 
                         // strQuery is cleared once a row is added. The error log therefore shows
                         // the query text only when the failure happened during execution or while
                         // reading a row.
                         strQuery = "";
-                        job_Detailss.Add(job_Details);
-                        job_Details = null;
+                        credentialDetails.Add(credentialDetail);
+                        credentialDetail = null;
                     }
                 }
                 catch (Exception e)
@@ -731,11 +729,11 @@ namespace SQLCRLib.SQLSnapshot
                     // A row that fails partway is still added, marked invalid and holding whatever
                     // fields were already filled. Any rows after it are not read, because the loop
                     // has ended.
-                    if (job_Details != null)
+                    if (credentialDetail != null)
                     {
-                        job_Details.isInvalid = true;
-                        job_Details.invalid = SQLSnapshot.Info.FormatErrorStamp(e);
-                        job_Detailss.Add(job_Details);
+                        credentialDetail.isInvalid = true;
+                        credentialDetail.invalid = SQLSnapshot.Info.FormatErrorStamp(e);
+                        credentialDetails.Add(credentialDetail);
                     }
                 }
                 // These closes run on both the success and the error path, leaving MainConnection
@@ -749,7 +747,7 @@ namespace SQLCRLib.SQLSnapshot
                     serverInfo.VersionReader.Close();
                 }
 
-                return job_Detailss;
+                return credentialDetails;
             }
             public class Details
             {

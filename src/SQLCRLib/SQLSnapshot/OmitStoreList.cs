@@ -23,8 +23,8 @@ namespace SQLCRLib.SQLSnapshot
             string fileName = null;
             try
             {
-                string FFaileName = Process.GetCurrentProcess().MainModule.FileName;
-                fileName = FFaileName.Remove(FFaileName.LastIndexOf(@"\"));
+                string processFileName = Process.GetCurrentProcess().MainModule.FileName;
+                fileName = processFileName.Remove(processFileName.LastIndexOf(@"\"));
                 fileName = fileName + @"\OmitStoreList.txt";
                 if (File.Exists(fileName))
                 {
