@@ -46,8 +46,7 @@ namespace SQLCRLib.SQLSnapshot
             }
             List<Details> EmptyIndexes()
             {
-                List<Details> _DetailsList = new List<Details>();
-                return _DetailsList;
+                return new List<Details>();
             }
 
             List<Details> LoadIndexes()

@@ -38,8 +38,7 @@ namespace SQLCRLib.SQLSnapshot
             }
             List<Details> EmptyKeys()
             {
-                List<Details> _DetailsList = new List<Details>();
-                return _DetailsList;
+                return new List<Details>();
             }
             /// <summary>
             /// Reads every key row in one pass on the main connection and applies the exclusion

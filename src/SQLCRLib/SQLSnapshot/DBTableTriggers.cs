@@ -36,8 +36,7 @@ namespace SQLCRLib.SQLSnapshot
             }
             List<Details> EmptyTriggers()
             {
-                List<Details> _DetailsList = new List<Details>();
-                return _DetailsList;
+                return new List<Details>();
             }
             /// <summary>
             /// Same flow as the other table collectors: close the shared readers, run one query,

@@ -49,8 +49,7 @@ namespace SQLCRLib.SQLSnapshot {
 			}
 
 			List<Details> GetEmptyDetails() {
-				List<Details> DBSchemaDetailsListClone = new List<Details>();
-				return DBSchemaDetailsListClone;
+				return new List<Details>();
 			}
 
 			List<Details> GetSchemaDetails() {
@@ -747,9 +746,7 @@ namespace SQLCRLib.SQLSnapshot {
 			}
 
 			List<Details> GetEmptyConstraintDetails() {
-				List<Details> DBTableUDListClone = new List<Details>();
-
-				return DBTableUDListClone;
+				return new List<Details>();
 			}
 		}
 

@@ -30,8 +30,7 @@ namespace SQLCRLib.SQLSnapshot
 
         public int Compare(SQLChangeElem sqlce1, SQLChangeElem sqlce2)
         {
-            SQLChangeElem objectC = sqlce1;
-            return DateTime.Compare(objectC.when, sqlce2.when);
+            return DateTime.Compare(sqlce1.when, sqlce2.when);
         }
 
         #endregion
