@@ -381,7 +381,7 @@ internal sealed class SqlSnapshotExporter
                 // with surrounding whitespace trimmed.
                 string columnName = TextParser.ExtractField(text, StringResolver.ResolveString(-815881017), StringResolver.ResolveString(-815908878)).Trim();
                 string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-                string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_View, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815881032), columnName, StringResolver.ResolveString(-815909080) });
+                string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_View, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815881032), columnName, StringResolver.ResolveString(-815909080));
                 this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909525), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815918749), columnName));
                 this.AppendAction(columnName, StringResolver.ResolveString(-815906992), StringResolver.ResolveString(-815909501), text);
                 flag = true;
@@ -397,18 +397,18 @@ internal sealed class SqlSnapshotExporter
                         string tableName = this.sqlDRData[StringResolver.ResolveString(-815892750)].ToString();
                         string columnName = TextParser.ExtractField(text, StringResolver.ResolveString(-815881017), StringResolver.ResolveString(-815908878)).Trim();
                         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-                        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881080) });
+                        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881080));
                         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881101)));
                         this.AppendAction(columnName, StringResolver.ResolveString(-815907382), StringResolver.ResolveString(-815909501), text);
                         this.AppendLogRecord(saveFilesStreem);
                         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881101)));
                         this.AppendAction(columnName, StringResolver.ResolveString(-815907382), StringResolver.ResolveString(-815909137), text);
                         this.AppendLogRecord(saveFilesStreem);
-                        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints });
+                        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints);
                         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881120)));
                         this.AppendAction(columnName, StringResolver.ResolveString(-815907589), StringResolver.ResolveString(-815909501), text);
                         this.AppendLogRecord(saveFilesStreem);
-                        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column });
+                        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column);
                         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881139)));
                         this.AppendAction(columnName, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909137), text);
                         flag = true;
@@ -438,7 +438,7 @@ internal sealed class SqlSnapshotExporter
                     {
                         action = StringResolver.ResolveString(-815909487);
                     }
-                    string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_StoredProcedure, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815909080) });
+                    string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_StoredProcedure, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815909080));
                     this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909552), owner, StringResolver.ResolveString(-815909427), objectName));
                     if (!string.IsNullOrEmpty(action))
                     {
@@ -464,7 +464,7 @@ internal sealed class SqlSnapshotExporter
                     {
                         action = StringResolver.ResolveString(-815909487);
                     }
-                    string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815881170), DetailsType.DB_TableTriggers, StringResolver.ResolveString(-815909435), triggerName, StringResolver.ResolveString(-815909080) });
+                    string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815881170), DetailsType.DB_TableTriggers, StringResolver.ResolveString(-815909435), triggerName, StringResolver.ResolveString(-815909080));
                     this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815881177), triggerName));
                     if (!string.IsNullOrEmpty(action))
                     {
@@ -746,7 +746,7 @@ internal sealed class SqlSnapshotExporter
                         string objectName = this.sqlDRData[StringResolver.ResolveString(-815892750)].ToString();
                         name = TextParser.ExtractField(text, StringResolver.ResolveString(-815881017), StringResolver.ResolveString(-815908878)).Trim();
                         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-                        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_View, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815881032), name, StringResolver.ResolveString(-815909080) });
+                        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_View, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815881032), name, StringResolver.ResolveString(-815909080));
                         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909525), owner, StringResolver.ResolveString(-815909427), objectName, StringResolver.ResolveString(-815918749), name));
                         this.AppendAction(name, StringResolver.ResolveString(-815906992), StringResolver.ResolveString(-815909501), text);
                         flag = true;
@@ -758,18 +758,18 @@ internal sealed class SqlSnapshotExporter
                             string tableName = this.sqlDRData[StringResolver.ResolveString(-815892750)].ToString();
                             name = TextParser.ExtractField(text, StringResolver.ResolveString(-815881017), StringResolver.ResolveString(-815908878)).Trim();
                             string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-                            path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881080) });
+                            path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881080));
                             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881101)));
                             this.AppendAction(name, StringResolver.ResolveString(-815907382), StringResolver.ResolveString(-815909501), text);
                             this.AppendLogRecord(saveFilesStreem);
                             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881101)));
                             this.AppendAction(name, StringResolver.ResolveString(-815907382), StringResolver.ResolveString(-815909137), text);
                             this.AppendLogRecord(saveFilesStreem);
-                            path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints });
+                            path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints);
                             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881120)));
                             this.AppendAction(name, StringResolver.ResolveString(-815907589), StringResolver.ResolveString(-815909501), text);
                             this.AppendLogRecord(saveFilesStreem);
-                            path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column });
+                            path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column);
                             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881139)));
                             this.AppendAction(name, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909137), text);
                             flag = true;
@@ -1679,7 +1679,7 @@ internal sealed class SqlSnapshotExporter
         if (columns == null)
         {
             string columnName = TextParser.ExtractField(text, StringResolver.ResolveString(-815881960), StringResolver.ResolveString(-815908878)).Trim();
-            string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080) });
+            string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080));
             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909460), columnName));
             this.AppendAction(columnName, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909501));
         }
@@ -1693,7 +1693,7 @@ internal sealed class SqlSnapshotExporter
                     // Each entry's column name is the text before its first separator, with
                     // brackets removed. An entry without that separator throws and is skipped.
                     string columnName = columns[i].Substring(0, columns[i].IndexOf(StringResolver.ResolveString(-815908878))).Replace(StringResolver.ResolveString(-815908910), string.Empty).Replace(StringResolver.ResolveString(-815908918), string.Empty);
-                    string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080) });
+                    string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080));
                     this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909460), columnName));
                     this.AppendAction(columnName, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909501));
                     // A flush happens between columns but not after the last one, which the caller
@@ -1720,7 +1720,7 @@ internal sealed class SqlSnapshotExporter
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
         string columnName = TextParser.ExtractField(text, StringResolver.ResolveString(-815881969), StringResolver.ResolveString(-815908878)).Trim();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080) });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909460), columnName));
         this.AppendAction(columnName, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909137), text);
         return true;
@@ -1744,7 +1744,7 @@ internal sealed class SqlSnapshotExporter
         if (columns == null)
         {
             string columnName = TextParser.ExtractFirstField(text, StringResolver.ResolveString(-815878597)).Trim();
-            string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080) });
+            string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080));
             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909460), columnName));
             this.AppendAction(columnName, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909487));
         }
@@ -1756,7 +1756,7 @@ internal sealed class SqlSnapshotExporter
                 {
                     columns[i] = columns[i].Trim();
                     string columnName = columns[i].Replace(StringResolver.ResolveString(-815908910), string.Empty).Replace(StringResolver.ResolveString(-815908918), string.Empty);
-                    string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080) });
+                    string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column, StringResolver.ResolveString(-815909435), columnName, StringResolver.ResolveString(-815909080));
                     this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909460), columnName));
                     this.AppendAction(columnName, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909487));
                     if (i != columns.Length - 1)
@@ -1784,23 +1784,23 @@ internal sealed class SqlSnapshotExporter
             return false;
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909460)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909501), text);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881120)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907589), StringResolver.ResolveString(-815909501), text);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881120)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907589), StringResolver.ResolveString(-815909137), text);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881139)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909137), string.Empty);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableKeys });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableKeys);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878618)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907704), StringResolver.ResolveString(-815909501), string.Empty);
         this.AppendLogRecord(saveFilesStreem);
@@ -1821,23 +1821,23 @@ internal sealed class SqlSnapshotExporter
             return false;
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909460)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909487), text);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableConstraints);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881120)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907589), StringResolver.ResolveString(-815909487), text);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_Column);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881139)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815909476), StringResolver.ResolveString(-815909137), string.Empty);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableIndexes });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableIndexes);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881101)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907382), StringResolver.ResolveString(-815909487), string.Empty);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableKeys });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableKeys);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878618)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907704), StringResolver.ResolveString(-815909487), string.Empty);
         return true;
@@ -1855,15 +1855,15 @@ internal sealed class SqlSnapshotExporter
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
         string indexName = TextParser.ExtractField(text, StringResolver.ResolveString(-815881017), StringResolver.ResolveString(-815908878)).Trim();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881032), indexName, StringResolver.ResolveString(-815909080) });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881032), indexName, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909525), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815918749), indexName));
         this.AppendAction(indexName, StringResolver.ResolveString(-815906992), StringResolver.ResolveString(-815909137), text);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878632), indexName, StringResolver.ResolveString(-815909080) });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878632), indexName, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881101)));
         this.AppendAction(indexName, StringResolver.ResolveString(-815907382), StringResolver.ResolveString(-815909137), text);
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878656) });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878656));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878618)));
         this.AppendAction(indexName, StringResolver.ResolveString(-815907704), StringResolver.ResolveString(-815909137), text);
         return true;
@@ -1878,11 +1878,11 @@ internal sealed class SqlSnapshotExporter
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
         string indexName = TextParser.ExtractField(text, StringResolver.ResolveString(-815881017), StringResolver.ResolveString(-815908878)).Trim();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881032), indexName, StringResolver.ResolveString(-815909080) });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815881032), indexName, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909525), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815918749), indexName));
         this.AppendAction(indexName, StringResolver.ResolveString(-815906992), StringResolver.ResolveString(-815909487));
         this.AppendLogRecord(saveFilesStreem);
-        path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878632), indexName, StringResolver.ResolveString(-815909080) });
+        path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878632), indexName, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815918749), indexName));
         this.AppendAction(indexName, StringResolver.ResolveString(-815907382), StringResolver.ResolveString(-815909487), text);
         return true;
@@ -1896,7 +1896,7 @@ internal sealed class SqlSnapshotExporter
             return false;
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815878676) });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815878676));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815878699)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907795), StringResolver.ResolveString(-815909501), text);
         return true;
@@ -1917,12 +1917,12 @@ internal sealed class SqlSnapshotExporter
         string path;
         if (triggerPath)
         {
-            path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815881170), DetailsType.DB_TableTriggers, StringResolver.ResolveString(-815909435), name, StringResolver.ResolveString(-815909080) });
+            path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815881170), DetailsType.DB_TableTriggers, StringResolver.ResolveString(-815909435), name, StringResolver.ResolveString(-815909080));
             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815881177), name));
         }
         else
         {
-            path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), name, StringResolver.ResolveString(-815909080), DetailsType.DB_TableTriggers });
+            path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), name, StringResolver.ResolveString(-815909080), DetailsType.DB_TableTriggers);
             this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), name, StringResolver.ResolveString(-815878720)));
         }
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907795), StringResolver.ResolveString(-815909137), text);
@@ -1937,7 +1937,7 @@ internal sealed class SqlSnapshotExporter
             return false;
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815881170), DetailsType.DB_TableTriggers, StringResolver.ResolveString(-815909435), name, StringResolver.ResolveString(-815909080) });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815881170), DetailsType.DB_TableTriggers, StringResolver.ResolveString(-815909435), name, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815881177), name));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907795), StringResolver.ResolveString(-815909487), text);
         return true;
@@ -1951,7 +1951,7 @@ internal sealed class SqlSnapshotExporter
             return false;
         }
         string owner = this.sqlDRData[StringResolver.ResolveString(-815880712)].ToString();
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableKeys });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Table, StringResolver.ResolveString(-815909435), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815909080), DetailsType.DB_TableKeys);
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815909443), owner, StringResolver.ResolveString(-815909427), tableName, StringResolver.ResolveString(-815878618)));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907704), StringResolver.ResolveString(-815909501), text);
         return true;
@@ -1964,7 +1964,7 @@ internal sealed class SqlSnapshotExporter
         {
             return false;
         }
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Functions, StringResolver.ResolveString(-815878738), name, StringResolver.ResolveString(-815909080) });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Functions, StringResolver.ResolveString(-815878738), name, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815880937), name));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907843), StringResolver.ResolveString(-815909501), text);
         return true;
@@ -1977,7 +1977,7 @@ internal sealed class SqlSnapshotExporter
         {
             return false;
         }
-        string path = string.Concat(new object[] { StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Functions, StringResolver.ResolveString(-815878738), name, StringResolver.ResolveString(-815909080) });
+        string path = string.Concat(StringResolver.ResolveString(-815909051), serverName, StringResolver.ResolveString(-815909080), DetailsType.DB_Functions, StringResolver.ResolveString(-815878738), name, StringResolver.ResolveString(-815909080));
         this.AppendPath(path, string.Concat(this.SourceName, StringResolver.ResolveString(-815909088), serverName, StringResolver.ResolveString(-815880937), name));
         this.AppendAction(string.Empty, StringResolver.ResolveString(-815907843), StringResolver.ResolveString(-815909487), text);
         return true;
