@@ -16,8 +16,7 @@ internal sealed class ResourceStrings
     {
         if (ReferenceEquals(resourceManager, null))
         {
-            ResourceManager manager = new ResourceManager(StringResolver.ResolveString(-815919532), typeof(ResourceStrings).Assembly);
-            resourceManager = manager;
+            resourceManager = new ResourceManager(StringResolver.ResolveString(-815919532), typeof(ResourceStrings).Assembly);
         }
         return resourceManager;
     }

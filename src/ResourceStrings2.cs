@@ -14,8 +14,7 @@ internal sealed class ResourceStrings2
    {
       if (ReferenceEquals(resourceMan, null))
       {
-         ResourceManager resourceManager = new ResourceManager(StringResolver.ResolveString(-815893300), typeof(ResourceStrings2).Assembly);
-         resourceMan = resourceManager;
+         resourceMan = new ResourceManager(StringResolver.ResolveString(-815893300), typeof(ResourceStrings2).Assembly);
       }
       return resourceMan;
    }

@@ -143,9 +143,9 @@ namespace SQLCRLib
         public static string GetMONameByDump(string dump)
         {
             var parent = Directory.GetParent(dump);
-            var parent_2 = parent.Parent;
+            var grandParent = parent.Parent;
 
-            return parent_2.Name;    
+            return grandParent.Name;    
         }
         #endregion
 

@@ -37,24 +37,24 @@ namespace SQLCRLib
                 System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
                 System.Xml.XmlDeclaration dec = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
                 doc.AppendChild(dec);
-                System.Xml.XmlElement session_re;
+                System.Xml.XmlElement dumpElement;
                 System.Xml.XmlElement root = doc.CreateElement(SESSION_XML_ELEMENT);
                 // The file name is the current UTC time in Windows file-time ticks of 100 ns, for
                 // example "130000000000000000.sqlcr.xml". Two saves in the same tick write the
                 // same file, and the later save replaces the earlier one.
-                string tmp1 = System.DateTime.UtcNow.ToFileTime().ToString();
-                root.SetAttribute(SESSION_ATT_DATE, tmp1);
+                string fileTime = System.DateTime.UtcNow.ToFileTime().ToString();
+                root.SetAttribute(SESSION_ATT_DATE, fileTime);
                 for (int i = 0; i < dataSavers.Count; i++)
                 {
-                    session_re = doc.CreateElement(SESSION_XML_NODE);
-                    session_re.SetAttribute(SESSION_ATT_FILE, dataSavers[i].SnapshotFullName);
-                    root.AppendChild(session_re);
+                    dumpElement = doc.CreateElement(SESSION_XML_NODE);
+                    dumpElement.SetAttribute(SESSION_ATT_FILE, dataSavers[i].SnapshotFullName);
+                    root.AppendChild(dumpElement);
                 }
                 doc.AppendChild(root);
 
                 // If GetSessionsPath failed, the path is empty and the save throws. The catch
                 // below then swallows it, so no index is written.
-                string dump_file = Funcs.Combine(PathRepository, tmp1 + SESSION_FILE_EXT);
+                string dump_file = Funcs.Combine(PathRepository, fileTime + SESSION_FILE_EXT);
                 if (!System.IO.Directory.Exists(PathRepository))
                     System.IO.Directory.CreateDirectory(PathRepository);
                 doc.Save(dump_file);
@@ -113,7 +113,6 @@ namespace SQLCRLib
             Resources2.GetMessage30();
             try
             {
-                string tmp = string.Empty;
                 // An empty list throws here, and the catch below swallows it, so nothing is
                 // written.
                 string PathRepository = GetSessionsPath(lstPathDumps[0]);
@@ -121,13 +120,12 @@ namespace SQLCRLib
                 System.Xml.XmlDeclaration dec = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
                 doc.AppendChild(dec);
                 System.Xml.XmlElement root = doc.CreateElement(SESSION_XML_ELEMENT);
-                string tmp1 = System.DateTime.UtcNow.ToFileTime().ToString();
-                root.SetAttribute(SESSION_ATT_DATE, tmp1);
+                string fileTime = System.DateTime.UtcNow.ToFileTime().ToString();
+                root.SetAttribute(SESSION_ATT_DATE, fileTime);
                 // The root has a date but no Dump children, so GetSessions lists this session with
                 // no servers.
                 doc.AppendChild(root);
-                tmp = tmp1 + SESSION_FILE_EXT;
-                string dump_file = Funcs.Combine(PathRepository, tmp);
+                string dump_file = Funcs.Combine(PathRepository, fileTime + SESSION_FILE_EXT);
                 if (!System.IO.Directory.Exists(PathRepository))
                     System.IO.Directory.CreateDirectory(PathRepository);
                 doc.Save(dump_file);
@@ -140,7 +138,6 @@ namespace SQLCRLib
         {
             try
             {
-                string tmp = string.Empty;
                 string PathRepository = string.Empty;
                 string errorMessage = Resources2.GetMessage30();
                 if (Globals.DataKeeper.Count == 0)
@@ -191,18 +188,17 @@ namespace SQLCRLib
                 System.Xml.XmlDeclaration dec = doc.CreateXmlDeclaration("1.0", "UTF-8", null);
                 doc.AppendChild(dec);
                 System.Xml.XmlElement root = doc.CreateElement(SESSION_XML_ELEMENT);
-                string tmp1 = System.DateTime.UtcNow.ToFileTime().ToString();
-                root.SetAttribute(SESSION_ATT_DATE, tmp1);
-                System.Xml.XmlElement session_re;
+                string fileTime = System.DateTime.UtcNow.ToFileTime().ToString();
+                root.SetAttribute(SESSION_ATT_DATE, fileTime);
+                System.Xml.XmlElement dumpElement;
                 foreach (DataSaver snapshot in Globals.DataKeeper.Values)
                 {
-                    session_re = doc.CreateElement(SESSION_XML_NODE);
-                    session_re.SetAttribute(SESSION_ATT_FILE, snapshot.SnapshotFullName);
-                    root.AppendChild(session_re);
+                    dumpElement = doc.CreateElement(SESSION_XML_NODE);
+                    dumpElement.SetAttribute(SESSION_ATT_FILE, snapshot.SnapshotFullName);
+                    root.AppendChild(dumpElement);
                 }
                 doc.AppendChild(root);
-                tmp = tmp1 + SESSION_FILE_EXT;
-                string dump_file = Funcs.Combine(PathRepository, tmp);
+                string dump_file = Funcs.Combine(PathRepository, fileTime + SESSION_FILE_EXT);
                 if (!System.IO.Directory.Exists(PathRepository))
                     System.IO.Directory.CreateDirectory(PathRepository);
                 doc.Save(dump_file);
@@ -245,29 +241,29 @@ namespace SQLCRLib
                         // The stored UTC file time is turned into local time for display.
                         // DeleteSession converts it back when building the file name.
                         date_st.Date = System.DateTime.FromFileTimeUtc(System.Convert.ToInt64(nl[i].Attributes[SESSION_ATT_DATE].Value)).ToLocalTime();
-                        System.Xml.XmlNodeList nl1 = nl[i].ChildNodes;
-                        for (int j = 0; j < nl1.Count; j++)
+                        System.Xml.XmlNodeList dumpNodes = nl[i].ChildNodes;
+                        for (int j = 0; j < dumpNodes.Count; j++)
                         {
                             date_session.dump_server my_server = new date_session.dump_server();
-                            string tmp = nl1[j].Attributes[SESSION_ATT_FILE].Value;
+                            string dumpPath = dumpNodes[j].Attributes[SESSION_ATT_FILE].Value;
                             // Entries whose path does not have the dump extension are skipped. A
                             // session with none of them is still listed, with no servers.
-                            if (IsDumpFile(tmp))
+                            if (IsDumpFile(dumpPath))
                             {
-                                my_server.pathDump = tmp;
-                                my_server.server = SqlSnapshotFunction.GetServerNameByPathDamp(tmp);
+                                my_server.pathDump = dumpPath;
+                                my_server.server = SqlSnapshotFunction.GetServerNameByPathDamp(dumpPath);
                                 try
                                 {
-                                    if (System.IO.File.Exists(tmp + Globals.DUMP_FILE_EXT_ERR))
+                                    if (System.IO.File.Exists(dumpPath + Globals.DUMP_FILE_EXT_ERR))
                                     {
-                                        System.IO.StreamReader sr = new System.IO.StreamReader(tmp + Globals.DUMP_FILE_EXT_ERR, Globals.EncodingDumpErrorFile);
-                                        string tmp2;
-                                        while ((tmp2 = sr.ReadLine()) != null)
+                                        System.IO.StreamReader sr = new System.IO.StreamReader(dumpPath + Globals.DUMP_FILE_EXT_ERR, Globals.EncodingDumpErrorFile);
+                                        string line;
+                                        while ((line = sr.ReadLine()) != null)
                                         {
                                             // Each line keeps its newline, so the text ends with a
                                             // trailing newline. errorText stays unset when no
                                             // error file exists.
-                                            my_server.errorText = my_server.errorText + tmp2 + System.Environment.NewLine;
+                                            my_server.errorText = my_server.errorText + line + System.Environment.NewLine;
                                         }
                                         sr.Close();
                                     }

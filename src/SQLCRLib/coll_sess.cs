@@ -83,7 +83,7 @@ namespace SQLCRLib
                 CompList temp = ses.GetCompList(profpath);
                 if (temp.ComputerList.Count > 0)
                 {
-                    int iHeathy = 0;
+                    int iHealthy = 0;
                     int iFixable = 0;
                     int iError = 0;
 
@@ -99,7 +99,7 @@ namespace SQLCRLib
                                 iFixable++;
                                 break;
                             case sessioninterfaces.SessionStatus.Healthy:
-                                iHeathy++;
+                                iHealthy++;
                                 break;
                             case sessioninterfaces.SessionStatus.Unknown:
                                 iError++;
@@ -109,7 +109,7 @@ namespace SQLCRLib
                     // Healthy only if every computer is healthy; Error only if every one is error
                     // or unknown; any mix is Fixable. For example, 2 healthy and 1 error gives
                     // Fixable.
-                    if (iHeathy == temp.ComputerList.Count)
+                    if (iHealthy == temp.ComputerList.Count)
                         new_session.Status = sessioninterfaces.SessionStatus.Healthy;
                     else if (iError != temp.ComputerList.Count)
                         new_session.Status = sessioninterfaces.SessionStatus.Fixable;

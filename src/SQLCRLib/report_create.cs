@@ -48,8 +48,8 @@ namespace SQLCRLib
 
         public void Run()
         {
-            IComputerList selectServer;
-            IComputerList list2;
+            IComputerList firstList;
+            IComputerList secondList;
             string low;
             string high;
             try
@@ -61,14 +61,14 @@ namespace SQLCRLib
                     throw new Exception(Resources2.GetMessage28());
                 }
                 // Both sessions must carry IComputerList inner objects, or the cast throws.
-                selectServer = (IComputerList) this.firstSession.ProviderInnerObject;
-                list2 = (IComputerList) this.secondSession.ProviderInnerObject;
-                DateTime dateTime = SqlSnapshotFunction.ParseDateTime(selectServer.SelectDump);
+                firstList = (IComputerList) this.firstSession.ProviderInnerObject;
+                secondList = (IComputerList) this.secondSession.ProviderInnerObject;
+                DateTime dateTime = SqlSnapshotFunction.ParseDateTime(firstList.SelectDump);
                 // Dates use the current culture's ToString, with the same character replacement as
                 // the paths passed as arguments.
                 low = dateTime.ToString();
                 low = low.Replace(StringResolver.ResolveString(-815908878), StringResolver.ResolveString(-815908708));
-                dateTime = SqlSnapshotFunction.ParseDateTime(list2.SelectDump);
+                dateTime = SqlSnapshotFunction.ParseDateTime(secondList.SelectDump);
                 high = dateTime.ToString(); 
                 high = high.Replace(StringResolver.ResolveString(-815908878), StringResolver.ResolveString(-815908708));
                 string newInterval = string.Empty;
@@ -98,7 +98,7 @@ namespace SQLCRLib
                 // registry path must end with one.
                 startInfo.WorkingDirectory = Funcs.get_path(ResourceStrings.GetFullVersionCheckText());
                 string param_strReportFilePath = strReportFilePath.Replace(StringResolver.ResolveString(-815908878), StringResolver.ResolveString(-815908708));
-                string param_pathManagedObject = list2.PathManagedObject.Replace(StringResolver.ResolveString(-815908878), StringResolver.ResolveString(-815908708));
+                string param_pathManagedObject = secondList.PathManagedObject.Replace(StringResolver.ResolveString(-815908878), StringResolver.ResolveString(-815908708));
                 startInfo.FileName = StringResolver.ResolveString(-815878994);
 
                 if (!File.Exists(startInfo.WorkingDirectory + startInfo.FileName))
@@ -106,9 +106,9 @@ namespace SQLCRLib
                     throw new Exception(Resources2.GetMessage25());
                 }
                 startInfo.Arguments = string.Format(StringResolver.ResolveString(-815879010), 
-                    new object[] { StringResolver.ResolveString(-815879059), low, high, param_strReportFilePath, this.firstSession.Provider, 
-                        list2.SelectServer, param_pathManagedObject, ((int)sessionReportRunnerProviderData.ContentType).ToString(), 
-                        ((int)sessionReportRunnerProviderData.ResultType).ToString(), newInterval, oldInterval });
+                    StringResolver.ResolveString(-815879059), low, high, param_strReportFilePath, this.firstSession.Provider, 
+                    secondList.SelectServer, param_pathManagedObject, ((int)sessionReportRunnerProviderData.ContentType).ToString(), 
+                    ((int)sessionReportRunnerProviderData.ResultType).ToString(), newInterval, oldInterval);
                 startInfo.CreateNoWindow = true;
                 startInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 Process process = Process.Start(startInfo);

@@ -264,7 +264,7 @@ namespace SQLCRLib.ServerSessions
             // sessions that exceed left border of time interval
             ServerSession lessSession = null;
             // sessions that exceed right border of time interval
-            ServerSession moraSession = null;
+            ServerSession moreSession = null;
 
             // Milliseconds are dropped from both bounds and from every start time, so 10:00:00.700
             // counts as equal to a bound of 10:00:00.
@@ -296,12 +296,12 @@ namespace SQLCRLib.ServerSessions
                 else if (dt == rDt)
                 {
                     result.Add(serverSessions[i]);
-                    moraSession = null;
+                    moreSession = null;
                     break;
                 }
                 else if (dt > rDt)
                 {
-                    moraSession = serverSessions[i];
+                    moreSession = serverSessions[i];
                     break;
                 }
             }
@@ -310,8 +310,8 @@ namespace SQLCRLib.ServerSessions
             // order callers expect.
             if (lessSession != null)
                 result.Add(lessSession);
-            if (moraSession != null)
-                result.Add(moraSession);
+            if (moreSession != null)
+                result.Add(moreSession);
 
             result.Sort();
 

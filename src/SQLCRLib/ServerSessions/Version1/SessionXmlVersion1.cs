@@ -360,11 +360,11 @@ namespace SQLCRLib.ServerSessions.Version1
         /// </summary>
         public static implicit operator DMLAuditInfo(Version0.DMLAuditInfo old)
         {
-            var newInsance = new DMLAuditInfo();
-            newInsance.AuditFileName = old.AuditFileName;
-            newInsance.IsAuditRemoved = old.IsAuditRemoved;
-            newInsance.TriggersFileName = old.TriggersFileName;
-            return newInsance;
+            var newInstance = new DMLAuditInfo();
+            newInstance.AuditFileName = old.AuditFileName;
+            newInstance.IsAuditRemoved = old.IsAuditRemoved;
+            newInstance.TriggersFileName = old.TriggersFileName;
+            return newInstance;
         }
     }
 
