@@ -195,7 +195,7 @@ namespace SQLCRLib
         /// </summary>
         protected static string GetParamsLine(CTaskInfo ti)
         {
-            string result = String.Format(StringResolver.ResolveString(-815879473)
+            return String.Format(StringResolver.ResolveString(-815879473)
                         , OPTION_SEVERLIST
                         , string.Join(SEPARATOR, ti.ServerList.ToArray())
                         , OPTION_USE_ADMINSHARES
@@ -221,7 +221,6 @@ namespace SQLCRLib
                         , OPTION_SAVE_TODB
                         , ti.bSaveToDB
                          );
-            return result;
         }
 
         public static string GetParamsLineProfile(CTaskInfo ti)

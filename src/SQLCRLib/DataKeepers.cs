@@ -46,7 +46,7 @@ namespace SQLCRLib
                     // when nothing failed during the session.
                     if (!File.Exists(dataSaver.ErrorFullName))
                     {
-                        using (var server = new StreamWriter(dataSaver.ErrorFullName, false, Globals.EncodingDumpErrorFile))
+                        using (var emptyFile = new StreamWriter(dataSaver.ErrorFullName, false, Globals.EncodingDumpErrorFile))
                         {
                         }
                     }
@@ -110,16 +110,16 @@ namespace SQLCRLib
                 {
                     var xmlStr = EllaVanLib.XmlUtility.ReadFromFile(pathToFile);
                     System.Diagnostics.Trace.TraceInformation("FirstOmit_types.xml:\n" + xmlStr);
-                    var firstNote =
+                    var typesToOmit =
                         EllaVanLib.XmlUtility.XmlStr2Obj
                             <List<SQLCRLib.ServerSessions.Version1.NewTypesToFirstOmit>>(xmlStr);
                     // The same list instance is assigned to every saver, so a change through one
                     // server is seen by all.
-                    if (firstNote != null)
+                    if (typesToOmit != null)
                     {
-                        foreach (var server in this.Values)
+                        foreach (var dataSaver in this.Values)
                         {
-                            server.NewTypesToFirstOmit = firstNote;
+                            dataSaver.NewTypesToFirstOmit = typesToOmit;
                         }
                     }
                 }
@@ -482,17 +482,10 @@ namespace SQLCRLib
 		
         public string GetErrorText()
         {
-
-            var allText = string.Empty;
-			
             using (var sr = new StreamReader(this.ErrorFullName))
             {
-                string err = sr.ReadToEnd();
-
-                allText = err;
+                return sr.ReadToEnd();
             }
-
-            return allText;
         }
 
 		
