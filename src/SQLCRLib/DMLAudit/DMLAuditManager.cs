@@ -328,21 +328,21 @@ namespace SQLCRLib.DMLAudit
 				command.CommandType = CommandType.StoredProcedure;
 				command.CommandText = ResourceStrings.GetResourceString047();
 				
-				SqlParameter sqlParameter1 = new SqlParameter();
-				sqlParameter1.ParameterName = "@LastFullSessionStartTime";
-				sqlParameter1.DbType = DbType.DateTime;
-				sqlParameter1.Direction = ParameterDirection.Input;
+				SqlParameter startTimeParameter = new SqlParameter();
+				startTimeParameter.ParameterName = "@LastFullSessionStartTime";
+				startTimeParameter.DbType = DbType.DateTime;
+				startTimeParameter.Direction = ParameterDirection.Input;
 				// With no earlier snapshot session, SqlDateTime.MinValue is sent so the procedure
 				// returns every change up to this session's start time.
-				sqlParameter1.Value = lastFullServerSession != null ? lastFullServerSession.StartTime : SqlDateTime.MinValue;
-				command.Parameters.Add(sqlParameter1);
+				startTimeParameter.Value = lastFullServerSession != null ? lastFullServerSession.StartTime : SqlDateTime.MinValue;
+				command.Parameters.Add(startTimeParameter);
 
-				SqlParameter sqlParameter2 = new SqlParameter();
-				sqlParameter2.ParameterName = "@EndTime";
-				sqlParameter2.DbType = DbType.DateTime;
-				sqlParameter2.Direction = ParameterDirection.Input;
-				sqlParameter2.Value = dataSaver.StartTime;
-				command.Parameters.Add(sqlParameter2);
+				SqlParameter endTimeParameter = new SqlParameter();
+				endTimeParameter.ParameterName = "@EndTime";
+				endTimeParameter.DbType = DbType.DateTime;
+				endTimeParameter.Direction = ParameterDirection.Input;
+				endTimeParameter.Value = dataSaver.StartTime;
+				command.Parameters.Add(endTimeParameter);
 
 				using (SqlDataReader reader = command.ExecuteReader())
 				{

@@ -234,21 +234,21 @@ namespace SQLCRLib.SQLTrace
                         // the finally block releases it even when parsing fails.
                         CompressedFile cf = new CompressedFile(TraceListFile[ii]);
                         string file = cf.BeginUsing();
-                        System.IO.StreamReader currtrc = new StreamReader(file, AD_Utils.DetectEncoding(file));
+                        System.IO.StreamReader traceReader = new StreamReader(file, AD_Utils.DetectEncoding(file));
                         try
                         {
                             //Trace rows in files.
-                            string row = currtrc.ReadLine();
+                            string row = traceReader.ReadLine();
                             while (row != null)
                             {
-                                SQLTraceEvent ste = new SQLTraceEvent();
+                                SQLTraceEvent traceEvent = new SQLTraceEvent();
                                 // Each line is a '#'-separated record. The first two fields are
                                 // the GUID and the path, and the rest are tag~value pairs. A line
                                 // with fewer than two fields throws and stops reading this file,
                                 // but events read so far are kept.
                                 string[] rows = row.Split('#');
-                                ste.strObjectGuid = AD_Utils.UnescapeString(rows[0]);
-                                ste.strObjectPath = AD_Utils.UnescapeString(rows[1]);
+                                traceEvent.strObjectGuid = AD_Utils.UnescapeString(rows[0]);
+                                traceEvent.strObjectPath = AD_Utils.UnescapeString(rows[1]);
                                 for (int i = 2; i < rows.Length; i++)
                                 {
                                     string cell = rows[i];
@@ -262,27 +262,27 @@ namespace SQLCRLib.SQLTrace
                                             string tag = val[0];
                                             if (tag == StringResolver.ResolveString(-815909631))
                                             {
-                                                ste.strObjectType = AD_Utils.UnescapeString(val[1]).Trim();
+                                                traceEvent.strObjectType = AD_Utils.UnescapeString(val[1]).Trim();
                                             }
                                             else if (tag == StringResolver.ResolveString(-815890987))
                                             {
-                                                ste.SetType(AD_Utils.UnescapeString(val[1]).Trim());
+                                                traceEvent.SetType(AD_Utils.UnescapeString(val[1]).Trim());
                                             }
                                             else if (tag == StringResolver.ResolveString(-815891005))
                                             {
-                                                ste.who = AD_Utils.UnescapeString(val[1]).Trim();
+                                                traceEvent.who = AD_Utils.UnescapeString(val[1]).Trim();
                                             }
                                             else if (tag == StringResolver.ResolveString(-815891015))
                                             {
-                                                ste.when = AD_Utils.UnescapeString(val[1]).Trim();
+                                                traceEvent.when = AD_Utils.UnescapeString(val[1]).Trim();
                                             }
                                             else if (tag == StringResolver.ResolveString(-815891028))
                                             {
-                                                ste.details = AD_Utils.UnescapeString(val[1]).Trim();
+                                                traceEvent.details = AD_Utils.UnescapeString(val[1]).Trim();
                                             }
                                             else if (tag == StringResolver.ResolveString(-815891042))
                                             {
-                                                ste.workstation = AD_Utils.UnescapeString(val[1]).Trim();
+                                                traceEvent.workstation = AD_Utils.UnescapeString(val[1]).Trim();
                                             }
                                         }
                                     }
@@ -290,8 +290,8 @@ namespace SQLCRLib.SQLTrace
                                 // Every line is added, even when no tags were recognised, so
                                 // fields can stay null. Later searches call methods on details
                                 // without checking it.
-                                m_AuditTraceArray.Add(ste);
-                                row = currtrc.ReadLine();
+                                m_AuditTraceArray.Add(traceEvent);
+                                row = traceReader.ReadLine();
                             }
                         }
                         catch (Exception e)
@@ -300,7 +300,7 @@ namespace SQLCRLib.SQLTrace
                         }
                         finally
                         {
-                            currtrc.Close();
+                            traceReader.Close();
                             cf.StopUsing();
                         }
                     }
@@ -1047,8 +1047,8 @@ namespace SQLCRLib.SQLTrace
                         // The column name starts 7 characters after the marker, which relies on
                         // the marker being 7 characters long. If the marker is absent, the text
                         // starts at index 6.
-                        string strClumnName = RemoveString(currElement.strObjectPath.Substring(currElement.strObjectPath.IndexOf(StringResolver.ResolveString(-815891576)) + 7));
-                        if (newVal.Contains(strClumnName) || oldVal.Contains(strClumnName))
+                        string strColumnName = RemoveString(currElement.strObjectPath.Substring(currElement.strObjectPath.IndexOf(StringResolver.ResolveString(-815891576)) + 7));
+                        if (newVal.Contains(strColumnName) || oldVal.Contains(strColumnName))
                         {
                             currArrElm = AddEvents(currArrElm, currElement);
                         }
@@ -1604,7 +1604,7 @@ namespace SQLCRLib.SQLTrace
             string strObjPath = string.Empty;
             string who = string.Empty;
             string when = string.Empty;
-            string worstation = string.Empty;
+            string workstation = string.Empty;
             try
             {
                 string objDB = currArrElm.strObjectPath.Substring(0, currArrElm.strObjectPath.IndexOf(StringResolver.ResolveString(-815909443)));
@@ -1644,7 +1644,7 @@ namespace SQLCRLib.SQLTrace
                             value = newVal;
                             who = ev.who;
                             when = ev.when;
-                            worstation = ev.workstation;
+                            workstation = ev.workstation;
                         }
                         if (!blnResult && value != newVal)
                         {
@@ -1658,7 +1658,7 @@ namespace SQLCRLib.SQLTrace
                             value = string.Empty;
                             who = ev.who;
                             when = ev.when;
-                            worstation = ev.workstation;
+                            workstation = ev.workstation;
                         }
                         if (!blnResult && value != string.Empty)
                         {
@@ -1670,14 +1670,14 @@ namespace SQLCRLib.SQLTrace
                         currArrElm = AddEvents(currArrElm, ev);
                         who = string.Empty;
                         when = string.Empty;
-                        worstation = string.Empty;
+                        workstation = string.Empty;
                     }
                 }
             }
 
-            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(worstation))
+            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(workstation))
             {
-                currArrElm = AddEvents(currArrElm, who, when, worstation);
+                currArrElm = AddEvents(currArrElm, who, when, workstation);
             }
             return currArrElm;
         }
@@ -1753,7 +1753,7 @@ namespace SQLCRLib.SQLTrace
             string strObjPath = string.Empty;
             string who = string.Empty;
             string when = string.Empty;
-            string worstation = string.Empty;
+            string workstation = string.Empty;
             try
             {
                 string objDB = currArrElm.strObjectPath.Substring(0, currArrElm.strObjectPath.IndexOf(StringResolver.ResolveString(-815909443)));
@@ -1806,7 +1806,7 @@ namespace SQLCRLib.SQLTrace
                                     value = state;
                                     who = ev.who;
                                     when = ev.when;
-                                    worstation = ev.workstation;
+                                    workstation = ev.workstation;
                                 }
                                 if (!blnResult && value != state)
                                 {
@@ -1820,7 +1820,7 @@ namespace SQLCRLib.SQLTrace
                                     value = string.Empty;
                                     who = ev.who;
                                     when = ev.when;
-                                    worstation = ev.workstation;
+                                    workstation = ev.workstation;
                                 }
                                 if (!blnResult && value != string.Empty)
                                 {
@@ -1833,16 +1833,16 @@ namespace SQLCRLib.SQLTrace
                                 currArrElm = AddEvents(currArrElm, ev);
                                 who = string.Empty;
                                 when = string.Empty;
-                                worstation = string.Empty;
+                                workstation = string.Empty;
                             }
                         }
                     }
                 }
             }
 
-            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(worstation))
+            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(workstation))
             {
-                currArrElm = AddEvents(currArrElm, who, when, worstation);
+                currArrElm = AddEvents(currArrElm, who, when, workstation);
             }
             return currArrElm;
         }
@@ -1855,7 +1855,7 @@ namespace SQLCRLib.SQLTrace
             string strObjPath = string.Empty;
             string who = string.Empty;
             string when = string.Empty;
-            string worstation = string.Empty;
+            string workstation = string.Empty;
             try
             {
                 string objDB = currArrElm.strObjectPath.Substring(0, currArrElm.strObjectPath.IndexOf(StringResolver.ResolveString(-815909443)));
@@ -1886,7 +1886,7 @@ namespace SQLCRLib.SQLTrace
                             value = owner;
                             who = ev.who;
                             when = ev.when;
-                            worstation = ev.workstation;
+                            workstation = ev.workstation;
                         }
                         if (!found && value != owner)
                         {
@@ -1900,7 +1900,7 @@ namespace SQLCRLib.SQLTrace
                             value = string.Empty;
                             who = ev.who;
                             when = ev.when;
-                            worstation = ev.workstation;
+                            workstation = ev.workstation;
                         }
                         if (!found && value != string.Empty)
                         {
@@ -1912,13 +1912,13 @@ namespace SQLCRLib.SQLTrace
                         currArrElm = AddEvents(currArrElm, ev);
                         who = string.Empty;
                         when = string.Empty;
-                        worstation = string.Empty;
+                        workstation = string.Empty;
                     }
                 }
             }
-            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(worstation))
+            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(workstation))
             {
-                currArrElm = AddEvents(currArrElm, who, when, worstation);
+                currArrElm = AddEvents(currArrElm, who, when, workstation);
             }
             return currArrElm;
         }
@@ -1931,7 +1931,7 @@ namespace SQLCRLib.SQLTrace
             string strObjPath = string.Empty;
             string who = string.Empty;
             string when = string.Empty;
-            string worstation = string.Empty;
+            string workstation = string.Empty;
             try
             {
                 string objDB = currArrElm.strObjectPath.Substring(0, currArrElm.strObjectPath.IndexOf(StringResolver.ResolveString(-815909443)));
@@ -1975,7 +1975,7 @@ namespace SQLCRLib.SQLTrace
                                     value = grantee;
                                     who = ev.who;
                                     when = ev.when;
-                                    worstation = ev.workstation;
+                                    workstation = ev.workstation;
                                 }
                                 if (!blnResult && value != grantee)
                                 {
@@ -1989,7 +1989,7 @@ namespace SQLCRLib.SQLTrace
                                     value = string.Empty;
                                     who = ev.who;
                                     when = ev.when;
-                                    worstation = ev.workstation;
+                                    workstation = ev.workstation;
                                 }
                                 if (!blnResult && value != string.Empty)
                                 {
@@ -2002,16 +2002,16 @@ namespace SQLCRLib.SQLTrace
                                 currArrElm = AddEvents(currArrElm, ev);
                                 who = string.Empty;
                                 when = string.Empty;
-                                worstation = string.Empty;
+                                workstation = string.Empty;
                             }
                         }
                     }
                 }
             }
 
-            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(worstation))
+            if (!string.IsNullOrEmpty(who) && !string.IsNullOrEmpty(when) && !string.IsNullOrEmpty(workstation))
             {
-                currArrElm = AddEvents(currArrElm, who, when, worstation);
+                currArrElm = AddEvents(currArrElm, who, when, workstation);
             }
             return currArrElm;
         }
@@ -2189,9 +2189,9 @@ namespace SQLCRLib.SQLTrace
         /// Get full name object.
         /// </summary>
         /// <param name="item">ID string.</param>
-        /// <param name="alfa">beginning of search name.</param>
+        /// <param name="prefix">beginning of search name.</param>
         /// <returns>full name.</returns>
-        private string ext_object(string item, string alfa)
+        private string ext_object(string item, string prefix)
         {
             string ext_name = string.Empty;
             // Only the part after the first separator character is looked up. Without it, IndexOf
@@ -2201,7 +2201,7 @@ namespace SQLCRLib.SQLTrace
             {
                 SQLTraceEvent ev = (SQLTraceEvent)m_AuditTraceArray[i];
                 // If several deleted events match, the last one in the list supplies the name.
-                if (ev.ctChangeType == ChangeType.Deleted && ev.strObjectPath == alfa + StringResolver.ResolveString(-815909599) && ev.details.Contains(StringResolver.ResolveString(-815909420) + item + StringResolver.ResolveString(-815908926)))
+                if (ev.ctChangeType == ChangeType.Deleted && ev.strObjectPath == prefix + StringResolver.ResolveString(-815909599) && ev.details.Contains(StringResolver.ResolveString(-815909420) + item + StringResolver.ResolveString(-815908926)))
                 {
                     ext_name = GetDetailsTo(ev.details, StringResolver.ResolveString(-815909420), StringResolver.ResolveString(-815908902)).Trim();
                 }
@@ -2318,18 +2318,17 @@ namespace SQLCRLib.SQLTrace
             return blnIsEvents;
         }
 
-        private bool ext_object_prop(string item, string alfa)
+        private bool ext_object_prop(string item, string pattern)
         {
-            string itemAlfa = item;
             // Paths that are equal always match. Otherwise only event paths containing the
             // wildcard marker can match, through AD_Utils.IsInWildcards.
-            if (itemAlfa == alfa)
+            if (item == pattern)
             {
                 return true;
             }
             else
             {
-                return item.Contains(StringResolver.ResolveString(-815909396)) && AD_Utils.IsInWildcards(alfa, item);
+                return item.Contains(StringResolver.ResolveString(-815909396)) && AD_Utils.IsInWildcards(pattern, item);
             }
         }
 
