@@ -157,7 +157,7 @@ namespace SQLCRLib.DatabaseManagment
                 case ServerType.MSSQL2005:
                     // The 2005 branch returns every database principal, including users and roles,
                     // from whatever database the connection is in.
-                    TSQL_STRING = "SELECT name, principal_id AS ID FROM sys.database_principals ORDER BY name"; ;
+                    TSQL_STRING = "SELECT name, principal_id AS ID FROM sys.database_principals ORDER BY name";
                     break;
             }
             return TSQL_STRING;
@@ -214,7 +214,7 @@ namespace SQLCRLib.DatabaseManagment
                     // The name is used with LIKE, so any % or _ in it acts as a wildcard and can
                     // match several databases. The single quote is the only character that gets
                     // escaped.
-                    TSQL_STRING = @"SELECT name, dbid FROM master..sysdatabases WHERE name like '" + ConverToTSQLString(dbname ?? string.Empty) + @"' ORDER BY name"; ;
+                    TSQL_STRING = @"SELECT name, dbid FROM master..sysdatabases WHERE name like '" + ConverToTSQLString(dbname ?? string.Empty) + @"' ORDER BY name";
                     break;
                 case ServerType.MSSQL2005:
                     // Like the 2000 branch, this uses a LIKE pattern, so an empty name matches
