@@ -27,10 +27,10 @@ namespace SQLCRLib.SQLSnapshot
             public List<Details> GetDetails()
             {
 
-                // MSSQL2005 goes through LoadUsers2; every other server type goes through
+                // MSSQL2005 goes through LoadUsers2005; every other server type goes through
                 // LoadUsers.
                 if (serverInfo.ServerType == ServerType.MSSQL2005)
-                { return LoadUsers2(); }
+                { return LoadUsers2005(); }
                 else
                 { return LoadUsers(); }
             }

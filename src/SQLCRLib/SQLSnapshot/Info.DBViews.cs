@@ -10,7 +10,7 @@ namespace SQLCRLib.SQLSnapshot
         #region DBUser
         public partial class DBUser
         {
-            private List<Details> LoadUsers2()
+            private List<Details> LoadUsers2005()
             {
                 List<Details> d = new List<Details>();
                 string sql = String.Empty;
