@@ -529,7 +529,7 @@ namespace SQLCRLib.DMLAudit
 
 			try
 			{
-				RemoveAbsoleteDMLAuditInfo();
+				RemoveObsoleteDMLAuditInfo();
 				Trace.TraceInformation("Server \"{0}\": Deleted absolete auditing triggers, functions and tables..", dataSaver.ServerName);
 			}
 			catch (Exception e)
@@ -745,7 +745,7 @@ namespace SQLCRLib.DMLAudit
 			}
 		}
 
-		private void RemoveAbsoleteDMLAuditInfo()
+		private void RemoveObsoleteDMLAuditInfo()
 		{
 			// Without an earlier snapshot session there is no record of previous triggers, so
 			// nothing is removed.
